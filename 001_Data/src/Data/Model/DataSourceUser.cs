@@ -1,0 +1,16 @@
+using DevExpress.Mvvm;
+using DevExpress.Xpf.DataAccess.EFExtensionsCore.Utils;
+using DevExpress.Xpo;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace Weldemex.BI.Data.Model {
+    public class DataSourceUser {
+        [MaxLength(450)]
+        public string UserId { get; set; }
+
+        public int DataSourceId { get; set; }
+
+        public DataSource DataSource { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using DevExpress.Mvvm;
+using DevExpress.Xpf.DataAccess.EFExtensionsCore.Utils;
+using DevExpress.Xpo;
+
+namespace Weldemex.BI.Data.Model {
+    public class NotificationTeam {
+        public int NotificationId { get; set; }
+
+        public Notification Notification { get; set; }
+
+        public bool Edit { get; set; }
+
+        public int TeamId { get; set; }
+    }
+}

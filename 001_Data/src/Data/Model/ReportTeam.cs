@@ -1,0 +1,16 @@
+using DevExpress.Xpo;
+using DevExpress.Xpf.DataAccess.EFExtensionsCore.Utils;
+using DevExpress.Mvvm;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace Weldemex.BI.Data.Model
+{
+    public class ReportTeam
+    {
+        public int ReportId { get; set; }
+        public virtual Report Report { get; set; }
+        public bool Edit { get; set; }
+
+        public int TeamId { get; set; }
+    }
+}

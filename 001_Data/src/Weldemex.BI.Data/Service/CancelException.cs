@@ -1,0 +1,11 @@
+using System;
+
+namespace Weldemex.BI.Data.Service
+{
+    public class CancelException : Exception
+    {
+        public CancelException()
+        {
+        }
+    }
+}

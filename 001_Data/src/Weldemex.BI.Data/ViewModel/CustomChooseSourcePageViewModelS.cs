@@ -1,0 +1,5 @@
+namespace Weldemex.BI.Data.ViewModel {
+    public interface ICustomChooseSourcePageView  {
+        SourceListViewModel CommonViewModel { get; set; }
+    }
+}

@@ -1,0 +1,22 @@
+using DevExpress.Xpf.Docking;
+
+namespace Weldemex.BI.Spreadsheet.View
+{
+    public partial class SpreadsheetPanel:DocumentPanel
+    {
+        public SmSpreadsheetControl spreadsheetItem;
+
+        public void ChangeVisiblesp(bool visible)
+        {
+            sp.Closed = visible;
+        }
+
+        public SpreadsheetPanel(SmSpreadsheetControl spreadsheetItem, string title)
+        {
+            InitializeComponent();
+            Caption = title;
+            this.spreadsheetItem = spreadsheetItem;
+            sp.Content = spreadsheetItem;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Weldemex.Dashboard.Services
+{
+    public enum ApplicationType
+    {
+        Web,
+        Desktop,
+        Mobile
+    }
+}

@@ -1,0 +1,7 @@
+namespace Weldemex.Dashboard.Models.Email
+{
+    public class PasswordResetViewModel : CommonViewModel
+    {
+        public string ResetLink { get; set; }
+    }
+}

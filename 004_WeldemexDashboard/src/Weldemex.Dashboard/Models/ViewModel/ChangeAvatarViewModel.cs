@@ -1,0 +1,7 @@
+namespace Weldemex.Dashboard.Models.ViewModel
+{
+    public class ChangeAvatarViewModel
+    {
+        public string Image { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Weldemex.Dashboard.Services.Email
+{
+    public class SendGridSettings
+    {
+        public string ApiKey { get; set; }
+        public string AddressFrom { get; set; }
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace Weldemex.Dashboard.Data.Models
+{
+    [Table("LogEntries")]
+    public class LogEntry
+    {
+        public string CallSite { get; set; }
+        public string Date { get; set; }
+        public string Exception { get; set; }
+        public int Id { get; set; }
+        public string Level { get; set; }
+        public string Logger { get; set; }
+        public string MachineName { get; set; }
+        public string Message { get; set; }
+        public string StackTrace { get; set; }
+        public string Thread { get; set; }
+        public string Username { get; set; }
+    }
+}

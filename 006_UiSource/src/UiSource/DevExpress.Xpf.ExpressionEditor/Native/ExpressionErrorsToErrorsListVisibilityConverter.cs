@@ -1,0 +1,23 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Data;
+using System.Windows.Markup;
+using DevExpress.DataAccess.Native.ExpressionEditor;
+namespace DevExpress.Xpf.ExpressionEditor.Native {
+	public class ExpressionErrorsToErrorsListVisibilityConverter : MarkupExtension, IValueConverter {
+		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
+			if (value == null)
+				return Visibility.Collapsed;
+			IEnumerable<ExpressionEditorController.ErrorInfo> errors = (IEnumerable<ExpressionEditorController.ErrorInfo>)value;
+			return errors.Any() ? Visibility.Visible : Visibility.Collapsed;
+		}
+		public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
+			throw new NotSupportedException();
+		}
+		public override object ProvideValue(IServiceProvider serviceProvider) {
+			return this;
+		}
+	}
+}
