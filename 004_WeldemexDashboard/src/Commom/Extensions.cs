@@ -35,3 +35,14 @@ namespace Weldemex.Dashboard.Common
         }
     }
 }
+
+namespace Weldemex.Dashboard
+{
+    public static class HostEnvironmentExtensions
+    {
+        /// <summary>
+        /// Konfiguracja demonstracyjna (baza SQLite, konto demo).
+        /// </summary>
+        public static bool IsDemo(this Microsoft.AspNetCore.Hosting.IWebHostEnvironment environment) => environment.IsEnvironment("Demo");
+    }
+}

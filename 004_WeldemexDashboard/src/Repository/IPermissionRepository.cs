@@ -2,7 +2,6 @@ using Microsoft.EntityFrameworkCore;
 using Weldemex.Dashboard.Data;
 using Weldemex.Dashboard.Data.Models;
 using Weldemex.Dashboard.Models.ViewModel;
-using Weldemex.Dashboard.Statics;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;

@@ -1,6 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using Weldemex.Dashboard.Data.Models;
-using Weldemex.Dashboard.Data.Models.Permission;
+using static Weldemex.Dashboard.Data.Models.Permission;
 using Weldemex.Dashboard.Identity;
 using Weldemex.Dashboard.Models;
 using Weldemex.Dashboard.Models.ViewModel;
@@ -99,7 +99,7 @@ namespace Weldemex.Dashboard.Services
             {
                 DashboardId = dashboard.DashboardId,
                 Teams = (await teamsRepository.GetTeamsAsync()).Select(x => new ShareItem() { Id = x.Id.ToString(), Edit = false, Preview = false, Name = x.Name }).ToList(),
-                Users = (await usersRepository.GetUsersAsync(null, true, authenticable: true)).Where(x => x.Id != dashboard.AuthorId).Select(x => new ShareItem() { Id = x.Id, Edit = false, Preview = false, Name = x.DisplayName }).ToList(),
+                Users = (await usersRepository.GetUsersAsync(u => !u.IsDeleted && u.EmailConfirmed, true)).Where(x => x.Id != dashboard.AuthorId).Select(x => new ShareItem() { Id = x.Id, Edit = false, Preview = false, Name = x.DisplayName }).ToList(),
             };
             model.Share = share;
 

@@ -77,7 +77,7 @@ namespace Weldemex.Dashboard.Services
         /// Gets list of licenses.
         /// </summary>
         /// <returns>List of <see cref="License"/> entities, order by token expired date.</returns>
-        Task<List<License>> GetAllLicensesAsync();
+        Task<List<Data.Models.License>> GetAllLicensesAsync();
 
         /// <summary>
         /// Add nip and token to the licence.
@@ -113,7 +113,7 @@ namespace Weldemex.Dashboard.Services
         /// <summary>
         /// Gets active license.
         /// </summary>
-        Task<License> GetActiveLicense();
+        Task<Data.Models.License> GetActiveLicense();
     }
 
 }

@@ -7,7 +7,7 @@ using Microsoft.Extensions.Logging;
 using Weldemex.Dashboard.Common;
 using Weldemex.Dashboard.Data.Models;
 using Weldemex.Dashboard.Models.ViewModel;
-using Weldemex.Dashboard.Models.ViewModel.Toastr;
+using static Weldemex.Dashboard.Models.ViewModel.Toastr;
 using Weldemex.Dashboard.Services;
 
 namespace Weldemex.Dashboard.Controllers

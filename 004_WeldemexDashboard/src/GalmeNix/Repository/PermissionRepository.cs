@@ -44,8 +44,8 @@ namespace Weldemex.Dashboard.Repository {
             viewModel.PermissionsDateFrom = new();
             viewModel.PermissionsDateTo = new();
 
-            viewModel.AvailableUsers = await usersRepository.GetUsersAsync(u => u.Id != userId,
-                includeUserPermissions: true, includeUserTeams: false, includePermissionValue: false, includeDeleted: false, includeBlocked: true);
+            viewModel.AvailableUsers = await usersRepository.GetUsersAsync(u => u.Id != userId && !u.IsDeleted,
+                includePermissions: true);
 
             viewModel.SubstituteFor = new();
             viewModel.SubstituteForFrom = new();
@@ -129,7 +129,7 @@ namespace Weldemex.Dashboard.Repository {
         }
 
         private async Task SetSubstitutes(UserDetailsViewModel viewModel, AppUser appUser) {
-            var users = await usersRepository.GetUsersAsync(u => u.Id != appUser.Id, includeUserPermissions: true, includeUserTeams: false, includePermissionValue: false, includeDeleted: false, includeBlocked: true);
+            var users = await usersRepository.GetUsersAsync(u => u.Id != appUser.Id && !u.IsDeleted, includePermissions: true);
             var userSubs = await this.context.Substitutes.Where(s => s.For.Id == appUser.Id || s.By.Id == appUser.Id).ToListAsync();
 
             var newUserSubs = new List<Substitute>();

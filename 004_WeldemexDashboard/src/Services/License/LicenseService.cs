@@ -11,11 +11,9 @@ using Microsoft.AspNetCore.Identity;
 using Microsoft.Extensions.Logging;
 using Weldemex.Dashboard.Data;
 using Weldemex.Dashboard.Data.Models;
-using Weldemex.Dashboard.Helpers;
 using Weldemex.Dashboard.Models;
 using Weldemex.Dashboard.Repository;
 using Weldemex.Dashboard.Services.License.dto;
-using Constants = Weldemex.Dashboard.Data.Constants;
 using Log = Serilog.Log;
 
 namespace Weldemex.Dashboard.Services.License;

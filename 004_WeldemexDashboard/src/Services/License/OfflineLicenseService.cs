@@ -7,7 +7,6 @@ using Microsoft.Extensions.Logging;
 using Weldemex.Dashboard.Data;
 using Weldemex.Dashboard.Data.Models;
 using Weldemex.Dashboard.Repository;
-using Constants = Weldemex.Dashboard.Data.Constants;
 
 namespace Weldemex.Dashboard.Services.License;
 public class OfflineLicenseService : LicenseService, ILicenseService

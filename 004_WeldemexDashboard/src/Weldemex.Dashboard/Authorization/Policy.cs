@@ -2,14 +2,13 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Identity;
 using Weldemex.Dashboard.Data;
 using Weldemex.Dashboard.Data.Models;
-using Weldemex.Dashboard.Data.Models.Permission;
+using static Weldemex.Dashboard.Data.Models.Permission;
 using Weldemex.Dashboard.Repository;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Claims;
 using System.Threading.Tasks;
-using static Weldemex.Dashboard.Seeders.PermissionSeeder;
 
 namespace Weldemex.Dashboard.Authorization
 {

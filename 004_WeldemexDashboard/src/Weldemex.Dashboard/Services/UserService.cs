@@ -8,12 +8,10 @@ using Newtonsoft.Json;
 using Serilog;
 using Weldemex.Dashboard.Data;
 using Weldemex.Dashboard.Data.Models;
-using Weldemex.Dashboard.Helpers;
 using Weldemex.Dashboard.Identity;
 using Weldemex.Dashboard.Models;
 using Weldemex.Dashboard.Models.ViewModel;
 using Weldemex.Dashboard.Repository;
-using Constants = Weldemex.Dashboard.Data.Constants;
 
 namespace Weldemex.Dashboard.Services
 {

@@ -1,5 +1,4 @@
 using Microsoft.Extensions.Options;
-using Weldemex.Dashboard.Services.Menu;
 
 namespace Weldemex.Dashboard.Models.Email
 {

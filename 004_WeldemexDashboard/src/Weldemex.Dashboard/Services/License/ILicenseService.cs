@@ -27,7 +27,7 @@ namespace Weldemex.Dashboard.Services.License
         /// </summary>
         /// <param name="refreshToken">Token to refresh.</param>
         /// <param name="token">Refreshed token.</param>
-        Task<(bool, string, string)> Refresh(string refreshToken, string token);
+        Task<(bool success, string token, string refreshToken)> Refresh(string refreshToken, string token);
         /// <summary>
         /// Logout from the server.
         /// </summary>

@@ -10,7 +10,7 @@ using Microsoft.AspNetCore.WebUtilities;
 using Weldemex.Dashboard.Data;
 using Weldemex.Dashboard.Data.Models;
 using Microsoft.AspNetCore.Identity;
-using Weldemex.Dashboard.Data.Models.Permission;
+using static Weldemex.Dashboard.Data.Models.Permission;
 using Microsoft.Extensions.Logging;
 using Weldemex.Dashboard.Services;
 using Weldemex.Dashboard.Repository;

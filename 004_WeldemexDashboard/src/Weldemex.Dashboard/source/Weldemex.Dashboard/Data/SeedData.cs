@@ -8,9 +8,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.AspNetCore.Identity;
 using Weldemex.Dashboard.Data.Models;
-using MiddleMan.Crypto;
 using Microsoft.AspNetCore.Hosting;
-using Weldemex.Dashboard.Extensions;
 using System.Reflection;
 using Serilog;
 

@@ -12,7 +12,6 @@ using Weldemex.Dashboard.Data;
 using Weldemex.Dashboard.Data.Models;
 using Weldemex.Dashboard.Models.ViewModel;
 using Weldemex.Dashboard.Repository;
-using Weldemex.Dashboard.Statics;
 
 namespace Weldemex.Dashboard.Areas.Identity.Pages.Account
 {

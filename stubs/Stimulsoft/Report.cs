@@ -1,0 +1,132 @@
+// Stand-in for Stimulsoft Reports/Dashboards (not served here): a report is a named, guided container of the bytes
+// it loads and saves, with its variables. Nothing is rendered.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Stimulsoft.Report.Dictionary;
+
+namespace Stimulsoft.Base
+{
+    public static class StiLicense
+    {
+        public static string Key { get; set; }
+    }
+}
+
+namespace Stimulsoft.Report
+{
+    public class StiReport
+    {
+        public byte[] Content { get; private set; } = Array.Empty<byte>();
+        public string ReportName { get; set; }
+        public string ReportGuid { get; set; } = Guid.NewGuid().ToString("N");
+        public string ReportFile { get; set; }
+        public string ReportAuthor { get; set; }
+        public string Culture { get; set; }
+        public bool CacheAllData { get; set; }
+        public DateTime ReportChanged { get; set; }
+        public DateTime ReportCreated { get; set; }
+        public StiDictionary Dictionary { get; } = new StiDictionary();
+
+        public static StiReport CreateNewDashboard() => new StiReport();
+
+        public StiReport Load(byte[] bytes)
+        {
+            Content = bytes ?? Array.Empty<byte>();
+            return this;
+        }
+
+        public void Save(Stream stream) => stream.Write(Content, 0, Content.Length);
+    }
+
+    public static class StiOptions
+    {
+        public static class Designer
+        {
+            public static class MainMenu
+            {
+                public static bool ShowFilePageSaveAs { get; set; } = true;
+                public static bool ShowFilePageOpen { get; set; } = true;
+            }
+        }
+
+        public static class Services
+        {
+            public static List<StiDataAdapterService> DataAdapters { get; } = typeof(StiDataAdapterService).Assembly.GetTypes()
+                .Where(t => !t.IsAbstract && t.IsSubclassOf(typeof(StiDataAdapterService)))
+                .Select(t => (StiDataAdapterService)Activator.CreateInstance(t)).ToList();
+
+            public static List<StiDatabase> Databases { get; } = typeof(StiDatabase).Assembly.GetTypes()
+                .Where(t => !t.IsAbstract && t.IsSubclassOf(typeof(StiDatabase)))
+                .Select(t => (StiDatabase)Activator.CreateInstance(t)).ToList();
+        }
+    }
+}
+
+namespace Stimulsoft.Report.Dictionary
+{
+    public class StiDictionary
+    {
+        public StiVariablesCollection Variables { get; } = new StiVariablesCollection();
+    }
+
+    public class StiVariablesCollection : List<StiVariable>
+    {
+        public bool Contains(string name) => this.Any(v => v.Name == name);
+
+        public StiVariable this[string name] => this.FirstOrDefault(v => v.Name == name);
+    }
+
+    public class StiVariable
+    {
+        public StiVariable(string category, string name, string alias, string description, Type type, string value, bool readOnly)
+        {
+            Category = category; Name = name; Alias = alias; Description = description; Type = type; Value = value; ReadOnly = readOnly;
+        }
+
+        public string Category { get; set; }
+        public string Name { get; set; }
+        public string Alias { get; set; }
+        public string Description { get; set; }
+        public Type Type { get; set; }
+        public string Value { get; set; }
+        public bool ReadOnly { get; set; }
+    }
+
+    public static class StiFunctions
+    {
+        public static List<string> Functions { get; } = new List<string>();
+
+        public static void AddFunction(string category, string groupFunctionName, string functionName, string description, Type typeOfFunction,
+            Type returnType, string returnDescription, Type[] argumentTypes, string[] argumentNames, string[] argumentDescriptions)
+            => Functions.Add(category + "." + functionName);
+    }
+
+    public static class StiFunctionsDate
+    {
+        public static object MonthIdent(object value) => value switch
+        {
+            DateTime date => (Stimulsoft.Data.Functions.StiMonth)date.Month,
+            IEnumerable<DateTime> dates => dates.Select(d => (Stimulsoft.Data.Functions.StiMonth)d.Month).ToList(),
+            _ => value
+        };
+    }
+
+    public abstract class StiService
+    {
+        public bool ServiceEnabled { get; set; } = true;
+    }
+
+    public abstract class StiDataAdapterService : StiService { }
+
+    public class StiDatabase : StiService
+    {
+        public string Name { get; set; }
+    }
+}
+
+namespace Stimulsoft.Data.Functions
+{
+    public enum StiMonth { January = 1, February, March, April, May, June, July, August, September, October, November, December }
+}
