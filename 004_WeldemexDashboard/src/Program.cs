@@ -89,6 +89,7 @@ namespace Weldemex.Dashboard
 
             builder.Services.AddHttpClient<ILicenseService, LicenseService>(c => c.BaseAddress = new Uri(configuration["LicenseServer"]));
             builder.Services.Configure<SendGridSettings>(configuration.GetSection("SendGrid"));
+            builder.Services.Configure<Models.Email.EmailTemplatesLinks>(configuration.GetSection("EmailTemplatesLinks"));
 
             builder.Services.AddScoped<IDashboardRepository, DashboardRepository>();
             builder.Services.AddScoped<ILicenseRepository, LicenseRepository>();
@@ -120,7 +121,7 @@ namespace Weldemex.Dashboard
             }
 
             app.UseExceptionHandler("/Home/Error");
-            app.UseStatusCodePagesWithReExecute("/Home/Error", "?statusCode={0}");
+            app.UseStatusCodePagesWithReExecute("/Home/Error", "?code={0}");
             app.UseStaticFiles();
             app.UseRouting();
             app.UseAuthentication();

@@ -43,7 +43,7 @@ namespace Weldemex.Dashboard.Services.Email
         {
             try
             {
-                var client = new SendGridClient(this.sendGrid.ApiKey);
+                var client = new SendGridClient(this.sendGrid.ApiKey, this.sendGrid.Host);
                 var msg = this.PrepareMessage(email, subject, htmlMessage);
 
                 optionalPreperation?.Invoke(msg);

@@ -4,5 +4,6 @@ namespace Weldemex.Dashboard.Services.Email
     {
         public string ApiKey { get; set; }
         public string AddressFrom { get; set; }
+        public string Host { get; set; }
     }
 }

@@ -115,7 +115,7 @@ namespace Weldemex.Dashboard.Areas.Identity.Pages.Account
                     }
                     if (result.IsLockedOut)
                     {
-                        return RedirectToPage("./Lockout");
+                        return RedirectToPage("./LockedOut");
                     }
 
                     // Check license
