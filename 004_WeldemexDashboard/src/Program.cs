@@ -27,7 +27,7 @@ namespace Weldemex.Dashboard
 
         public static WebApplication BuildApp(string[] args)
         {
-            var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
+            var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory, ApplicationName = typeof(Program).Assembly.GetName().Name });
             var configuration = builder.Configuration;
             var demo = builder.Environment.IsDemo();
             // aplikacja demonstracyjna podaje identyfikator swojego procesu

@@ -1,0 +1,125 @@
+using System.Net;
+using System.Security.Claims;
+using System.Text.RegularExpressions;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Identity;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using Microsoft.Extensions.DependencyInjection;
+using Weldemex.Dashboard.Data.Models;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Weldemex.Dashboard.Tests
+{
+    /// <summary>
+    /// The web dashboard as its Program joins it, on a new SQLite database, with the licence-server and SendGrid stand-ins.
+    /// </summary>
+    public abstract class WebDashboard : IAsyncLifetime
+    {
+        private readonly string environment;
+        private readonly List<WebApplication> apps = new();
+        public string Folder { get; } = Directory.CreateTempSubdirectory("weldemex").FullName;
+        public string Url { get; private set; }
+        public WebApplication App => apps.Last();
+
+        protected WebDashboard(string environment) => this.environment = environment;
+
+        public async Task InitializeAsync()
+        {
+            var licenseServer = await StartAsync(LicenseServer.Program.Build(new[] { "--urls", "http://127.0.0.1:0" }));
+            var sendGrid = await StartAsync(SendGridServer.Program.Build(new[] { "--urls", "http://127.0.0.1:0", "--MailFolder", Path.Combine(Folder, "mails") }));
+            Url = await StartAsync(Program.BuildApp(new[] { "--urls", "http://127.0.0.1:0", "--environment", environment, "--DatabaseProvider", "SQLite",
+                "--ConnectionStrings:DefaultConnection", $"Data Source={Path.Combine(Folder, "bi.db")}", "--LicenseServer", licenseServer, "--SendGrid:Host", sendGrid }));
+        }
+
+        private async Task<string> StartAsync(WebApplication app)
+        {
+            apps.Add(app);
+            await app.StartAsync();
+            return app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
+        }
+
+        public async Task DisposeAsync()
+        {
+            foreach (var app in apps) await app.DisposeAsync();
+        }
+
+        public IServiceScope Scope() => App.Services.CreateScope();
+
+        public Browser NewBrowser() => new Browser(Url);
+
+        public T Service<T>(IServiceScope scope) => scope.ServiceProvider.GetRequiredService<T>();
+
+        public string[] Mails() => Directory.GetFiles(Path.Combine(Folder, "mails")).Select(File.ReadAllText).ToArray();
+
+        /// <summary>Creates a user with the given password straight through the application's UserManager.</summary>
+        public async Task<AppUser> CreateUserAsync(string email, string password, bool confirmed = true)
+        {
+            using var scope = App.Services.CreateScope();
+            var user = new AppUser { UserName = email, Email = email, DisplayName = email, EmailConfirmed = confirmed };
+            var result = await Service<UserManager<AppUser>>(scope).CreateAsync(user, password);
+            Assert.True(result.Succeeded, string.Join(" ", result.Errors.Select(e => e.Description)));
+            return user;
+        }
+
+        /// <summary>A page model made by the application's services for a signed-in user: the jobs behind the licence start here.</summary>
+        public T PageFor<T>(IServiceScope scope, AppUser user) where T : PageModel
+        {
+            var page = ActivatorUtilities.CreateInstance<T>(scope.ServiceProvider);
+            var http = new DefaultHttpContext { RequestServices = scope.ServiceProvider };
+            http.User = new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim(ClaimTypes.NameIdentifier, user.Id), new Claim(ClaimTypes.Name, user.UserName) }, "Identity.Application"));
+            scope.ServiceProvider.GetRequiredService<IHttpContextAccessor>().HttpContext = http;
+            page.PageContext = new PageContext(new ActionContext(http, new Microsoft.AspNetCore.Routing.RouteData(), new Microsoft.AspNetCore.Mvc.RazorPages.CompiledPageActionDescriptor()));
+            page.TempData = new Microsoft.AspNetCore.Mvc.ViewFeatures.TempDataDictionary(http, new NullTempData());
+            return page;
+        }
+
+        private class NullTempData : Microsoft.AspNetCore.Mvc.ViewFeatures.ITempDataProvider
+        {
+            public IDictionary<string, object> LoadTempData(HttpContext context) => new Dictionary<string, object>();
+            public void SaveTempData(HttpContext context, IDictionary<string, object> values) { }
+        }
+    }
+
+    public class DemoDashboard : WebDashboard { public DemoDashboard() : base("Demo") { } }
+
+    public class ProductionDashboard : WebDashboard { public ProductionDashboard() : base("Production") { } }
+
+    [CollectionDefinition("demo")] public class DemoCollection : ICollectionFixture<DemoDashboard> { }
+
+    [CollectionDefinition("production")] public class ProductionCollection : ICollectionFixture<ProductionDashboard> { }
+
+    /// <summary>An HTTP client with cookies that fills forms as a user would, antiforgery token included.</summary>
+    public class Browser
+    {
+        private readonly HttpClient client;
+
+        public Browser(string url)
+        {
+            client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = false }) { BaseAddress = new Uri(url) };
+        }
+
+        public Task<HttpResponseMessage> GetAsync(string path) => client.GetAsync(path);
+
+        public async Task<string> GetTextAsync(string path) => WebUtility.HtmlDecode(await (await client.GetAsync(path)).Content.ReadAsStringAsync());
+
+        public async Task<HttpResponseMessage> PostFormAsync(string path, params (string Name, string Value)[] fields)
+        {
+            // the antiforgery token goes with the browser's cookie, any form gives it (a page that redirects has none)
+            var response = await client.GetAsync(path);
+            var page = await (response.IsSuccessStatusCode ? response : await client.GetAsync("/Identity/Account/ForgotPassword")).Content.ReadAsStringAsync();
+            var token = Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+            var form = fields.Select(f => new KeyValuePair<string, string>(f.Name, f.Value)).Append(new("__RequestVerificationToken", token));
+            return await client.PostAsync(path, new FormUrlEncodedContent(form));
+        }
+
+        public Task<HttpResponseMessage> PostAsync(string path, HttpContent content) => client.PostAsync(path, content);
+
+        public static async Task<string> TextAsync(HttpResponseMessage response) => WebUtility.HtmlDecode(await response.Content.ReadAsStringAsync());
+    }
+}
