@@ -1,5 +1,6 @@
-// Stand-in for Stimulsoft's ASP.NET Core viewer and designer (not served here): the viewer and designer answer a plain page
-// naming the report; a report posted by the designer (form fields "report" and "reportName") is read back; exports return the stored bytes.
+// Stand-in for Stimulsoft's ASP.NET Core viewer and designer (not served here): the viewer answers a plain page naming the
+// report; the designer gets the report document and posts it back (form fields "report" and, optionally, "reportName");
+// exports return the report's stored document under the export's content type and file name.
 using System.Collections;
 using System.Net;
 using System.Text;
@@ -21,7 +22,8 @@ namespace Stimulsoft.Report.Mvc
 
     public static class StiNetCoreDesigner
     {
-        public static IActionResult GetReportResult(Controller controller, StiReport report) => StiNetCorePage.Show("sti-designer", report);
+        public static IActionResult GetReportResult(Controller controller, StiReport report)
+            => new FileContentResult(report.SaveToBytes(), "application/json");
 
         public static StiRequestParams GetRequestParams(Controller controller)
         {
@@ -36,8 +38,9 @@ namespace Stimulsoft.Report.Mvc
         public static StiReport GetReportObject(Controller controller)
         {
             var all = GetRequestParams(controller).All;
-            var report = new StiReport { ReportName = all["reportName"] as string };
-            return report.Load(Encoding.UTF8.GetBytes(all["report"] as string ?? ""));
+            var report = new StiReport().Load(Encoding.UTF8.GetBytes(all["report"] as string ?? ""));
+            if (!string.IsNullOrEmpty(all["reportName"] as string)) report.ReportName = (string)all["reportName"];
+            return report;
         }
 
         public static IActionResult SaveReportResult(Controller controller) => new OkResult();
@@ -54,7 +57,7 @@ namespace Stimulsoft.Report.Mvc
         public static IActionResult ResponseAsPng(StiReport report) => File(report, "image/png", ".png");
 
         private static IActionResult File(StiReport report, string contentType, string extension)
-            => new FileContentResult(report.Content, contentType) { FileDownloadName = report.ReportName + extension };
+            => new FileContentResult(report.SaveToBytes(), contentType) { FileDownloadName = report.ReportName + extension };
     }
 
     internal static class StiNetCorePage

@@ -1,9 +1,10 @@
-// Stand-in for Stimulsoft Reports/Dashboards (not served here): a report is a named, guided container of the bytes
-// it loads and saves, with its variables. Nothing is rendered.
+// Stand-in for Stimulsoft Reports/Dashboards (not served here): a report is its name, guid, author, variables and an opaque
+// definition (what the designer edits), saved and loaded as one JSON document. Nothing is rendered.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json;
 using Stimulsoft.Report.Dictionary;
 
 namespace Stimulsoft.Base
@@ -18,7 +19,7 @@ namespace Stimulsoft.Report
 {
     public class StiReport
     {
-        public byte[] Content { get; private set; } = Array.Empty<byte>();
+        public string Definition { get; set; }
         public string ReportName { get; set; }
         public string ReportGuid { get; set; } = Guid.NewGuid().ToString("N");
         public string ReportFile { get; set; }
@@ -33,11 +34,43 @@ namespace Stimulsoft.Report
 
         public StiReport Load(byte[] bytes)
         {
-            Content = bytes ?? Array.Empty<byte>();
+            var document = JsonSerializer.Deserialize<Document>(bytes);
+            (ReportName, ReportGuid, ReportAuthor, Definition) = (document.ReportName, document.ReportGuid ?? ReportGuid, document.ReportAuthor, document.Definition);
+            Dictionary.Variables.Clear();
+            Dictionary.Variables.AddRange(document.Variables.Select(v => new StiVariable(v.Category, v.Name, v.Name, v.Description, typeof(string), v.Value, v.ReadOnly)));
             return this;
         }
 
-        public void Save(Stream stream) => stream.Write(Content, 0, Content.Length);
+        public void Save(Stream stream) => JsonSerializer.Serialize(stream, new Document
+        {
+            ReportName = ReportName, ReportGuid = ReportGuid, ReportAuthor = ReportAuthor, Definition = Definition,
+            Variables = Dictionary.Variables.Select(v => new Document.Variable { Category = v.Category, Name = v.Name, Description = v.Description, Value = v.Value, ReadOnly = v.ReadOnly }).ToList()
+        });
+
+        public byte[] SaveToBytes()
+        {
+            using var stream = new MemoryStream();
+            Save(stream);
+            return stream.ToArray();
+        }
+
+        private class Document
+        {
+            public string ReportName { get; set; }
+            public string ReportGuid { get; set; }
+            public string ReportAuthor { get; set; }
+            public string Definition { get; set; }
+            public List<Variable> Variables { get; set; } = new();
+
+            public class Variable
+            {
+                public string Category { get; set; }
+                public string Name { get; set; }
+                public string Description { get; set; }
+                public string Value { get; set; }
+                public bool ReadOnly { get; set; }
+            }
+        }
     }
 
     public static class StiOptions
@@ -69,6 +102,9 @@ namespace Stimulsoft.Report.Dictionary
     public class StiDictionary
     {
         public StiVariablesCollection Variables { get; } = new StiVariablesCollection();
+
+        /// <summary>Data registered by the report's databases, by name.</summary>
+        public Dictionary<string, System.Data.DataSet> DataStore { get; } = new Dictionary<string, System.Data.DataSet>();
     }
 
     public class StiVariablesCollection : List<StiVariable>
@@ -123,6 +159,9 @@ namespace Stimulsoft.Report.Dictionary
     public class StiDatabase : StiService
     {
         public string Name { get; set; }
+
+        /// <summary>Called by the engine to put the database's data into the report's dictionary.</summary>
+        public virtual void RegData(StiDictionary dictionary, bool loadData) { }
     }
 }
 

@@ -71,12 +71,42 @@ namespace Weldemex.Dashboard.Tests
         public T PageFor<T>(IServiceScope scope, AppUser user) where T : PageModel
         {
             var page = ActivatorUtilities.CreateInstance<T>(scope.ServiceProvider);
-            var http = new DefaultHttpContext { RequestServices = scope.ServiceProvider };
-            http.User = new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim(ClaimTypes.NameIdentifier, user.Id), new Claim(ClaimTypes.Name, user.UserName) }, "Identity.Application"));
-            scope.ServiceProvider.GetRequiredService<IHttpContextAccessor>().HttpContext = http;
-            page.PageContext = new PageContext(new ActionContext(http, new Microsoft.AspNetCore.Routing.RouteData(), new Microsoft.AspNetCore.Mvc.RazorPages.CompiledPageActionDescriptor()));
+            var http = SignedIn(scope, user);
+            page.PageContext = new PageContext(new ActionContext(http, new Microsoft.AspNetCore.Routing.RouteData(), new CompiledPageActionDescriptor()));
             page.TempData = new Microsoft.AspNetCore.Mvc.ViewFeatures.TempDataDictionary(http, new NullTempData());
             return page;
+        }
+
+        /// <summary>A controller made by the application's services for a signed-in user (behind the licence, as PageFor).</summary>
+        public T ControllerFor<T>(IServiceScope scope, AppUser user) where T : Controller
+        {
+            var controller = ActivatorUtilities.CreateInstance<T>(scope.ServiceProvider);
+            var http = SignedIn(scope, user);
+            controller.ControllerContext = new ControllerContext(new ActionContext(http, new Microsoft.AspNetCore.Routing.RouteData(), new Microsoft.AspNetCore.Mvc.Controllers.ControllerActionDescriptor()));
+            controller.TempData = new Microsoft.AspNetCore.Mvc.ViewFeatures.TempDataDictionary(http, new NullTempData());
+            return controller;
+        }
+
+        public static ClaimsPrincipal Principal(AppUser user)
+            => new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim(ClaimTypes.NameIdentifier, user.Id), new Claim(ClaimTypes.Name, user.UserName) }, "Identity.Application"));
+
+        private static HttpContext SignedIn(IServiceScope scope, AppUser user)
+        {
+            var http = new DefaultHttpContext { RequestServices = scope.ServiceProvider, User = Principal(user) };
+            scope.ServiceProvider.GetRequiredService<IHttpContextAccessor>().HttpContext = http;
+            return http;
+        }
+
+        /// <summary>Gives the user the named permissions, as the administration does.</summary>
+        public async Task GrantAsync(AppUser user, params Permission.SymbolType[] symbols)
+        {
+            using var scope = Scope();
+            var context = Service<Data.ApplicationDbContext>(scope);
+            foreach (var permission in context.Permissions.Where(p => symbols.Contains(p.Symbol)).ToList())
+            {
+                context.Add(new UserPermission { UserId = user.Id, PermissionId = permission.Id });
+            }
+            await context.SaveChangesAsync();
         }
 
         private class NullTempData : Microsoft.AspNetCore.Mvc.ViewFeatures.ITempDataProvider

@@ -44,6 +44,7 @@ namespace Weldemex.Dashboard.Controllers
 
                 if (viewModel is null)
                 {
+                    if (!dict.Any()) return View(); // brak dashboardów: pusta strona zamiast przekierowania w kółko
                     //w pierwszym rzędzie domyślny, a jak nie ma, to wczytaj alfabetycznie
                     if (user.DefaultDashboard is not null && dict.Any(x => x.DashboardId == user.DefaultDashboard))
                         return RedirectToAction("Index", new { id = user.DefaultDashboard});
