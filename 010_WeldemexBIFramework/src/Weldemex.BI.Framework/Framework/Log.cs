@@ -1,3 +1,4 @@
+using Serilog;
 using Serilog.Events;
 using Weldemex.Util;
 using System;

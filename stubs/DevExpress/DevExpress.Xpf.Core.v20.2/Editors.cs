@@ -1,0 +1,44 @@
+// Stand-in for DevExpress WPF Editors v20.2 (not served here): editors built on the WPF controls they resemble, with the members the project uses.
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+
+namespace DevExpress.Xpf.Editors
+{
+    public class TextEdit : TextBox { }
+
+    public class CheckEdit : CheckBox
+    {
+        public object EditValue { get => IsChecked; set => IsChecked = (bool?)value; }
+    }
+
+    public class ComboBoxEdit : ComboBox
+    {
+        public string DisplayMember { get => DisplayMemberPath; set => DisplayMemberPath = value; }
+        public bool IsTextEditable { get => IsEditable; set => IsEditable = value; }
+    }
+
+    public class ToggleSwitch : ToggleButton { }
+    public class SearchControl : Control { }
+
+    public class CustomComboBoxItem
+    {
+        public object DisplayValue { get; set; }
+        public object EditValue { get; set; }
+    }
+
+    public interface ICalculatorViewOwner { }
+
+    public class Calculator : Control, ICalculatorViewOwner
+    {
+        public object View { get; } = new CalculatorStandardView();
+    }
+
+    public class CalculatorStandardView
+    {
+        public enum ButtonType { ButtonC }
+        public decimal DisplayValue { get; set; }
+        public string DisplayText { get; set; }
+        public int LastOperationButtonID { get; set; }
+        public void ProcessButtonClick(ButtonType button) { }
+    }
+}

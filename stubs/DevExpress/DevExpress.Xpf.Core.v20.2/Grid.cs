@@ -1,0 +1,130 @@
+// Stand-in for DevExpress WPF Grid v20.2 (not served here): types and members the project uses; they do nothing.
+using System;
+using System.Collections;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using DevExpress.Xpf.Editors;
+using DevExpress.Xpf.Grid.TreeList;
+
+namespace DevExpress.Xpf.Grid
+{
+    public enum AutoGenerateColumnsMode { None, AddNew }
+    public enum MultiSelectMode { None, Row }
+
+    public class ColumnBase : DependencyObject
+    {
+        public string FieldName { get; set; }
+        public object Header { get; set; }
+    }
+
+    public class GridColumn : ColumnBase { }
+
+    public class GridColumnCollection : ObservableCollection<GridColumn>
+    {
+        public GridColumn this[string fieldName] => this.FirstOrDefault(c => c.FieldName == fieldName);
+    }
+
+    public abstract class DataControlBase : Control
+    {
+        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(object), typeof(DataControlBase));
+        public object ItemsSource { get => GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
+        public GridColumnCollection Columns { get; } = new GridColumnCollection();
+        public ColumnBase CurrentColumn { get; set; }
+        public object CurrentItem { get; set; }
+        public object SelectedItem { get; set; }
+        public IList SelectedItems { get; set; }
+        public MultiSelectMode SelectionMode { get; set; }
+        public event EventHandler<ItemsSourceChangedEventArgs> ItemsSourceChanged;
+        public event SelectedItemChangedEventHandler SelectedItemChanged;
+        public event EventHandler<CurrentColumnChangedEventArgs> CurrentColumnChanged;
+
+        protected DataControlBase() { Loaded += OnLoaded; }
+        protected virtual void OnLoaded(object sender, RoutedEventArgs e) { }
+        public void RefreshData() { }
+        public int[] GetSelectedRowHandles() => new int[0];
+        public void SelectItem(int rowHandle) { }
+        public void UnselectAll() { }
+        public void SaveLayoutToXml(string path) { }
+        public void RestoreLayoutFromXml(string path) { }
+        public void SaveLayoutToStream(Stream stream) { }
+        public void RestoreLayoutFromStream(Stream stream) { }
+    }
+
+    public class GridControl : DataControlBase
+    {
+        public DataViewBase View { get; set; }
+        public AutoGenerateColumnsMode AutoGenerateColumns { get; set; }
+    }
+
+    public class TreeListControl : DataControlBase
+    {
+        public TreeListView View { get; set; }
+        public event EventHandler<TreeListSelectionChangedEventArgs> SelectionChanged;
+    }
+
+    public abstract class DataViewBase : Control
+    {
+        public static readonly DependencyProperty SearchControlProperty = DependencyProperty.Register("SearchControl", typeof(Control), typeof(DataViewBase));
+        public Control SearchControl { get => (Control)GetValue(SearchControlProperty); set => SetValue(SearchControlProperty, value); }
+        public int FocusedRowHandle { get; set; }
+        public event EventHandler<FocusedRowHandleChangedEventArgs> FocusedRowHandleChanged;
+        public event EventHandler<FilterPopupEventArgs> ShowFilterPopup;
+        public void ShowSearchPanel(bool moveFocus) { }
+    }
+
+    public class TableView : DataViewBase { }
+    public class CardView : DataViewBase { }
+
+    public class TreeListView : DataViewBase
+    {
+        public event TreeListCellValueChangedEventHandler CellValueChanged;
+        public void BestFitColumns() { }
+        public void CollapseAllNodes() { }
+        public void ExpandAllNodes() { }
+        public TreeListNode GetNodeByRowHandle(int rowHandle) => null;
+    }
+
+    public class TreeListNode
+    {
+        public void CollapseAll() { }
+        public void ExpandAll() { }
+    }
+
+    // The grid's scrolling panel (IScrollInfo).
+    public class DataPresenter : StackPanel { }
+
+    public class ItemsSourceChangedEventArgs : EventArgs { }
+    public class CurrentColumnChangedEventArgs : EventArgs { public ColumnBase NewColumn { get; set; } }
+    public class FocusedRowHandleChangedEventArgs : EventArgs { }
+    public class TreeListCellValueChangedEventArgs : EventArgs { }
+    public delegate void TreeListCellValueChangedEventHandler(object sender, TreeListCellValueChangedEventArgs e);
+    public class SelectedItemChangedEventArgs : EventArgs { public object NewItem { get; set; } }
+    public delegate void SelectedItemChangedEventHandler(object sender, SelectedItemChangedEventArgs e);
+
+    public class FilterPopupEventArgs : EventArgs
+    {
+        public ColumnBase Column { get; set; }
+        public ComboBoxEdit ComboBoxEdit { get; set; }
+    }
+}
+
+namespace DevExpress.Xpf.Grid.TreeList
+{
+    public class TreeListSelectionChangedEventArgs : EventArgs { }
+}
+
+namespace DevExpress.Xpf.Grid.DragDrop
+{
+    public class TreeListDragDropManager : DevExpress.Mvvm.UI.Interactivity.Behavior
+    {
+        public event TreeListDropEventHandler Drop;
+        public event EventHandler<TreeListDroppedEventArgs> Dropped;
+    }
+
+    public class TreeListDropEventArgs : EventArgs { }
+    public delegate void TreeListDropEventHandler(object sender, TreeListDropEventArgs e);
+    public class TreeListDroppedEventArgs : EventArgs { }
+}
