@@ -582,10 +582,10 @@ namespace Weldemex.Dashboard.Setup
             Verbose,
             [System.ComponentModel.Description("Run installer process predefined for Setup Wizard.")]
             WizardSetup,
-            [System.ComponentModel.Description("Run installer on debug level.")]
+            [System.ComponentModel.Description("Run default unistallation process for Setup Wizard.")]
             WizardUninstall,
             WizzardUpgrade,
-            [System.ComponentModel.Description("Run default unistallation process for Setup Wizard.")]
+            [System.ComponentModel.Description("Run installer on debug level.")]
             Debug,
             [System.ComponentModel.Description("Modifies file appsettings.json in instalation folder. The next 4 arguments will be used to change the connection string. Example: \"-SetConStr <server>\\<instance> <database> <login> <password>\"")]
             SetConStr,
