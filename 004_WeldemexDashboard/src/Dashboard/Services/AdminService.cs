@@ -146,7 +146,7 @@ namespace Weldemex.Dashboard.Services
         }
         public async Task KillSessionAsync(UserSession session)
         {
-            var user = await userManager.FindByIdAsync(session.UserId);
+            var user = await sessionRepository.GetUserSessions(session);
 
             var clientSession = user?.Sessions.FirstOrDefault(x => x.Id == session.Id);
 

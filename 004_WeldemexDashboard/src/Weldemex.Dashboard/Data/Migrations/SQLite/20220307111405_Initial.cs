@@ -355,15 +355,14 @@ namespace Weldemex.Dashboard.Data.Migrations.SQLite
                     UserId = table.Column<string>(type: "TEXT", nullable: true),
                     PermissionId = table.Column<int>(type: "INTEGER", nullable: false),
                     DateFrom = table.Column<DateTime>(type: "TEXT", nullable: false),
-                    DateTo = table.Column<DateTime>(type: "TEXT", nullable: false),
-                    AppUserId = table.Column<string>(type: "TEXT", nullable: true)
+                    DateTo = table.Column<DateTime>(type: "TEXT", nullable: false)
                 },
                 constraints: table =>
                 {
                     table.PrimaryKey("PK_UserPermissions", x => x.Id);
                     table.ForeignKey(
-                        name: "FK_UserPermissions_AspNetUsers_AppUserId",
-                        column: x => x.AppUserId,
+                        name: "FK_UserPermissions_AspNetUsers_UserId",
+                        column: x => x.UserId,
                         principalTable: "AspNetUsers",
                         principalColumn: "Id");
                     table.ForeignKey(
@@ -521,9 +520,9 @@ namespace Weldemex.Dashboard.Data.Migrations.SQLite
                 column: "SubForId");
 
             migrationBuilder.CreateIndex(
-                name: "IX_UserPermissions_AppUserId",
+                name: "IX_UserPermissions_UserId",
                 table: "UserPermissions",
-                column: "AppUserId");
+                column: "UserId");
 
             migrationBuilder.CreateIndex(
                 name: "IX_UserPermissions_PermissionId",

@@ -58,6 +58,11 @@ namespace Weldemex.Dashboard.Data
                 e.HasOne(x => x.ModificationAuthor).WithMany().HasForeignKey(x => x.ModificationAuthorId);
             });
 
+            builder.Entity<AppUser>()
+                .HasMany(x => x.AdmitedPermissions)
+                .WithOne()
+                .HasForeignKey(x => x.UserId);
+
             builder.Entity<UserSession>()
                 .HasOne(x => x.User)
                 .WithMany(x => x.Sessions)

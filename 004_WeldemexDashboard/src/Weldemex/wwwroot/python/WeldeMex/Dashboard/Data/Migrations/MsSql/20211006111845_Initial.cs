@@ -355,18 +355,17 @@ namespace Weldemex.Dashboard.Data.Migrations.MsSql
                 {
                     Id = table.Column<int>(type: "int", nullable: false)
                         .Annotation("SqlServer:Identity", "1, 1"),
-                    UserId = table.Column<string>(type: "nvarchar(max)", nullable: true),
+                    UserId = table.Column<string>(type: "nvarchar(450)", nullable: true),
                     PermissionId = table.Column<int>(type: "int", nullable: false),
                     DateFrom = table.Column<DateTime>(type: "datetime2", nullable: false),
-                    DateTo = table.Column<DateTime>(type: "datetime2", nullable: false),
-                    AppUserId = table.Column<string>(type: "nvarchar(450)", nullable: true)
+                    DateTo = table.Column<DateTime>(type: "datetime2", nullable: false)
                 },
                 constraints: table =>
                 {
                     table.PrimaryKey("PK_UserPermissions", x => x.Id);
                     table.ForeignKey(
-                        name: "FK_UserPermissions_AspNetUsers_AppUserId",
-                        column: x => x.AppUserId,
+                        name: "FK_UserPermissions_AspNetUsers_UserId",
+                        column: x => x.UserId,
                         principalTable: "AspNetUsers",
                         principalColumn: "Id");
                     table.ForeignKey(
@@ -527,9 +526,9 @@ namespace Weldemex.Dashboard.Data.Migrations.MsSql
                 column: "SubForId");
 
             migrationBuilder.CreateIndex(
-                name: "IX_UserPermissions_AppUserId",
+                name: "IX_UserPermissions_UserId",
                 table: "UserPermissions",
-                column: "AppUserId");
+                column: "UserId");
 
             migrationBuilder.CreateIndex(
                 name: "IX_UserPermissions_PermissionId",
