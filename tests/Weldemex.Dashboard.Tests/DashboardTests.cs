@@ -120,7 +120,7 @@ namespace Weldemex.Dashboard.Tests
         {
             var author = await DesignerAsync("wlasciciel@firma.example");
             var id = await SaveFromDesignerAsync(author, "Tajny");
-            var viewer = await web.CreateUserAsync("gosc@firma.example", "Haslo#123");
+            var viewer = await web.CreateUserAsync("bez-uprawnien@firma.example", "Haslo#123");
             await web.GrantAsync(viewer, Permission.SymbolType.DA_PODGLAD);
             using var scope = web.Scope();
 
