@@ -137,6 +137,8 @@ namespace Weldemex.Dashboard
             if (context.Request.Path.StartsWithSegments("/api"))
             {
                 context.Response.StatusCode = statusCode;
+                // sam kod dla pulpitu: bez przekierowania strony błędu (Home/Error) na logowanie
+                context.HttpContext.Features.Get<Microsoft.AspNetCore.Diagnostics.IStatusCodePagesFeature>()?.Enabled = false;
             }
             else
             {
