@@ -4,6 +4,7 @@ namespace DevExpress.Data.Filtering
     public abstract class CriteriaOperator
     {
         public static CriteriaOperator Parse(string criteria) => null;
+        public static CriteriaOperator Parse(string criteria, params object[] parameters) => null;
     }
 }
 

@@ -14,6 +14,7 @@ namespace DevExpress.Xpf.Core.Native
     public static class LayoutHelper
     {
         public static FrameworkElement FindElementByName(FrameworkElement root, string name) => null;
+        public static T FindParentObject<T>(DependencyObject child) where T : class => null;
     }
 }
 
