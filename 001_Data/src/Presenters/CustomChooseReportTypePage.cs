@@ -1,3 +1,4 @@
+using DevExpress.DataAccess.Wizard;
 using DevExpress.DataAccess.Wizard.Services;
 using DevExpress.Entity.ProjectModel;
 using DevExpress.XtraReports.Wizards;

@@ -246,7 +246,7 @@ namespace Weldemex.BI.Data
                     return result;
 
                 if (PermissionService.HavePermission(SymbolType.AN_PODGLAD, SymbolType.AN_EDYCJA))
-                    return result.WhereCanEdit<Analysis>();
+                    return result.WhereCanEdit();
             }
             catch (Exception ex)
             {
@@ -279,7 +279,7 @@ namespace Weldemex.BI.Data
 
                     if (PermissionService.HavePermission(SymbolType.RA_PODGLAD, SymbolType.RA_EDYCJA))
                     {
-                        return query.WhereCanEdit<Model.Report>().ToList();
+                        return query.WhereCanEdit().ToList();
                     }
                 }
             }
@@ -625,7 +625,7 @@ namespace Weldemex.BI.Data
 
                     if (PermissionService.HavePermission(SymbolType.AR_PODGLAD, SymbolType.AR_EDYCJA))
                     {
-                        return query.WhereCanEdit<Spreadsheet>().ToList();
+                        return query.WhereCanEdit().ToList();
                     }
                 }
             }
@@ -795,7 +795,7 @@ namespace Weldemex.BI.Data
                     .Include(n => n.DispatchHistory)
                     .Include(n => n.NotificationUsers)
                     .Include(n => n.NotificationTeams)
-                    .WhereCanEdit<Notification>().ToList();
+                    .WhereCanEdit().ToList();
 
             foreach (var notification in notifications)
             {
@@ -871,7 +871,7 @@ namespace Weldemex.BI.Data
                 if (PermissionService.HavePermission(SymbolType.RA_EDYCJA,
                     SymbolType.AN_EDYCJA, SymbolType.AR_EDYCJA))
                 {
-                    return query.WhereCanEdit<DataSource>().ToList();
+                    return query.WhereCanEdit().ToList();
                 }
 
                 return new List<DataSource>();

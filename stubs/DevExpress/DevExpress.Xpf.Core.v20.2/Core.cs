@@ -5,7 +5,10 @@ using System.Windows.Controls;
 
 namespace DevExpress.Xpf.Core
 {
-    public class DXWindow : Window { }
+    public class DXWindow : Window
+    {
+        protected virtual void OnClose() { }
+    }
     public class SimpleButton : Button { }
 }
 

@@ -1,10 +1,15 @@
 // Stand-in for DevExpress WPF Editors v20.2 (not served here): editors built on the WPF controls they resemble, with the members the project uses.
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
 namespace DevExpress.Xpf.Editors
 {
-    public class TextEdit : TextBox { }
+    public class TextEdit : TextBox
+    {
+        public static readonly DependencyProperty EditValueProperty = DependencyProperty.Register("EditValue", typeof(object), typeof(TextEdit));
+        public static readonly DependencyProperty IsPrintingModeProperty = DependencyProperty.Register("IsPrintingMode", typeof(bool), typeof(TextEdit));
+    }
 
     public class CheckEdit : CheckBox
     {
@@ -40,5 +45,15 @@ namespace DevExpress.Xpf.Editors
         public string DisplayText { get; set; }
         public int LastOperationButtonID { get; set; }
         public void ProcessButtonClick(ButtonType button) { }
+    }
+}
+
+namespace DevExpress.Xpf.Editors.Settings
+{
+    public class BaseEditSettings : DependencyObject { }
+
+    public class ButtonEditSettings : BaseEditSettings
+    {
+        public event RoutedEventHandler DefaultButtonClick;
     }
 }

@@ -18,9 +18,13 @@ namespace DevExpress.Xpf.Grid
     {
         public string FieldName { get; set; }
         public object Header { get; set; }
+        public bool ReadOnly { get; set; }
+        public double Width { get; set; }
+        public DevExpress.Xpf.Editors.Settings.BaseEditSettings EditSettings { get; set; }
     }
 
     public class GridColumn : ColumnBase { }
+    public class TreeListColumn : GridColumn { }
 
     public class GridColumnCollection : ObservableCollection<GridColumn>
     {
@@ -75,11 +79,20 @@ namespace DevExpress.Xpf.Grid
         public void ShowSearchPanel(bool moveFocus) { }
     }
 
-    public class TableView : DataViewBase { }
+    public class TableView : DataViewBase
+    {
+        public bool ShowGroupPanel { get; set; }
+        public bool AllowEditing { get; set; }
+    }
     public class CardView : DataViewBase { }
 
     public class TreeListView : DataViewBase
     {
+        public string KeyFieldName { get; set; }
+        public string ParentFieldName { get; set; }
+        public bool ShowIndicator { get; set; }
+        public bool AutoWidth { get; set; }
+        public Collection<object> RowCellMenuCustomizations { get; } = new Collection<object>();
         public event TreeListCellValueChangedEventHandler CellValueChanged;
         public void BestFitColumns() { }
         public void CollapseAllNodes() { }
@@ -104,6 +117,8 @@ namespace DevExpress.Xpf.Grid
     public class SelectedItemChangedEventArgs : EventArgs { public object NewItem { get; set; } }
     public delegate void SelectedItemChangedEventHandler(object sender, SelectedItemChangedEventArgs e);
 
+    public class GridMenuEventArgs : EventArgs { }
+
     public class FilterPopupEventArgs : EventArgs
     {
         public ColumnBase Column { get; set; }
@@ -121,10 +136,12 @@ namespace DevExpress.Xpf.Grid.DragDrop
     public class TreeListDragDropManager : DevExpress.Mvvm.UI.Interactivity.Behavior
     {
         public event TreeListDropEventHandler Drop;
+        public event EventHandler<TreeListStartDragEventArgs> StartDrag;
         public event EventHandler<TreeListDroppedEventArgs> Dropped;
     }
 
     public class TreeListDropEventArgs : EventArgs { }
     public delegate void TreeListDropEventHandler(object sender, TreeListDropEventArgs e);
     public class TreeListDroppedEventArgs : EventArgs { }
+    public class TreeListStartDragEventArgs : EventArgs { }
 }

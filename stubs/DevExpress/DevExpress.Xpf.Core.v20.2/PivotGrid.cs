@@ -8,12 +8,20 @@ namespace DevExpress.Xpf.PivotGrid
 {
     public enum FieldArea { RowArea, ColumnArea }
     public enum FieldSummaryDisplayType { }
+    public enum FieldUnboundColumnType { Bound, Integer, Decimal, DateTime, String, Boolean, Object }
 
     public class PivotGridControl : Control
     {
         public ObservableCollection<PivotGridField> Fields { get; } = new ObservableCollection<PivotGridField>();
         public void BeginUpdate() { }
         public void EndUpdate() { }
+        public DevExpress.Xpf.PivotGrid.Printing.PrintLayoutMode PrintLayoutMode { get; set; }
+        public void ExportToXls(string path) { }
+        public void ExportToXlsx(string path, DevExpress.XtraPrinting.XlsxExportOptions options) { }
+        public void ExportToPdf(string path) { }
+        public void ExportToCsv(string path) { }
+        public void ExportToHtml(string path) { }
+        public void ExportToImage(string path) { }
     }
 
     public class PivotGridField : DependencyObject

@@ -1,6 +1,5 @@
 using Weldemex.BI.UserControls.Extensions;
 using Weldemex.BI.Data.Model;
-using Weldemex.BI.Data.Model.Type;
 using Weldemex.BI.Data.Service;
 using Weldemex.BI.UserControls.Interfaces;
 using System;

@@ -1,6 +1,5 @@
 using DevExpress.Xpf.PivotGrid;
 using Weldemex.BI.Data.Model;
-using Weldemex.BI.Data.Model.Type;
 using Weldemex.BI.Data.Service;
 using Weldemex.BI.UserControls.Forms;
 using System.Collections.Generic;

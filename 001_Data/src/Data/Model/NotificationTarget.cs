@@ -13,6 +13,7 @@ namespace Weldemex.BI.Data.Model
             User    = 0,
             Net     = 1,
             Email   = 2,
+            Lockation = Net,
         }
 
         [Key]

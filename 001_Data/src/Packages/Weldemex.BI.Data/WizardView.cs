@@ -8,7 +8,7 @@ namespace Weldemex.BI.Data {
     public partial class WizzardView : DXWindow {
         public DataSourceViewModel DataSourceViewModel; 
         
-        public WizzardView(DataSource dataSourceObj) {
+        public WizzardView(DataSource dataSourceObj = null) {
             InitializeComponent();
             this.DataContext = DataSourceViewModel = new DataSourceViewModel(dataSourceObj, Close);
             grid.Children.Insert(0, DataSourceViewModel.WizardControl);

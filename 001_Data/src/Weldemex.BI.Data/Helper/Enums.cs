@@ -8,6 +8,12 @@ namespace Weldemex.BI.Data.Helper {
 
         [Display(Name = "Tysięczny")]
         Tysieczny,
+
+        // nazwy używane w module analiz
+        ShowZeros = Domyslny,
+        ShowInThousands = Tysieczny,
+        Thousands = Tysieczny,
+        Tysiące = Tysieczny,
     }
 
     /// <summary>
@@ -26,5 +32,9 @@ namespace Weldemex.BI.Data.Helper {
         RA_PODGLAD = 9, //dostęp do wszystkich powiadomień w określonym dziale
         RA_EDYCJA = 10,
         ZD_DEFINICJA = 11, //uprawnienia do modułu definicji
+
+        // nazwy używane w menu (dashboardy)
+        VDashboard = DA_PODGLAD,
+        ADashboard = DA_EDYCJA,
     }
 }

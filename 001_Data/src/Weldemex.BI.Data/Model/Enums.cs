@@ -6,12 +6,19 @@ namespace Weldemex.BI.Data.Model {
     public enum AttachmentType {
         Analysis,
         Report,
-        Sheet
+        Sheet,
+        Dashboard,
+        // nazwy używane w modułach
+        ADHOC = Analysis,
+        RAPORT = Report,
+        ARKUSZ = Sheet,
+        Spreadsheet = Sheet
     }
 
     public enum AttachmentTypeAnalysis {
         Pivot,
-        Table
+        Table,
+        Plain = Table
     }
 
     /// <summary>
@@ -21,7 +28,14 @@ namespace Weldemex.BI.Data.Model {
         Analysis = 0,
         Report = 1,
         Sheet = 2,
-        Notification = 3
+        Notification = 3,
+        Dashboard = 4,
+        // nazwy używane w modułach
+        ADHOC = Analysis,
+        REPORT = Report,
+        SPREADSHEET = Sheet,
+        Spreadsheet = Sheet,
+        Other = Sheet
     }
 
     /// <summary>
@@ -49,7 +63,12 @@ namespace Weldemex.BI.Data.Model {
         Daily,
         Weekly,
         Monthly,
-        Once
+        Once,
+        // nazwy używane w modułach (w bazie zapisywana jest nazwa pierwsza)
+        DailyRepeat = Daily,
+        WeeklyRepeat = Weekly,
+        MonthlyRepeat = Monthly,
+        MonthlyRecurrence = Monthly
     }
 
     [Serializable]
@@ -73,5 +92,10 @@ namespace Weldemex.BI.Data.Model {
         Data = 2,
         [Description("Wykres")]
         Chart = 3,
+
+        // nazwy używane w module arkuszy
+        Normal = Table,
+        PivotTable = Pivot,
+        CellsOnly = Data,
     }
 }

@@ -64,7 +64,7 @@ namespace Weldemex.BI.Data.Model
         [NotMapped]
         private static readonly Dictionary<AttachmentType, BitmapImage> StaticIcons = new Dictionary<AttachmentType, BitmapImage>();
         [NotMapped]
-        public BitmapImage Icon
+        public object Icon
         {
             get
             {

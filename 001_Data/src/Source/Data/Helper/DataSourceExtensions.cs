@@ -150,7 +150,7 @@ namespace Weldemex.BI.Data.Helper
             if (ds.FileName.StartsWith(LocalInfo.SpreadsheetDataSource))
                 ds.FileName = ds.FileName.Replace(LocalInfo.SpreadsheetDataSource, SpreadsheetEnviroment);
         }
-        public static void ResolveDataSourceIdsEnviroment(DevExpress.XtraReports.UI.XtraReport document)
+        public static void ResolveDataSourceIdsEnviroment(this DevExpress.XtraReports.UI.XtraReport document)
         {
             foreach (var component in document.ComponentStorage)
             {
@@ -166,7 +166,7 @@ namespace Weldemex.BI.Data.Helper
                 }
             }
         }
-        public static void ReplaceFileNameToPathWithSpreadsheetEnviroment(DevExpress.XtraReports.UI.XtraReport report)
+        public static void ReplaceFileNameToPathWithSpreadsheetEnviroment(this DevExpress.XtraReports.UI.XtraReport report)
         {
             foreach (var component in report.ComponentStorage)
             {
@@ -180,7 +180,7 @@ namespace Weldemex.BI.Data.Helper
         {
             RefreshSpreadsheetSource(ds.FileName, id);
         }
-        public static void RefreshSpreadsheetSource(string fileName, int id)
+        public static void RefreshSpreadsheetSource(this string fileName, int id)
         {
             if (File.Exists(fileName))
             {
@@ -194,7 +194,7 @@ namespace Weldemex.BI.Data.Helper
                 throw new SmException("Nie można odnaleść arkusza " + id);
             SaveSpreadsheetToAppData(fileName, sprfile.Data);
         }
-        public static void ResolveSpreadsheetEnviromentAndRefreshFile(ExcelDataSource ds)
+        public static void ResolveSpreadsheetEnviromentAndRefreshFile(this ExcelDataSource ds)
         {
             if (!FileNameContainsSpreadsheetEnviroment(ds)) return;
             ds.FileName = ResolveSpreadsheetEnviroment(ds.FileName);
@@ -203,7 +203,7 @@ namespace Weldemex.BI.Data.Helper
                 throw new SmException("Nie można odnaleść arkusza");
             RefreshSpreadsheetSource(ds, id);
         }
-        public static string ResolveSpreadsheetEnviroment(string fileName)
+        public static string ResolveSpreadsheetEnviroment(this string fileName)
         {
             return fileName.Replace(SpreadsheetEnviroment, LocalInfo.SpreadsheetDataSource);
         }
@@ -211,7 +211,7 @@ namespace Weldemex.BI.Data.Helper
         {
             return FileNameContainsSpreadsheetEnviroment(ds.FileName);
         }
-        public static bool FileNameContainsSpreadsheetEnviroment(string fileName)
+        public static bool FileNameContainsSpreadsheetEnviroment(this string fileName)
         {
             return fileName.StartsWith(SpreadsheetEnviroment);
         }

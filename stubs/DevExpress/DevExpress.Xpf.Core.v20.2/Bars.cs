@@ -1,0 +1,73 @@
+// Stand-in for DevExpress WPF Bars and Ribbon v20.2 (not served here): types and members the project uses; they do nothing.
+using System;
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Markup;
+
+namespace DevExpress.Xpf.Bars
+{
+    public delegate void ItemClickEventHandler(object sender, ItemClickEventArgs e);
+
+    public class BarItem : FrameworkContentElement
+    {
+        public object Content { get; set; }
+        public bool IsVisible { get; set; } = true;
+        public ICommand Command { get; set; }
+        public object CommandParameter { get; set; }
+        public event ItemClickEventHandler ItemClick;
+    }
+
+    public class BarButtonItem : BarItem { }
+    public class BarCheckItem : BarItem { public bool? IsChecked { get; set; } }
+    public class BarSplitButtonItem : BarItem { public object PopupControl { get; set; } }
+
+    [ContentProperty("Items")]
+    public class PopupMenu : FrameworkContentElement
+    {
+        public Collection<object> Items { get; } = new Collection<object>();
+        public event EventHandler Opened;
+    }
+
+    public class BarManager : ContentControl
+    {
+        public static readonly DependencyProperty DXContextMenuProperty = DependencyProperty.RegisterAttached("DXContextMenu", typeof(PopupMenu), typeof(BarManager));
+        public static PopupMenu GetDXContextMenu(DependencyObject d) => (PopupMenu)d.GetValue(DXContextMenuProperty);
+        public static void SetDXContextMenu(DependencyObject d, PopupMenu value) => d.SetValue(DXContextMenuProperty, value);
+    }
+}
+
+namespace DevExpress.Xpf.Ribbon
+{
+    public enum RibbonStyle { Office2007, Office2010 }
+
+    [ContentProperty("Categories")]
+    public class RibbonControl : Control
+    {
+        public RibbonStyle RibbonStyle { get; set; }
+        public Collection<RibbonPageCategoryBase> Categories { get; } = new Collection<RibbonPageCategoryBase>();
+    }
+
+    [ContentProperty("Pages")]
+    public class RibbonPageCategoryBase : FrameworkContentElement
+    {
+        public Collection<RibbonPage> Pages { get; } = new Collection<RibbonPage>();
+    }
+
+    public class RibbonDefaultPageCategory : RibbonPageCategoryBase { }
+
+    [ContentProperty("Groups")]
+    public class RibbonPage : FrameworkContentElement
+    {
+        public object Caption { get; set; }
+        public Collection<RibbonPageGroup> Groups { get; } = new Collection<RibbonPageGroup>();
+    }
+
+    [ContentProperty("Items")]
+    public class RibbonPageGroup : FrameworkContentElement
+    {
+        public string Caption { get; set; }
+        public Collection<object> Items { get; } = new Collection<object>();
+    }
+}

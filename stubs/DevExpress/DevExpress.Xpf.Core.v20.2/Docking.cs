@@ -1,0 +1,58 @@
+// Stand-in for DevExpress WPF Docking and workspace layouts v20.2 (not served here): types and members the project uses; they do nothing.
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+
+namespace DevExpress.Xpf.Docking
+{
+    public class BaseLayoutItem : ContentControl
+    {
+        public object Caption { get; set; }
+        public bool AllowClose { get; set; } = true;
+        public bool Closed { get; set; }
+    }
+
+    public class LayoutPanel : BaseLayoutItem { }
+
+    [ContentProperty("Items")]
+    public class LayoutGroup : BaseLayoutItem
+    {
+        public Orientation Orientation { get; set; }
+        public Collection<BaseLayoutItem> Items { get; } = new Collection<BaseLayoutItem>();
+    }
+
+    public interface IDockController
+    {
+        bool Close(BaseLayoutItem item);
+        void Restore(BaseLayoutItem item);
+    }
+
+    [ContentProperty("LayoutRoot")]
+    public class DockLayoutManager : Control
+    {
+        public LayoutGroup LayoutRoot { get; set; }
+        public IDockController DockController { get; } = new Controller();
+
+        class Controller : IDockController
+        {
+            public bool Close(BaseLayoutItem item) => item.Closed = true;
+            public void Restore(BaseLayoutItem item) => item.Closed = false;
+        }
+    }
+}
+
+namespace DevExpress.Xpf.Core
+{
+    public interface IWorkspaceManager { }
+
+    public class WorkspaceManager : IWorkspaceManager
+    {
+        public static IWorkspaceManager GetWorkspaceManager(DependencyObject target) => new WorkspaceManager();
+        public void CaptureWorkspace(string name) { }
+        public void ApplyWorkspace(string name) { }
+        public void SaveWorkspace(string name, object target) { }
+        public bool LoadWorkspace(string name, object source) => false;
+    }
+}
