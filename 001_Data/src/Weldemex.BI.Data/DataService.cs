@@ -374,6 +374,8 @@ namespace Weldemex.BI.Data
                         Data = dataSource.Data,
                         Type = dataSource.Type
                     };
+                    db.ApplicationDataSources.Add(copyDataSource);
+                    db.SaveChanges();
                 }
             }
         }

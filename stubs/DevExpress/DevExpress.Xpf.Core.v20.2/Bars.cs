@@ -14,7 +14,8 @@ namespace DevExpress.Xpf.Bars
     {
         public object Content { get; set; }
         public bool IsVisible { get; set; } = true;
-        public ICommand Command { get; set; }
+        public static readonly DependencyProperty CommandProperty = DependencyProperty.Register("Command", typeof(ICommand), typeof(BarItem));
+        public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public object CommandParameter { get; set; }
         public event ItemClickEventHandler ItemClick;
     }

@@ -38,7 +38,8 @@ namespace DevExpress.Xpf.Grid
         public GridColumnCollection Columns { get; } = new GridColumnCollection();
         public ColumnBase CurrentColumn { get; set; }
         public object CurrentItem { get; set; }
-        public object SelectedItem { get; set; }
+        public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(DataControlBase));
+        public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
         public IList SelectedItems { get; set; }
         public MultiSelectMode SelectionMode { get; set; }
         public event EventHandler<ItemsSourceChangedEventArgs> ItemsSourceChanged;
@@ -79,8 +80,11 @@ namespace DevExpress.Xpf.Grid
         public void ShowSearchPanel(bool moveFocus) { }
     }
 
+    public delegate void GridMenuEventHandler(object sender, GridMenuEventArgs e);
+
     public class TableView : DataViewBase
     {
+        public event GridMenuEventHandler ShowGridMenu;
         public bool ShowGroupPanel { get; set; }
         public bool AllowEditing { get; set; }
     }

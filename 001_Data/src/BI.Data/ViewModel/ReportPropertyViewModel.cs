@@ -118,7 +118,8 @@ namespace Weldemex.BI.Data.ViewModel
 
         public void SaveDescription()
         {
-            DataService.SetAnalysisDescription(reportId, History.Description);
+            if (documentType == DocumentType.Analysis)
+                DataService.SetAnalysisDescription(reportId, History.Description);
         }
     }
 }

@@ -181,7 +181,7 @@ namespace Weldemex.BI.Data
                 var window = new SaveView((name) => DataService.CanSaveApplicationDataSource(name, 0), "", "Zapisz źródło jako");
                 if (window.ShowDialog() == true)
                 {
-                    DataService.ChangeNameDataSource(SelectedDataSource.Id, window.NameToSave);
+                    DataService.CopyDataSource(SelectedDataSource.Id, window.NameToSave);
 
                     RefreshData();
                 }

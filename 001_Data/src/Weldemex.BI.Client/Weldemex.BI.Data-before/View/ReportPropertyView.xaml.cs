@@ -22,6 +22,8 @@ namespace Weldemex.BI.Data.View
 
         private void BtnOk_Click(object sender, RoutedEventArgs e)
         {
+            if (viewModel.EditMode)
+                viewModel.SaveDescription();
             Close();
         }
     }
