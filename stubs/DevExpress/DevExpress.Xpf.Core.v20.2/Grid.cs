@@ -18,9 +18,13 @@ namespace DevExpress.Xpf.Grid
     {
         public string FieldName { get; set; }
         public object Header { get; set; }
+        public bool ReadOnly { get; set; }
+        public double Width { get; set; }
+        public DevExpress.Xpf.Editors.Settings.BaseEditSettings EditSettings { get; set; }
     }
 
     public class GridColumn : ColumnBase { }
+    public class TreeListColumn : GridColumn { }
 
     public class GridColumnCollection : ObservableCollection<GridColumn>
     {
@@ -34,7 +38,8 @@ namespace DevExpress.Xpf.Grid
         public GridColumnCollection Columns { get; } = new GridColumnCollection();
         public ColumnBase CurrentColumn { get; set; }
         public object CurrentItem { get; set; }
-        public object SelectedItem { get; set; }
+        public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(DataControlBase));
+        public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
         public IList SelectedItems { get; set; }
         public MultiSelectMode SelectionMode { get; set; }
         public event EventHandler<ItemsSourceChangedEventArgs> ItemsSourceChanged;
@@ -75,11 +80,23 @@ namespace DevExpress.Xpf.Grid
         public void ShowSearchPanel(bool moveFocus) { }
     }
 
-    public class TableView : DataViewBase { }
+    public delegate void GridMenuEventHandler(object sender, GridMenuEventArgs e);
+
+    public class TableView : DataViewBase
+    {
+        public event GridMenuEventHandler ShowGridMenu;
+        public bool ShowGroupPanel { get; set; }
+        public bool AllowEditing { get; set; }
+    }
     public class CardView : DataViewBase { }
 
     public class TreeListView : DataViewBase
     {
+        public string KeyFieldName { get; set; }
+        public string ParentFieldName { get; set; }
+        public bool ShowIndicator { get; set; }
+        public bool AutoWidth { get; set; }
+        public Collection<object> RowCellMenuCustomizations { get; } = new Collection<object>();
         public event TreeListCellValueChangedEventHandler CellValueChanged;
         public void BestFitColumns() { }
         public void CollapseAllNodes() { }
@@ -104,6 +121,8 @@ namespace DevExpress.Xpf.Grid
     public class SelectedItemChangedEventArgs : EventArgs { public object NewItem { get; set; } }
     public delegate void SelectedItemChangedEventHandler(object sender, SelectedItemChangedEventArgs e);
 
+    public class GridMenuEventArgs : EventArgs { }
+
     public class FilterPopupEventArgs : EventArgs
     {
         public ColumnBase Column { get; set; }
@@ -121,10 +140,12 @@ namespace DevExpress.Xpf.Grid.DragDrop
     public class TreeListDragDropManager : DevExpress.Mvvm.UI.Interactivity.Behavior
     {
         public event TreeListDropEventHandler Drop;
+        public event EventHandler<TreeListStartDragEventArgs> StartDrag;
         public event EventHandler<TreeListDroppedEventArgs> Dropped;
     }
 
     public class TreeListDropEventArgs : EventArgs { }
     public delegate void TreeListDropEventHandler(object sender, TreeListDropEventArgs e);
     public class TreeListDroppedEventArgs : EventArgs { }
+    public class TreeListStartDragEventArgs : EventArgs { }
 }
