@@ -102,7 +102,11 @@ namespace DevExpress.DataAccess
         public void Dispose() { }
     }
 
-    public class Expression { }
+    public class Expression
+    {
+        public string ExpressionString { get; set; }
+        public Type ResultType { get; set; }
+    }
 }
 
 namespace DevExpress.DataAccess.ConnectionParameters
@@ -140,6 +144,8 @@ namespace DevExpress.DataAccess.Sql
 
     public class QueryParameter : DevExpress.Data.IParameter
     {
+        public QueryParameter() { }
+        public QueryParameter(string name, Type type, object value) { Name = name; Type = type; Value = value; }
         public string Name { get; set; }
         public Type Type { get; set; }
         public object Value { get; set; }

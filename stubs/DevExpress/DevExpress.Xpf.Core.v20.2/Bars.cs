@@ -12,7 +12,8 @@ namespace DevExpress.Xpf.Bars
 
     public class BarItem : FrameworkContentElement
     {
-        public object Content { get; set; }
+        public static readonly DependencyProperty ContentProperty = DependencyProperty.Register("Content", typeof(object), typeof(BarItem));
+        public object Content { get => GetValue(ContentProperty); set => SetValue(ContentProperty, value); }
         public bool IsVisible { get; set; } = true;
         public static readonly DependencyProperty CommandProperty = DependencyProperty.Register("Command", typeof(ICommand), typeof(BarItem));
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
@@ -21,7 +22,7 @@ namespace DevExpress.Xpf.Bars
     }
 
     public class BarButtonItem : BarItem { }
-    public class BarCheckItem : BarItem { public bool? IsChecked { get; set; } }
+    public class BarCheckItem : BarItem { public bool? IsChecked { get; set; } public event ItemClickEventHandler CheckedChanged; }
     public class BarSplitButtonItem : BarItem { public object PopupControl { get; set; } }
 
     [ContentProperty("Items")]
@@ -29,6 +30,7 @@ namespace DevExpress.Xpf.Bars
     {
         public Collection<object> Items { get; } = new Collection<object>();
         public event EventHandler Opened;
+        public event System.ComponentModel.CancelEventHandler Opening;
     }
 
     public class BarManager : ContentControl
@@ -70,5 +72,6 @@ namespace DevExpress.Xpf.Ribbon
     {
         public string Caption { get; set; }
         public Collection<object> Items { get; } = new Collection<object>();
+        public event EventHandler<RibbonCaptionButtonClickEventArgs> CaptionButtonClick;
     }
 }

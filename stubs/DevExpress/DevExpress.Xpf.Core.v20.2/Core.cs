@@ -23,7 +23,7 @@ namespace DevExpress.Xpf.Core.Native
 
 namespace DevExpress.Xpf.Bars
 {
-    public class ItemClickEventArgs : RoutedEventArgs { }
+    public class ItemClickEventArgs : RoutedEventArgs { public BarItem Item { get; set; } }
 }
 
 namespace DevExpress.Xpf.Printing

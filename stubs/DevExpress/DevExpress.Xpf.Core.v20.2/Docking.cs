@@ -1,15 +1,19 @@
 // Stand-in for DevExpress WPF Docking and workspace layouts v20.2 (not served here): types and members the project uses; they do nothing.
+using System;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
+using DevExpress.Xpf.Docking.Base;
 
 namespace DevExpress.Xpf.Docking
 {
     public class BaseLayoutItem : ContentControl
     {
-        public object Caption { get; set; }
+        public static readonly DependencyProperty CaptionProperty = DependencyProperty.Register("Caption", typeof(object), typeof(BaseLayoutItem));
+        public object Caption { get => GetValue(CaptionProperty); set => SetValue(CaptionProperty, value); }
+        public bool IsClosed => Closed;
         public bool AllowClose { get; set; } = true;
         public bool Closed { get; set; }
     }
@@ -21,12 +25,15 @@ namespace DevExpress.Xpf.Docking
     {
         public Orientation Orientation { get; set; }
         public Collection<BaseLayoutItem> Items { get; } = new Collection<BaseLayoutItem>();
+        public void Add(BaseLayoutItem item) => Items.Add(item);
+        public bool Remove(BaseLayoutItem item) => Items.Remove(item);
     }
 
     public interface IDockController
     {
         bool Close(BaseLayoutItem item);
         void Restore(BaseLayoutItem item);
+        bool Activate(BaseLayoutItem item);
     }
 
     [ContentProperty("LayoutRoot")]
@@ -34,11 +41,24 @@ namespace DevExpress.Xpf.Docking
     {
         public LayoutGroup LayoutRoot { get; set; }
         public IDockController DockController { get; } = new Controller();
+        public BaseLayoutItem ActiveDockItem { get; set; }
+        public event EventHandler<ItemCancelEventArgs> DockItemStartDocking, DockItemClosing;
+        public event EventHandler<DockItemDockingEventArgs> DockItemDocking;
+        public event EventHandler<DockItemClosedEventArgs> DockItemClosed;
+        public event EventHandler<ItemEventArgs> DockItemRestored;
+        public event EventHandler<DockItemActivatedEventArgs> DockItemActivated;
+        public void BeginUpdate() { }
+        public void EndUpdate() { }
+        public void SaveLayoutToXml(string path) { }
+        public void RestoreLayoutFromXml(string path) { }
+        public void SaveLayoutToStream(Stream stream) { }
+        public void RestoreLayoutFromStream(Stream stream) { }
 
         class Controller : IDockController
         {
             public bool Close(BaseLayoutItem item) => item.Closed = true;
             public void Restore(BaseLayoutItem item) => item.Closed = false;
+            public bool Activate(BaseLayoutItem item) => false;
         }
     }
 }

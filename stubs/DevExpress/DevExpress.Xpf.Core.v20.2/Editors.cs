@@ -9,6 +9,8 @@ namespace DevExpress.Xpf.Editors
     {
         public static readonly DependencyProperty EditValueProperty = DependencyProperty.Register("EditValue", typeof(object), typeof(TextEdit));
         public static readonly DependencyProperty IsPrintingModeProperty = DependencyProperty.Register("IsPrintingMode", typeof(bool), typeof(TextEdit));
+        public object EditValue { get => GetValue(EditValueProperty); set => SetValue(EditValueProperty, value); }
+        public MaskType MaskType { get; set; }
     }
 
     public class CheckEdit : CheckBox
@@ -20,6 +22,8 @@ namespace DevExpress.Xpf.Editors
     {
         public string DisplayMember { get => DisplayMemberPath; set => DisplayMemberPath = value; }
         public bool IsTextEditable { get => IsEditable; set => IsEditable = value; }
+        public string ValueMember { get => SelectedValuePath; set => SelectedValuePath = value; }
+        public event EditValueChangedEventHandler EditValueChanged;
     }
 
     public class ToggleSwitch : ToggleButton { }

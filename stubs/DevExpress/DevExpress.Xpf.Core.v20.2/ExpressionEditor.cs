@@ -87,6 +87,7 @@ namespace DevExpress.Xpf.Editors.ExpressionEditor
     public class ExpressionEditorControl : Control, IExpressionEditor
     {
         string IExpressionEditor.GetResourceString(string stringId) => null;
+        public string Expression { get; set; }
     }
 }
 

@@ -21,6 +21,14 @@ namespace DevExpress.Xpf.Grid
         public bool ReadOnly { get; set; }
         public double Width { get; set; }
         public DevExpress.Xpf.Editors.Settings.BaseEditSettings EditSettings { get; set; }
+        public string Name { get; set; }
+        public bool Visible { get; set; } = true;
+        public bool FixedWidth { get; set; }
+        public bool AllowEditing { get; set; } = true;
+        public DataTemplate CellTemplate { get; set; }
+        public string UnboundExpression { get; set; }
+        public DevExpress.Data.UnboundColumnType UnboundType { get; set; }
+        public DevExpress.Data.Filtering.Helpers.ClauseType AutoFilterCriteria { get; set; }
     }
 
     public class GridColumn : ColumnBase { }
@@ -49,6 +57,12 @@ namespace DevExpress.Xpf.Grid
         protected DataControlBase() { Loaded += OnLoaded; }
         protected virtual void OnLoaded(object sender, RoutedEventArgs e) { }
         public void RefreshData() { }
+        public DevExpress.Data.Filtering.CriteriaOperator FilterCriteria { get; set; }
+        public Collection<object> GroupSummary { get; } = new Collection<object>();
+        public Collection<object> TotalSummary { get; } = new Collection<object>();
+        public void ClearMRUFilter() { }
+        public void ClearSorting() { }
+        public void ClearGrouping() { }
         public int[] GetSelectedRowHandles() => new int[0];
         public void SelectItem(int rowHandle) { }
         public void UnselectAll() { }
@@ -70,7 +84,7 @@ namespace DevExpress.Xpf.Grid
         public event EventHandler<TreeListSelectionChangedEventArgs> SelectionChanged;
     }
 
-    public abstract class DataViewBase : Control
+    public abstract class DataViewBase : Control, DevExpress.Xpf.Printing.IPrintableControl
     {
         public static readonly DependencyProperty SearchControlProperty = DependencyProperty.Register("SearchControl", typeof(Control), typeof(DataViewBase));
         public Control SearchControl { get => (Control)GetValue(SearchControlProperty); set => SetValue(SearchControlProperty, value); }
@@ -78,6 +92,13 @@ namespace DevExpress.Xpf.Grid
         public event EventHandler<FocusedRowHandleChangedEventArgs> FocusedRowHandleChanged;
         public event EventHandler<FilterPopupEventArgs> ShowFilterPopup;
         public void ShowSearchPanel(bool moveFocus) { }
+        public bool IsColumnChooserVisible { get; set; }
+        public BaseEdit ActiveEditor { get; set; }
+        public event EventHandler<UnboundExpressionEditorEventArgs> UnboundExpressionEditorCreated;
+        public void ShowColumnChooser() { }
+        public void ShowEditor() { }
+        public void ShowFilterEditor(ColumnBase column) { }
+        public void ShowUnboundExpressionEditor(ColumnBase column) { }
     }
 
     public delegate void GridMenuEventHandler(object sender, GridMenuEventArgs e);
@@ -87,6 +108,7 @@ namespace DevExpress.Xpf.Grid
         public event GridMenuEventHandler ShowGridMenu;
         public bool ShowGroupPanel { get; set; }
         public bool AllowEditing { get; set; }
+        public GroupSummaryDisplayMode GroupSummaryDisplayMode { get; set; }
     }
     public class CardView : DataViewBase { }
 
@@ -96,6 +118,10 @@ namespace DevExpress.Xpf.Grid
         public string ParentFieldName { get; set; }
         public bool ShowIndicator { get; set; }
         public bool AutoWidth { get; set; }
+        public bool ShowColumnHeaders { get; set; } = true;
+        public bool ImmediateUpdateRowPosition { get; set; }
+        public event TreeListCellValueChangedEventHandler CellValueChanging;
+        public Collection<TreeListNode> Nodes { get; } = new Collection<TreeListNode>();
         public Collection<object> RowCellMenuCustomizations { get; } = new Collection<object>();
         public event TreeListCellValueChangedEventHandler CellValueChanged;
         public void BestFitColumns() { }
@@ -106,6 +132,12 @@ namespace DevExpress.Xpf.Grid
 
     public class TreeListNode
     {
+        public object Content { get; set; }
+        public bool HasChildren => Nodes.Count > 0;
+        public int Level { get; set; }
+        public TreeListNode ParentNode { get; set; }
+        public Collection<TreeListNode> Nodes { get; } = new Collection<TreeListNode>();
+        public bool? IsChecked { get; set; }
         public void CollapseAll() { }
         public void ExpandAll() { }
     }
@@ -116,12 +148,14 @@ namespace DevExpress.Xpf.Grid
     public class ItemsSourceChangedEventArgs : EventArgs { }
     public class CurrentColumnChangedEventArgs : EventArgs { public ColumnBase NewColumn { get; set; } }
     public class FocusedRowHandleChangedEventArgs : EventArgs { }
-    public class TreeListCellValueChangedEventArgs : EventArgs { }
-    public delegate void TreeListCellValueChangedEventHandler(object sender, TreeListCellValueChangedEventArgs e);
     public class SelectedItemChangedEventArgs : EventArgs { public object NewItem { get; set; } }
     public delegate void SelectedItemChangedEventHandler(object sender, SelectedItemChangedEventArgs e);
 
-    public class GridMenuEventArgs : EventArgs { }
+    public class GridMenuEventArgs : EventArgs
+    {
+        public GridMenuType MenuType { get; set; }
+        public Collection<object> Customizations { get; } = new Collection<object>();
+    }
 
     public class FilterPopupEventArgs : EventArgs
     {
@@ -133,6 +167,12 @@ namespace DevExpress.Xpf.Grid
 namespace DevExpress.Xpf.Grid.TreeList
 {
     public class TreeListSelectionChangedEventArgs : EventArgs { }
+    public class TreeListCellValueChangedEventArgs : EventArgs
+    {
+        public TreeListNode Node { get; set; }
+        public object Value { get; set; }
+    }
+    public delegate void TreeListCellValueChangedEventHandler(object sender, TreeListCellValueChangedEventArgs e);
 }
 
 namespace DevExpress.Xpf.Grid.DragDrop

@@ -33,6 +33,7 @@ namespace DevExpress.Xpf.Printing
     {
         public PrintingSystemBase PrintingSystem { get; } = new PrintingSystemBase();
         public Window ShowCustomPrintPreview(Window owner, string title) => new Window();
+        public void Print() { }
         public void ExportToPdf(string path) { }
         public void ExportToImage(string path) { }
     }

@@ -73,7 +73,7 @@ namespace Weldemex.BI.Adhoc
             try
             {
                 
-                pivotUserctrol = new PivotGridUC(analysis, selectedTab);
+                pivotUserctrol = new PivotGridUC(analysis, selectedTab, table);
             }
             catch (Exception e)
             {
@@ -112,6 +112,7 @@ namespace Weldemex.BI.Adhoc
                 else
                 {
                     viewModel.Pivot.PivotGrid.FieldListSplitterX = 250;
+                    pivotUserctrol.PivotGrid.Loaded += PivotGrid_Loaded;
                 }
             }
             catch (Exception e)

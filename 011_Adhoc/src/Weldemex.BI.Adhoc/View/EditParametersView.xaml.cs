@@ -17,6 +17,7 @@ using DevExpress.Xpf.ExpressionEditor;
 using DevExpress.Xpf.Grid;
 using Weldemex.BI.UserControls;
 using Thickness = System.Windows.Thickness;
+using Expression = DevExpress.DataAccess.Expression;
 
 namespace Weldemex.BI.Adhoc.View
 {

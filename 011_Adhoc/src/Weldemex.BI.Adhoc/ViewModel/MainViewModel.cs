@@ -198,6 +198,20 @@ namespace Weldemex.BI.Adhoc.ViewModel
         [Command]
         public void EditParameters()
         {
+            try
+            {
+                var view = new EditParametersView(Pivot.Parameters);
+                if (view.ShowDialog() == true)
+                {
+                    Pivot.Parameters = view.Parameters;
+                    Pivot.IsChanged = true;
+                    Refresh();
+                }
+            }
+            catch (Exception exp)
+            {
+                ErrorInfoView.Show(exp);
+            }
         }
 
         public bool CanEditParameters()
@@ -717,6 +731,24 @@ namespace Weldemex.BI.Adhoc.ViewModel
         [Command]
         public void CalcMesure()
         {
+            try
+            {
+                var view = new CalculatedMeasureView(Pivot);
+                if (view.ShowDialog() == true)
+                {
+                    PivotGridField field = ((CalculatedMeasureViewModel)view.DataContext).MeasureField;
+                    field.FieldName = field.UnboundFieldName = field.Name;
+                    field.DisplayFolder = "Miary";
+                    field.Area = FieldArea.DataArea;
+                    Pivot.PivotGrid.Fields.Add(field);
+                    field.Visible = true;
+                    Pivot.IsChanged = true;
+                }
+            }
+            catch (Exception exp)
+            {
+                ErrorInfoView.Show(exp);
+            }
         }
         [DebuggerStepThrough]
         public bool CanCalcMesure()
@@ -773,6 +805,7 @@ namespace Weldemex.BI.Adhoc.ViewModel
         [Command]
         public void Format()
         {
+            Measure();
         }
         [DebuggerStepThrough]
         public bool CanFormat()

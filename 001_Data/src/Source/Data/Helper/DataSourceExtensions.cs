@@ -24,6 +24,7 @@ using System.Text;
 using System.Windows;
 using System.Xml.Linq;
 using IParameter = DevExpress.Data.IParameter;
+using QueryParameter = DevExpress.DataAccess.Sql.QueryParameter;
 
 namespace Weldemex.BI.Data.Helper
 {

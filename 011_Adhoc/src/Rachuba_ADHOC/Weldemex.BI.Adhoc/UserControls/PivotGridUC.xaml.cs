@@ -97,6 +97,49 @@ namespace Weldemex.BI.Adhoc.UserControls
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
+        public PivotGridUC(Analysis analysis, SelectedTab selectedTab, string table = "")
+        {
+            InitializeComponent();
+            this.analysis = analysis;
+            this.Table = table;
+            this.Caption = analysis.Name;
+            this.Owner = ((IPivotGridUC)this).Owner = OwnerWindow.Current;
+            this.FormatFields = new ObservableCollection<CustomFieldFormat>();
+            this.Charts = new Dictionary<string, ChartControl>
+            {
+                { "XYZ2D", LoadChartXY2D() }, { "XYZ3D", LoadChartXY3D() }, { "Simple2D", LoadChartSimple2D() }, { "Simple3D", LoadChartSimple3D() }, { "Radar", LoadChartRadar() }
+            };
+            this.fieldSummaryDisplayTypes = new[] { FieldSummaryDisplayType.PercentOfColumn, FieldSummaryDisplayType.PercentOfColumnGrandTotal, FieldSummaryDisplayType.PercentOfRow, FieldSummaryDisplayType.PercentOfRowGrandTotal, FieldSummaryDisplayType.PercentOfGrandTotal };
+            this.XmlPath = Path.Combine(MainSDataLayer.GetXMLLayoutPathPath(), "AdhocLayout.xml");
+            this.DefaultXMLPath = Path.Combine(MainSDataLayer.GetXMLLayoutPathPath(), "AdhocDefaultLayout.xml");
+            this.CanSave = Weldemex.BI.Data.Service.DataPermissionService.CanSave(analysis);
+            SetParameterList(analysis);
+
+            this.pivotGrid.DataSource = GetDataSource(false);
+            foreach (DataColumn column in ((DataTable)this.pivotGrid.DataSource).Columns)
+            {
+                PivotGridField field = this.pivotGrid.Fields.Add();
+                field.FieldName = field.Caption = column.ColumnName;
+                field.Name = System.Text.RegularExpressions.Regex.Replace("field" + column.ColumnName, "[^a-zA-Z0-9]", "");
+                field.Visible = false;
+                var type = GetUnboundType(column.DataType);
+                if (type == UnboundColumnType.Decimal || type == UnboundColumnType.Integer)
+                {
+                    field.DisplayFolder = "Miary";
+                    field.Area = FieldArea.DataArea;
+                }
+                else if (type == UnboundColumnType.DateTime)
+                    CreateDateHierarchy(field, this.pivotGrid);
+            }
+            SetDefault();
+            this.dockManager.SaveLayoutToXml(this.DefaultXMLPath);
+
+            this.dockManager.DockItemActivated += DockManager_DockItemActivated;
+            this.pivotGrid.FieldVisibleChanged += PivotGrid_FieldVisibleChanged;
+            this.pivotGrid.ShownFieldList += PivotGrid_ShownFieldList;
+            ShowElement(selectedTab == SelectedTab.Chart ? GridsFromPivotUC.Chart2D : GridsFromPivotUC.Pivot);
+        }
+
         private void PivotGrid_FieldVisibleChanged(object sender, PivotFieldEventArgs e)
         {
             if (e.Field != null && e.Field.SummaryDisplayType != DevExpress.Xpf.PivotGrid.FieldSummaryDisplayType.Default && !e.Field.Visible)
@@ -1053,6 +1096,18 @@ namespace Weldemex.BI.Adhoc.UserControls
         {
             bDataFieldRows.IsChecked = (pivotGrid.DataFieldArea == DevExpress.Xpf.PivotGrid.DataFieldArea.RowArea);
             bDataFieldColumns.IsChecked = (pivotGrid.DataFieldArea == DevExpress.Xpf.PivotGrid.DataFieldArea.ColumnArea);
+        }
+
+        private void SetPopupMenuFieldValue(PopupMenuShowingEventArgs e)
+        {
+            RemoveUnusedElements(e);
+            var field = ((e.TargetElement as FrameworkElement)?.DataContext as FieldValueElementData)?.Field;
+            if (field == null || field.Area == FieldArea.DataArea)
+                return;
+            BarButtonItem filterItem = new BarButtonItem { Content = "Pokaż tylko zaznaczone", Tag = field.FieldName };
+            filterItem.ItemClick += Bar_ItemClick;
+            e.Customizations.Add(new BarItemLinkSeparator());
+            e.Customizations.Add(filterItem);
         }
 
         private BarCheckItem GetSummaryBarCheckItem(PivotGridField field, FieldSummaryType summaryType, string name, string caption)
@@ -2296,6 +2351,7 @@ namespace Weldemex.BI.Adhoc.UserControls
                 stream.Seek(0, SeekOrigin.Begin);
                 BinaryFormatter desSer = new BinaryFormatter();
                 desSer.Binder = new DeserializationBinder();
+                desSer.SurrogateSelector = MemoryStreamSurrogate.Selector;
                 return desSer.Deserialize(stream) as CubeFormat;
             }
         }
@@ -2311,6 +2367,7 @@ namespace Weldemex.BI.Adhoc.UserControls
                     {
                         try
                         {
+                            cubeFormat.CalculatedMeasures?.ForEach(x => this.PivotGrid.Fields.Add(new PivotGridField { Name = x.Name, FieldName = x.FieldName, UnboundFieldName = x.FieldName, Caption = x.Name, UnboundExpression = x.Expression, UnboundType = x.UnboundType, CellFormat = x.FormatString, DisplayFolder = "Miary", Area = FieldArea.DataArea, Visible = x.Visible }));
                             if (cubeFormat.PivotLayout != null)
                             {
                                 this.PivotGrid.BeginUpdate();
@@ -2454,6 +2511,7 @@ namespace Weldemex.BI.Adhoc.UserControls
                     using (CubeFormat cubeFormat = PrepareCubeFormat())
                     {
                         BinaryFormatter desSer = new BinaryFormatter();
+                        desSer.SurrogateSelector = MemoryStreamSurrogate.Selector;
                         desSer.Serialize(ms, cubeFormat);
                         return ms.ToArray();
                     }
@@ -2486,6 +2544,8 @@ namespace Weldemex.BI.Adhoc.UserControls
             try
             {
                 CubeFormat.Parameters = Parameters.Select(x => new DsParameter(x)).ToList();
+                CubeFormat.Table = Table;
+                CubeFormat.CalculatedMeasures = pivotGrid.Fields.Where(x => x.UnboundType == FieldUnboundColumnType.Decimal).Select(x => new CalculatedMeasure { Name = x.Name, FieldName = x.FieldName, Expression = x.UnboundExpression, UnboundType = x.UnboundType, FormatString = x.CellFormat, Visible = x.Visible }).ToList();
                 CubeFormat.PivotLayout = pivotLayoutStream;
                 CubeFormat.PivotExpandLayout = pivotExpandLayoutStream;
                 CubeFormat.DockManagerLayout = dockManagerLayout;
@@ -2532,7 +2592,7 @@ namespace Weldemex.BI.Adhoc.UserControls
 
         public object GetDataSource(bool refresh)
         {
-            return GetDataSource(analysis, "", Parameters, refresh);
+            return GetDataSource(analysis, Table, Parameters, refresh);
         }
 
         private object GetDataSource(Analysis analysis, string table, IEnumerable<IParameter> parameters, bool refresh)

@@ -4,6 +4,7 @@ using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.PivotGrid;
 using Weldemex.BI.Data.Model;
 using Weldemex.BI.UserControls;
+using Weldemex.BI.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

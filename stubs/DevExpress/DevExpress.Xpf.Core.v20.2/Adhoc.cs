@@ -1,0 +1,183 @@
+// Stand-in for DevExpress WPF v20.2 (not served here): Core, Bars, Ribbon, Docking, Grid, Editors and LayoutControl types the ad-hoc analyses (011) use; they do nothing.
+using System;
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Markup;
+using DevExpress.Xpf.Docking;
+using DevExpress.Xpf.Editors;
+
+namespace DevExpress.Xpf.Core
+{
+    public class Theme { }
+    public static class ThemeManager { public static Theme GetTheme(DependencyObject d) => null; }
+    public class LoadingDecorator : ContentControl { public bool IsSplashScreenShown { get; set; } }
+    public interface IColumnChooser { }
+    public class ColumnChooserBase : Control { public object Caption { get; set; } }
+    public class FloatingWindowContainer { public Window Window { get; set; } }
+
+    public class DefaultColumnChooserState
+    {
+        public Size Size { get; set; }
+        public Point Location { get; set; }
+    }
+
+    public enum DialogButtons { Ok, OkCancel, YesNo, YesNoCancel }
+
+    public class DXDialog : DXWindow
+    {
+        public DXDialog(string title, DialogButtons buttons) { Title = title; }
+        public void SetSize(Size size) { Width = size.Width; Height = size.Height; }
+    }
+
+    public delegate void DialogClosedDelegate(bool? dialogResult);
+
+    public class FloatingContainerParameters
+    {
+        public DialogClosedDelegate ClosedDelegate { get; set; }
+        public string Title { get; set; }
+        public bool ContainerFocusable { get; set; }
+    }
+
+    public static class FloatingContainer
+    {
+        public static void ShowDialogContent(FrameworkElement content, FrameworkElement owner, Size size, FloatingContainerParameters parameters) { }
+    }
+}
+
+namespace DevExpress.Xpf.Core.Commands { internal static class NamespaceAnchor { } }
+namespace DevExpress.Xpf.Printing.Native { internal static class NamespaceAnchor { } }
+namespace DevExpress.Xpf.Docking.VisualElements { internal static class NamespaceAnchor { } }
+
+namespace DevExpress.Xpf.Bars
+{
+    [ContentProperty("Items")]
+    public class BarSubItem : BarItem { public Collection<object> Items { get; } = new Collection<object>(); }
+    public class BarItemLinkSeparator : FrameworkContentElement { }
+    public class BarStaticItem : BarItem { }
+
+    public class BarEditItem : BarItem
+    {
+        public static readonly DependencyProperty EditValueProperty = DependencyProperty.Register("EditValue", typeof(object), typeof(BarEditItem));
+        public object EditValue { get => GetValue(EditValueProperty); set => SetValue(EditValueProperty, value); }
+        public DevExpress.Xpf.Editors.Settings.BaseEditSettings EditSettings { get; set; }
+        public event EditValueChangedEventHandler EditValueChanged;
+    }
+}
+
+namespace DevExpress.Xpf.Ribbon
+{
+    public class RibbonCaptionButtonClickEventArgs : RoutedEventArgs { }
+    public class RibbonStatusBarControl : Control { public Collection<object> LeftItems { get; } = new Collection<object>(); }
+}
+
+namespace DevExpress.Xpf.Docking
+{
+    public class DocumentPanel : LayoutPanel { }
+    public class TabbedGroup : LayoutGroup { }
+
+    public class DocumentGroup : LayoutGroup
+    {
+        public BaseLayoutItem SelectedItem { get; set; }
+        public int SelectedTabIndex { get; set; }
+        public event EventHandler<DevExpress.Xpf.Docking.Base.SelectedItemChangedEventArgs> SelectedItemChanged;
+    }
+}
+
+namespace DevExpress.Xpf.Docking.Base
+{
+    public class ItemEventArgs : RoutedEventArgs { public BaseLayoutItem Item { get; set; } }
+    public class ItemCancelEventArgs : ItemEventArgs { public bool Cancel { get; set; } }
+    public class DockItemDockingEventArgs : ItemCancelEventArgs { }
+    public class DockItemClosedEventArgs : ItemEventArgs { }
+    public class DockItemActivatedEventArgs : ItemEventArgs { }
+    public class SelectedItemChangedEventArgs : ItemEventArgs { }
+}
+
+namespace DevExpress.Xpf.Grid
+{
+    public enum GridMenuType { Column, RowCell, GroupPanel, TotalSummary, GroupSummary }
+    public enum GroupSummaryDisplayMode { Default, AlignByColumns }
+    public class EditGridCellData { public object Value { get; set; } }
+
+    public class UnboundExpressionEditorEventArgs : EventArgs
+    {
+        public bool Handled { get; set; }
+        public DevExpress.Xpf.Editors.ExpressionEditor.ExpressionEditorMode ExpressionEditorMode { get; set; }
+        public DevExpress.Xpf.Editors.ExpressionEditor.ExpressionEditorControl ExpressionEditorControl { get; set; }
+    }
+}
+
+namespace DevExpress.Xpf.Editors.ExpressionEditor
+{
+    public enum ExpressionEditorMode { Standard, AutoComplete }
+}
+
+namespace DevExpress.Xpf.Editors
+{
+    public enum MaskType { None, Numeric, DateTime, RegEx }
+
+    public class EditValueChangedEventArgs : RoutedEventArgs
+    {
+        public object OldValue { get; set; }
+        public object NewValue { get; set; }
+    }
+    public delegate void EditValueChangedEventHandler(object sender, EditValueChangedEventArgs e);
+    public class EditValueChangingEventArgs : EditValueChangedEventArgs { public bool IsCancel { get; set; } }
+
+    public class BaseEdit : Control
+    {
+        public static readonly DependencyProperty EditValueProperty = DependencyProperty.Register("EditValue", typeof(object), typeof(BaseEdit));
+        public object EditValue { get => GetValue(EditValueProperty); set => SetValue(EditValueProperty, value); }
+    }
+
+    public class DateEdit : BaseEdit
+    {
+        public bool AllowNullInput { get; set; }
+        public MaskType MaskType { get; set; }
+    }
+
+    public class ButtonInfo : FrameworkContentElement
+    {
+        public static readonly DependencyProperty CommandProperty = DependencyProperty.Register("Command", typeof(ICommand), typeof(ButtonInfo));
+        public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
+        public object Content { get; set; }
+    }
+
+    public class ButtonEdit : BaseEdit
+    {
+        public bool AllowDefaultButton { get; set; } = true;
+        public Collection<ButtonInfo> Buttons { get; } = new Collection<ButtonInfo>();
+    }
+}
+
+namespace DevExpress.Xpf.Editors.Settings
+{
+    public class CheckEditSettings : BaseEditSettings { public bool IsThreeState { get; set; } }
+
+    public class TextEditSettings : BaseEditSettings
+    {
+        public string Mask { get; set; }
+        public MaskType MaskType { get; set; }
+        public bool MaskUseAsDisplayFormat { get; set; }
+    }
+
+    public class ComboBoxEditSettings : BaseEditSettings
+    {
+        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(object), typeof(ComboBoxEditSettings));
+        public object ItemsSource { get => GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
+    }
+}
+
+namespace DevExpress.Xpf.LayoutControl
+{
+    public class LayoutGroup : StackPanel { }
+    public class LayoutControl : LayoutGroup { }
+
+    public class LayoutItem : ContentControl
+    {
+        public object Label { get; set; }
+        public bool AddColonToLabel { get; set; }
+    }
+}
