@@ -3,10 +3,11 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using DevExpress.Xpf.Core;
+using DevExpress.Xpf.Printing;
 
 namespace DevExpress.Xpf.Charts
 {
-    public class ChartControl : Control
+    public class ChartControl : Control, IPrintableControl
     {
         public object DataSource { get; set; }
         public Diagram Diagram { get; set; }

@@ -29,6 +29,8 @@ namespace DevExpress.Xpf.PivotGrid
         public double FieldListSplitterX { get; set; }
         public bool IsFieldListVisible { get; set; }
         public FieldListLayout FieldListLayout { get; set; }
+        // read by reflection, as DevExpress' own internal field list
+        internal DefaultFieldList ActualFieldList { get; set; }
         public PivotCellBaseEventArgs SelectedCellInfo { get; set; }
         public PivotGridMultiSelection MultiSelection { get; } = new PivotGridMultiSelection();
         public int BestFitMaxRowCount { get; set; }
