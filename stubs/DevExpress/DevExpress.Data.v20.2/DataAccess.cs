@@ -72,6 +72,7 @@ namespace DevExpress.Utils.IoC
     {
         public Type ServiceType { get; set; }
         public Type ConcreteType { get; set; }
+        public bool Transient { get; set; }
     }
 
     public class ViewModelSourceIntegrityContainer
@@ -92,7 +93,7 @@ namespace DevExpress.DataAccess
         string DataMember { get; }
     }
 
-    public abstract class DataComponentBase : IDataComponent, IDisposable
+    public abstract class DataComponentBase : Component, IDataComponent, IDisposable
     {
         public string Name { get; set; }
         public string DataMember { get; set; }
@@ -183,6 +184,7 @@ namespace DevExpress.DataAccess.Sql
         public DataConnectionParametersBase ConnectionParameters { get; set; }
         public object Result { get; }
         public void Fill(params string[] queries) { }
+        public void RebuildResultSchema() { }
         public void ClearRows() { }
         bool IListSource.ContainsListCollection => false;
         IList IListSource.GetList() => null;

@@ -18,8 +18,13 @@ using DevExpress.XtraReports.Wizards.Views;
 
 namespace DevExpress.XtraReports.UI
 {
-    public class XtraReport : IDisposable
+    public class XtraReport : XRControl, IDisposable
     {
+        public object DataSource { get; set; }
+        public string DataMember { get; set; }
+        public void SaveLayoutToXml(Stream stream) { }
+        public void LoadLayoutFromXml(Stream stream, bool loadState) { }
+        public void CreateDocument(bool buildPagesInBackground) { }
         public static XtraReport FromXmlStream(Stream stream, bool loadState) => new XtraReport();
         public List<object> ComponentStorage { get; } = new List<object>();
         public void ExportToXls(string path) { }

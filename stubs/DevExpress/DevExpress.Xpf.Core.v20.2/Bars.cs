@@ -48,12 +48,20 @@ namespace DevExpress.Xpf.Ribbon
     {
         public RibbonStyle RibbonStyle { get; set; }
         public Collection<RibbonPageCategoryBase> Categories { get; } = new Collection<RibbonPageCategoryBase>();
+        public Collection<RibbonPageCategoryBase> ActualCategories => Categories;
+        public bool ShowApplicationButton { get; set; }
+        public bool ToolbarShowCustomizationButton { get; set; }
+        public bool AllowCustomization { get; set; }
+        public RibbonHeaderVisibility RibbonHeaderVisibility { get; set; }
+        public RibbonQuickAccessToolbarShowMode ToolbarShowMode { get; set; }
+        public RibbonTitleBarVisibility RibbonTitleBarVisibility { get; set; }
     }
 
     [ContentProperty("Pages")]
     public class RibbonPageCategoryBase : FrameworkContentElement
     {
         public Collection<RibbonPage> Pages { get; } = new Collection<RibbonPage>();
+        public Collection<RibbonPage> ActualPages => Pages;
     }
 
     public class RibbonDefaultPageCategory : RibbonPageCategoryBase { }
@@ -69,6 +77,7 @@ namespace DevExpress.Xpf.Ribbon
     public class RibbonPageGroup : FrameworkContentElement
     {
         public string Caption { get; set; }
+        public bool IsVisible { get; set; } = true;
         public Collection<object> Items { get; } = new Collection<object>();
     }
 }

@@ -33,6 +33,7 @@ namespace DevExpress.Xpf.Printing
     public class DocumentPreviewControl : Control
     {
         public object DocumentSource { get; set; }
+        public void Print() { }
     }
 }
 

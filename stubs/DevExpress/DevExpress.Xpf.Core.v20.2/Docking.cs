@@ -1,15 +1,18 @@
 // Stand-in for DevExpress WPF Docking and workspace layouts v20.2 (not served here): types and members the project uses; they do nothing.
+using System;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
+using DevExpress.Xpf.Docking.Base;
 
 namespace DevExpress.Xpf.Docking
 {
     public class BaseLayoutItem : ContentControl
     {
-        public object Caption { get; set; }
+        public static readonly DependencyProperty CaptionProperty = DependencyProperty.Register("Caption", typeof(object), typeof(BaseLayoutItem));
+        public object Caption { get => GetValue(CaptionProperty); set => SetValue(CaptionProperty, value); }
         public bool AllowClose { get; set; } = true;
         public bool Closed { get; set; }
     }
@@ -34,6 +37,10 @@ namespace DevExpress.Xpf.Docking
     {
         public LayoutGroup LayoutRoot { get; set; }
         public IDockController DockController { get; } = new Controller();
+        public ClosedPanelsBarVisibility ClosedPanelsBarVisibility { get; set; }
+        public event EventHandler<ItemCancelEventArgs> DockItemStartDocking, DockItemClosing, DockItemActivating, LayoutItemActivating;
+        public event EventHandler<DockItemDockingEventArgs> DockItemDocking;
+        public event EventHandler<DockItemActivatedEventArgs> DockItemActivated;
 
         class Controller : IDockController
         {

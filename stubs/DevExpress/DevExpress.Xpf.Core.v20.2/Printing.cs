@@ -21,6 +21,7 @@ namespace DevExpress.Xpf.Printing
 
     public static class PrintHelper
     {
+        public static void ShowPrintPreview(Window owner, DevExpress.XtraReports.UI.XtraReport report) { }
         public static void ExportToXls(IPrintableControl control, string path) { }
         public static void ExportToXlsx(IPrintableControl control, string path, XlsxExportOptions options) { }
         public static void ExportToPdf(IPrintableControl control, string path) { }

@@ -6,6 +6,7 @@ using DevExpress.Diagram.Core;
 using DevExpress.Diagram.Core.Native;
 using DevExpress.Mvvm.ModuleInjection.Native;
 using DevExpress.Utils;
+using DevExpress.Utils.IoC;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.DataAccess.DataSourceWizard;

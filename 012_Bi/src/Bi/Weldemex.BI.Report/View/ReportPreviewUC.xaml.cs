@@ -154,7 +154,7 @@ namespace Weldemex.BI.Report.View
 			{
 				obj.ViewKind = ReportDesignerDocumentViewKind.Preview;
 			});
-			(dock as UIElement).PreviewMouseDoubleClick += Dock_PreviewMouseDoubleClick;
+			(dock as Control).PreviewMouseDoubleClick += Dock_PreviewMouseDoubleClick;
 		}
 
 		public event PropertyChangedEventHandler PropertyChanged;
@@ -232,6 +232,9 @@ namespace Weldemex.BI.Report.View
 				vm.ExportReportHandler += MainWindowViewModel_ExportReportHandler;
 				vm.PrintReportHandler += MainWindowViewModel_PrintReportHandler;
 				vm.CloseHandler += Close;
+				// raporty otwarte przed pokazaniem zakładki (po dokumencie pustym z Loaded2)
+				foreach (var report in vm.Reports.ToList())
+					Dispatcher.BeginInvoke(new Action(() => OpenReportHandler(report)));
 			}
 		}
 
@@ -303,6 +306,7 @@ namespace Weldemex.BI.Report.View
 
 		private void BarButtonItem_ItemClick(object sender, ItemClickEventArgs e)
 		{
+			(DataContext as MainWindowViewModel)?.Print();
 
 		}
 
