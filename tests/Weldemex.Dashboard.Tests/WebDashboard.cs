@@ -78,12 +78,12 @@ namespace Weldemex.Dashboard.Tests
         }
 
         /// <summary>A controller made by the application's services for a signed-in user (behind the licence, as PageFor).</summary>
-        public T ControllerFor<T>(IServiceScope scope, AppUser user) where T : Controller
+        public T ControllerFor<T>(IServiceScope scope, AppUser user) where T : ControllerBase
         {
             var controller = ActivatorUtilities.CreateInstance<T>(scope.ServiceProvider);
             var http = SignedIn(scope, user);
             controller.ControllerContext = new ControllerContext(new ActionContext(http, new Microsoft.AspNetCore.Routing.RouteData(), new Microsoft.AspNetCore.Mvc.Controllers.ControllerActionDescriptor()));
-            controller.TempData = new Microsoft.AspNetCore.Mvc.ViewFeatures.TempDataDictionary(http, new NullTempData());
+            if (controller is Controller mvc) mvc.TempData = new Microsoft.AspNetCore.Mvc.ViewFeatures.TempDataDictionary(http, new NullTempData());
             return controller;
         }
 
