@@ -47,6 +47,7 @@ namespace Weldemex.Dashboard.Tests
         public async Task DisposeAsync()
         {
             foreach (var app in apps) await app.DisposeAsync();
+            Directory.Delete(Folder, true);
         }
 
         public IServiceScope Scope() => App.Services.CreateScope();
