@@ -74,24 +74,13 @@ namespace DevExpress.Xpf.Ribbon
 
 namespace DevExpress.Xpf.Docking
 {
-    public class DocumentPanel : LayoutPanel { }
     public class TabbedGroup : LayoutGroup { }
-
-    public class DocumentGroup : LayoutGroup
-    {
-        public BaseLayoutItem SelectedItem { get; set; }
-        public int SelectedTabIndex { get; set; }
-        public event EventHandler<DevExpress.Xpf.Docking.Base.SelectedItemChangedEventArgs> SelectedItemChanged;
-    }
 }
 
 namespace DevExpress.Xpf.Docking.Base
 {
     public class ItemEventArgs : RoutedEventArgs { public BaseLayoutItem Item { get; set; } }
-    public class ItemCancelEventArgs : ItemEventArgs { public bool Cancel { get; set; } }
-    public class DockItemDockingEventArgs : ItemCancelEventArgs { }
     public class DockItemClosedEventArgs : ItemEventArgs { }
-    public class DockItemActivatedEventArgs : ItemEventArgs { }
     public class SelectedItemChangedEventArgs : ItemEventArgs { }
 }
 

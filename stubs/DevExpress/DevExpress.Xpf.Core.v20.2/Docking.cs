@@ -41,8 +41,9 @@ namespace DevExpress.Xpf.Docking
     {
         public LayoutGroup LayoutRoot { get; set; }
         public IDockController DockController { get; } = new Controller();
+        public ClosedPanelsBarVisibility ClosedPanelsBarVisibility { get; set; }
         public BaseLayoutItem ActiveDockItem { get; set; }
-        public event EventHandler<ItemCancelEventArgs> DockItemStartDocking, DockItemClosing;
+        public event EventHandler<ItemCancelEventArgs> DockItemStartDocking, DockItemClosing, DockItemActivating, LayoutItemActivating;
         public event EventHandler<DockItemDockingEventArgs> DockItemDocking;
         public event EventHandler<DockItemClosedEventArgs> DockItemClosed;
         public event EventHandler<ItemEventArgs> DockItemRestored;
