@@ -99,6 +99,7 @@ namespace DevExpress.DataAccess
         public string Base64 { get; set; }
         public XElement SaveToXml() => new XElement(GetType().Name);
         public void LoadFromXml(XElement element) { }
+        public void Fill(IEnumerable<DevExpress.Data.IParameter> sourceParameters) { }
         public void Dispose() { }
     }
 

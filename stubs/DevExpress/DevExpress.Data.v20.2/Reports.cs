@@ -133,7 +133,7 @@ namespace DevExpress.XtraScheduler
 namespace DevExpress.Spreadsheet
 {
     public enum DocumentFormat { Undefined, Xlsx, Xls, Csv }
-    public interface IWorkbook { }
+    public interface IWorkbook { WorksheetCollection Worksheets { get; } }
 }
 
 namespace DevExpress.XtraSpreadsheet.Model { internal static class NamespaceAnchor { } }

@@ -22,17 +22,19 @@ namespace DevExpress.Xpf.Bars
 
     public class BarButtonItem : BarItem { }
     public class BarCheckItem : BarItem { public bool? IsChecked { get; set; } }
-    public class BarSplitButtonItem : BarItem { public object PopupControl { get; set; } }
+    public class BarSplitButtonItem : BarItem { public object PopupControl { get; set; } public bool ActAsDropDown { get; set; } }
 
     [ContentProperty("Items")]
     public class PopupMenu : FrameworkContentElement
     {
         public Collection<object> Items { get; } = new Collection<object>();
         public event EventHandler Opened;
+        public event System.ComponentModel.CancelEventHandler Opening;
     }
 
     public class BarManager : ContentControl
     {
+        public Collection<BarItem> Items { get; } = new Collection<BarItem>();
         public static readonly DependencyProperty DXContextMenuProperty = DependencyProperty.RegisterAttached("DXContextMenu", typeof(PopupMenu), typeof(BarManager));
         public static PopupMenu GetDXContextMenu(DependencyObject d) => (PopupMenu)d.GetValue(DXContextMenuProperty);
         public static void SetDXContextMenu(DependencyObject d, PopupMenu value) => d.SetValue(DXContextMenuProperty, value);

@@ -8,6 +8,7 @@ namespace DevExpress.Xpf.Core
     public class DXWindow : Window
     {
         protected virtual void OnClose() { }
+        public string WindowSizing { get; set; }
     }
     public class SimpleButton : Button { }
 }

@@ -14,7 +14,7 @@ namespace DevExpress.Xpf.Docking
         public bool Closed { get; set; }
     }
 
-    public class LayoutPanel : BaseLayoutItem { }
+    public class LayoutPanel : BaseLayoutItem { public bool ShowCaption { get; set; } = true; }
 
     [ContentProperty("Items")]
     public class LayoutGroup : BaseLayoutItem
@@ -34,6 +34,9 @@ namespace DevExpress.Xpf.Docking
     {
         public LayoutGroup LayoutRoot { get; set; }
         public IDockController DockController { get; } = new Controller();
+        public event Base.ItemCancelEventHandler DockItemStartDocking, DockItemClosing;
+        public event Base.DockItemDockingEventHandler DockItemDocking;
+        public void Activate(BaseLayoutItem item) { }
 
         class Controller : IDockController
         {

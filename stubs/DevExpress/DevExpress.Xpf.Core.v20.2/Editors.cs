@@ -5,13 +5,20 @@ using System.Windows.Controls.Primitives;
 
 namespace DevExpress.Xpf.Editors
 {
-    public class TextEdit : TextBox
+    // BaseEdit is a class in DevExpress; here the editors, built on the WPF controls, share it as an interface.
+    public interface BaseEdit { object EditValue { get; set; } object Tag { get; set; } }
+
+    public class TextEdit : TextBox, BaseEdit
     {
+        public object EditValue { get => GetValue(EditValueProperty); set => SetValue(EditValueProperty, value); }
+        public MaskType MaskType { get; set; }
+        public string Mask { get; set; }
+        public bool MaskIgnoreBlank { get; set; }
         public static readonly DependencyProperty EditValueProperty = DependencyProperty.Register("EditValue", typeof(object), typeof(TextEdit));
         public static readonly DependencyProperty IsPrintingModeProperty = DependencyProperty.Register("IsPrintingMode", typeof(bool), typeof(TextEdit));
     }
 
-    public class CheckEdit : CheckBox
+    public class CheckEdit : CheckBox, BaseEdit
     {
         public object EditValue { get => IsChecked; set => IsChecked = (bool?)value; }
     }
