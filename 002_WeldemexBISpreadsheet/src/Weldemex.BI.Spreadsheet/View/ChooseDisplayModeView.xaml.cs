@@ -62,8 +62,9 @@ namespace Weldemex.BI.Spreadsheet.View
                 {
                     string startingCell = tbKom.EditValue?.ToString();
                     if (string.IsNullOrWhiteSpace(startingCell)) startingCell = "A1";
-                    string newSheet = ((lbUm.SelectedItem as ListBoxEditItem).Content).ToString().ToUpper();
+                    string newSheet = ((lbUm.SelectedItem as ListBoxEditItem).Tag).ToString().ToUpper();
                     this.StartingCell = startingCell;
+                    this.viewModel.SelectObject((lbwd.SelectedItem as ListBoxEditItem)?.Tag?.ToString());
                     this.XLObjectType = this.viewModel.XLObjectType;
                     this.NewSheet = newSheet.Contains("NOWY");
                     this.DialogResult = true;

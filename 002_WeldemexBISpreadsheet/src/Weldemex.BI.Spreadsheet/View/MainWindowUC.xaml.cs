@@ -73,6 +73,9 @@ namespace Weldemex.BI.Spreadsheet.View
             this.DataContext = this.viewModel;
             viewModel.AddToCurrentSheetStartRangeAction += new Action<string, SpreadheetDataSource, bool, bool>(ViewModel_AddToCurrentSheetStartRangeAction);
             this.Loaded += MainWindow_Loaded1;
+            // główne okno wywołuje Open przed pokazaniem zakładki
+            MainWindow_Loaded1(this, null);
+            viewModel.OpenInView = Spreadsheet.Open;
         }
 
 

@@ -6,6 +6,7 @@ using Weldemex.BI.Data.Model;
 using DevExpress.Spreadsheet;
 using Weldemex.BI.Data;
 using Weldemex.BI.Framework;
+using Weldemex.BI.Spreadsheet.Converter;
 
 namespace Weldemex.BI.Spreadsheet.ViewModel {
     internal class ChooseDisplayModeViewModel : ViewModelInternal {
@@ -16,6 +17,14 @@ namespace Weldemex.BI.Spreadsheet.ViewModel {
 
         public ChooseDisplayModeViewModel(Action<bool> close) : base(close) {
 
+        }
+
+        /// <summary>
+        /// Ustawia typ obiektu według znacznika (Tag) pozycji wybranej na liście lbwd: opisu lub nazwy XLObjectType.
+        /// </summary>
+        public void SelectObject(string tag) {
+            if (!string.IsNullOrEmpty(tag))
+                XLObjectType = (XLObjectType)EnumEx.GetValueFromDescription(tag, typeof(XLObjectType));
         }
     }
 }

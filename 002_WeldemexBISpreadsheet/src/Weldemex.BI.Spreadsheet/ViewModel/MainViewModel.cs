@@ -9,6 +9,7 @@ using DevExpress.XtraSpreadsheet.Services.Implementation;
 using Microsoft.EntityFrameworkCore;
 using Weldemex.BI.Data;
 using Weldemex.BI.Data.Model;
+using Weldemex.BI.Data.Helper;
 using Weldemex.BI.Data.Service;
 using Weldemex.BI.Data.View;
 using Weldemex.BI.Framework;
@@ -18,6 +19,7 @@ using Weldemex.BI.UserControls.View;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.Common;
 using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
@@ -80,11 +82,7 @@ namespace Weldemex.BI.Spreadsheet.ViewModel
                             ShowFormulaBar = true,
                             DocumentSource = spreadsheet.Document,
                         };
-                        SpreadsheetItem.PopupMenuShowing += SpreadsheetItem_PopupMenuShowing;
-                        SpreadsheetItem.ModifiedChanged += Spreadsheet_ModifiedChanged;
-                        SpreadsheetPanel panel = new SpreadsheetPanel(SpreadsheetItem, spreadsheet.Name);
-                        Group.Items.Add(panel);
-                        DockManager.Activate(panel);
+                        OpenInView(SpreadsheetItem, spreadsheet.Name);
 
                     }, ex => { ErrorInfoView.Show(ex); });
                 }
@@ -119,6 +117,10 @@ namespace Weldemex.BI.Spreadsheet.ViewModel
         }
 
         public DevExpress.Xpf.Docking.DocumentGroup Group { get; set; }
+        /// <summary>
+        /// Otwiera arkusz w nowej zakładce widoku (SpreadsheetUC.Open).
+        /// </summary>
+        public Action<SmSpreadsheetControl, string> OpenInView { get; set; }
         public SmSpreadsheetControl SpreadsheetItem
         {
             get { return GetProperty(() => SpreadsheetItem); }
@@ -297,6 +299,7 @@ namespace Weldemex.BI.Spreadsheet.ViewModel
                     }
                     foreach (var item in SpreadsheetItem.Spreadsheet.DataSources.Where(x => x.Id == 0))
                     {
+                        item.SetParamData();
                         item.DataSource = null;
                         sp.DataSources.Add(item);
                     }
@@ -365,6 +368,7 @@ namespace Weldemex.BI.Spreadsheet.ViewModel
         [Command]
         public void RefreshAll()
         {
+            Refresh();
         }
 
         public bool CanRefreshAll()
@@ -678,9 +682,10 @@ namespace Weldemex.BI.Spreadsheet.ViewModel
                 if (view.DataSourceViewModel.DialogResult && view.DataSourceViewModel.DataSource != null)
                 {
                     SpreadheetDataSource dataSource = new SpreadheetDataSource(view.DataSourceViewModel.DataSource, null, XLObjectType.Table);
-                    var displayView = new ChooseDisplayModeView(null, this.SpreadsheetItem == null ? "A1" : this.SpreadsheetItem.ActiveCell.GetReferenceA1());
+                    var displayView = new ChooseDisplayModeView(view.DataSourceViewModel.DataSource, this.SpreadsheetItem == null ? "A1" : this.SpreadsheetItem.ActiveCell.GetReferenceA1());
                     if (displayView.ShowDialog() == true)
                     {
+                        dataSource.XLObjectType = displayView.XLObjectType;
                         ShowWaitingRings.Show(() =>
                         {
                             RaiseAddToCurrentSheetStartRangeAction(displayView.StartingCell, dataSource, displayView.NewSheet, this.SpreadsheetItem == null);
@@ -711,6 +716,58 @@ namespace Weldemex.BI.Spreadsheet.ViewModel
         {
             return SpreadsheetItem?.Spreadsheet?.Id > 0;
         }
+
+        #region Pasek stanu
+        public string NazwaSystemu => LocalInfo.ApplicationExeName;
+
+        public string NazwaBazy
+        {
+            get
+            {
+                var builder = new DbConnectionStringBuilder { ConnectionString = LocalInfo.ConnStrDBMS };
+                return builder.TryGetValue("Database", out object name) || builder.TryGetValue("Initial Catalog", out name) || builder.TryGetValue("Data Source", out name)
+                    ? Path.GetFileNameWithoutExtension(name.ToString()) : null;
+            }
+        }
+
+        public object Osoba => new { Name = PermissionService.CurentUserName };
+
+        public string SumValue { get { return GetProperty(() => SumValue); } set { SetProperty(() => SumValue, value); } }
+        public string CountValue { get { return GetProperty(() => CountValue); } set { SetProperty(() => CountValue, value); } }
+        public string AverageValue { get { return GetProperty(() => AverageValue); } set { SetProperty(() => AverageValue, value); } }
+        public string MinValue { get { return GetProperty(() => MinValue); } set { SetProperty(() => MinValue, value); } }
+        public string MaxValue { get { return GetProperty(() => MaxValue); } set { SetProperty(() => MaxValue, value); } }
+        public string NumericalValuesValue { get { return GetProperty(() => NumericalValuesValue); } set { SetProperty(() => NumericalValuesValue, value); } }
+        public string StrefaKomorki { get { return GetProperty(() => StrefaKomorki); } set { SetProperty(() => StrefaKomorki, value); } }
+
+        /// <summary>
+        /// Odświeża pasek stanu według zaznaczenia w bieżącym arkuszu.
+        /// </summary>
+        internal void UpdateStatusBar()
+        {
+            CellRange selection = SpreadsheetItem?.Selection;
+            SetStatusBar(selection?.GetReferenceA1(), selection?.ExistingCells.Select(x => x.Value.IsEmpty ? null : x.Value.IsNumeric ? x.Value.NumericValue : (object)x.Value));
+        }
+
+        /// <summary>
+        /// Pasek stanu dla zaznaczenia: strefa komórek, licznik niepustych komórek oraz suma, średnia, minimum, maksimum i licznik wartości liczbowych.
+        /// </summary>
+        /// <param name="range">Adres zaznaczenia.</param>
+        /// <param name="values">Wartości komórek: liczby jako double, puste jako null.</param>
+        public void SetStatusBar(string range, IEnumerable<object> values)
+        {
+            List<object> cells = values?.Where(x => x != null).ToList() ?? new List<object>();
+            List<double> numbers = cells.OfType<double>().ToList();
+            bool any = numbers.Count > 0;
+            StrefaKomorki = range;
+            CountValue = cells.Count > 0 ? $"Licznik: {cells.Count}" : null;
+            NumericalValuesValue = any ? $"Licznik liczb: {numbers.Count}" : null;
+            SumValue = any ? $"Suma: {numbers.Sum():#,##0.##}" : null;
+            AverageValue = any ? $"Średnia: {numbers.Average():#,##0.##}" : null;
+            MinValue = any ? $"Min: {numbers.Min():#,##0.##}" : null;
+            MaxValue = any ? $"Maks: {numbers.Max():#,##0.##}" : null;
+        }
+        #endregion
     }
 
 }

@@ -165,7 +165,7 @@ namespace Weldemex.BI.Spreadsheet.View
         {
             foreach (var child in parameterGroup.Children)
             {
-                if(child is LayoutItem {Content: DevExpress.Xpf.Editors.TextEdit editor} && editor.Tag != null) 
+                if(child is LayoutItem {Content: DevExpress.Xpf.Editors.BaseEdit editor} && editor.Tag != null) 
                 {
                     IParameter parameter = spreadsheetDataSource.Parameters.FirstOrDefault(x => x.Name == editor.Tag.ToString());
                     parameter.Value = editor.EditValue;

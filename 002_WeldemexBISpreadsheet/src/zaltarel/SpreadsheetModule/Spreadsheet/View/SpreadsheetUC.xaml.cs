@@ -63,6 +63,7 @@ namespace Weldemex.BI.Spreadsheet.View
         {
             if (DataContext is MainViewModel)
                 (DataContext as MainViewModel).SpreadsheetItem = e.NewValue as SmSpreadsheetControl;
+            (DataContext as MainViewModel)?.UpdateStatusBar();
 
 
         }
@@ -131,10 +132,11 @@ namespace Weldemex.BI.Spreadsheet.View
 
         }
 
-        private void Open(SmSpreadsheetControl spreadsheetItem, string title)
+        internal void Open(SmSpreadsheetControl spreadsheetItem, string title)
         {
             spreadsheetItem.PopupMenuShowing += SpreadsheetItem_PopupMenuShowing;
             spreadsheetItem.ModifiedChanged += Spreadsheet_ModifiedChanged;
+            spreadsheetItem.SelectionChanged += (s, e) => (DataContext as MainViewModel)?.UpdateStatusBar();
             SpreadsheetPanel sp = new SpreadsheetPanel(spreadsheetItem, title);
             group.Items.Add(sp);
             dockManager.Activate(sp);
