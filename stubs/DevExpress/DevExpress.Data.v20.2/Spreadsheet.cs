@@ -6,7 +6,7 @@ using DevExpress.Spreadsheet.Charts;
 
 namespace DevExpress.Spreadsheet
 {
-    public interface CellRange : IEnumerable<Cell>
+    public interface CellRange
     {
         Worksheet Worksheet { get; }
         int ColumnIndex { get; }
@@ -34,7 +34,7 @@ namespace DevExpress.Spreadsheet
     }
     public interface CellCollection { Cell this[string reference] { get; } }
 
-    public enum WorksheetVisibilityType { Visible, Hidden, VeryHidden }
+    public enum WorksheetVisibilityType { Visible, Hidden }
 
     public interface Worksheet
     {
@@ -109,9 +109,9 @@ namespace DevExpress.Spreadsheet
     public interface PivotTableCollection : IEnumerable<PivotTable> { PivotTable Add(CellRange sourceRange, CellRange location, string name); }
 
     public enum FilterType { None, Values, Top10, CustomFilter, FilterCriteria, DynamicFilter }
-    public enum Top10Type { Top10Items, Bottom10Items, Top10Percent, Bottom10Percent }
-    public enum FilterComparisonOperator { Equal, NotEqual, GreaterThan, GreaterThanOrEqual, LessThan, LessThanOrEqual }
-    public enum DynamicFilterType { None, AboveAverage, BelowAverage }
+    public enum Top10Type { }
+    public enum FilterComparisonOperator { }
+    public enum DynamicFilterType { }
 
     public class FilterValue { }
     public class DateGrouping { }
@@ -153,7 +153,7 @@ namespace DevExpress.Spreadsheet
 
 namespace DevExpress.Spreadsheet.Charts
 {
-    public enum ChartType { ColumnClustered, ColumnStacked, ColumnFullStacked }
+    public enum ChartType { ColumnFullStacked }
 
     public interface Chart
     {

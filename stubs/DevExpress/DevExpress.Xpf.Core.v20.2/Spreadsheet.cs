@@ -110,7 +110,7 @@ namespace DevExpress.Xpf.LayoutControl
 
 namespace DevExpress.Xpf.Editors
 {
-    public enum MaskType { None, Simple, Regular, RegEx, Numeric, DateTime }
+    public enum MaskType { None, RegEx, Numeric, DateTime }
 
     public class DateEdit : TextEdit { public bool AllowNullInput { get; set; } }
 }

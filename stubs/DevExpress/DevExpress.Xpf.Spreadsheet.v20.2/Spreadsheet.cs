@@ -15,7 +15,7 @@ namespace DevExpress.Xpf.Spreadsheet
     public class ExportOptions { public CsvExportOptions Csv { get; } = new CsvExportOptions(); }
     public class SpreadsheetOptions { public ExportOptions Export { get; } = new ExportOptions(); }
 
-    public enum SpreadsheetMenuType { Cell, Row, Column, Chart, Picture, Drawing, Paste, PivotTable, PivotTableOptions }
+    public enum SpreadsheetMenuType { Cell, Row, Chart, Picture, Drawing, Paste, PivotTable, PivotTableOptions }
 
     // The commands the ribbon's items bind to by name.
     public class SpreadsheetUICommand { }
