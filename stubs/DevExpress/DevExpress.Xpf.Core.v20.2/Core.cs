@@ -34,6 +34,7 @@ namespace DevExpress.Xpf.Printing
     public class DocumentPreviewControl : Control
     {
         public object DocumentSource { get; set; }
+        public void Print() { }
     }
 }
 

@@ -2,13 +2,11 @@
 // the spreadsheet module (002) uses; they do nothing.
 using System;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Docking;
-using DevExpress.Xpf.Docking.Base;
 
 namespace DevExpress.Xpf.Bars
 {
@@ -68,32 +66,15 @@ namespace DevExpress.Xpf.Office.UI
     public class BarSplitButtonColorEditItem : BarSplitButtonEditItem { }
 }
 
-namespace DevExpress.Xpf.Docking
-{
-    public class DocumentPanel : LayoutPanel { }
-
-    public class DocumentGroup : LayoutGroup
-    {
-        public BaseLayoutItem SelectedItem { get; set; }
-        public event SelectedItemChangedEventHandler SelectedItemChanged;
-        public bool Remove(BaseLayoutItem item) => Items.Remove(item);
-    }
-}
-
 namespace DevExpress.Xpf.Docking.Base
 {
     public delegate void SelectedItemChangedEventHandler(object sender, SelectedItemChangedEventArgs e);
-    public delegate void ItemCancelEventHandler(object sender, ItemCancelEventArgs e);
-    public delegate void DockItemDockingEventHandler(object sender, DockItemDockingEventArgs e);
 
     public class SelectedItemChangedEventArgs : EventArgs
     {
         public BaseLayoutItem Item { get; set; }
         public BaseLayoutItem OldItem { get; set; }
     }
-
-    public class ItemCancelEventArgs : CancelEventArgs { public BaseLayoutItem Item { get; set; } }
-    public class DockItemDockingEventArgs : ItemCancelEventArgs { }
 }
 
 namespace DevExpress.Xpf.LayoutControl
