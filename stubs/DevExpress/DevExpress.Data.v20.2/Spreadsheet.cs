@@ -1,6 +1,5 @@
 // Stand-in for the DevExpress Spreadsheet API v20.2 (DevExpress.Spreadsheet, not served here): the types and members the
 // spreadsheet module (002) uses. The document model is interfaces, as in DevExpress; nothing here computes anything.
-using System;
 using System.Collections.Generic;
 using DevExpress.Spreadsheet.Charts;
 
