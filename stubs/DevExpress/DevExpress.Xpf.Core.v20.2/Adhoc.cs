@@ -1,4 +1,4 @@
-// Stand-in for DevExpress WPF v20.2 (not served here): Core, Bars, Ribbon, Docking, Grid, Editors and LayoutControl types the ad-hoc analyses (011) use; they do nothing.
+// Stand-in for DevExpress WPF v20.2 (not served here): Core, Bars, Ribbon, Docking, Grid and Editors types the ad-hoc analyses (011) use; they do nothing.
 using System;
 using System.Collections.ObjectModel;
 using System.Windows;
@@ -42,7 +42,7 @@ namespace DevExpress.Xpf.Core
 
     public static class FloatingContainer
     {
-        public static void ShowDialogContent(FrameworkElement content, FrameworkElement owner, Size size, FloatingContainerParameters parameters) { }
+        public static void ShowDialogContent(FrameworkElement content, object owner, Size size, FloatingContainerParameters parameters) { }
     }
 }
 
@@ -52,24 +52,12 @@ namespace DevExpress.Xpf.Docking.VisualElements { internal static class Namespac
 
 namespace DevExpress.Xpf.Bars
 {
-    [ContentProperty("Items")]
-    public class BarSubItem : BarItem { public Collection<object> Items { get; } = new Collection<object>(); }
     public class BarItemLinkSeparator : FrameworkContentElement { }
-    public class BarStaticItem : BarItem { }
-
-    public class BarEditItem : BarItem
-    {
-        public static readonly DependencyProperty EditValueProperty = DependencyProperty.Register("EditValue", typeof(object), typeof(BarEditItem));
-        public object EditValue { get => GetValue(EditValueProperty); set => SetValue(EditValueProperty, value); }
-        public DevExpress.Xpf.Editors.Settings.BaseEditSettings EditSettings { get; set; }
-        public event EditValueChangedEventHandler EditValueChanged;
-    }
 }
 
 namespace DevExpress.Xpf.Ribbon
 {
     public class RibbonCaptionButtonClickEventArgs : RoutedEventArgs { }
-    public class RibbonStatusBarControl : Control { public Collection<object> LeftItems { get; } = new Collection<object>(); }
 }
 
 namespace DevExpress.Xpf.Docking
@@ -81,7 +69,6 @@ namespace DevExpress.Xpf.Docking.Base
 {
     public class ItemEventArgs : RoutedEventArgs { public BaseLayoutItem Item { get; set; } }
     public class DockItemClosedEventArgs : ItemEventArgs { }
-    public class SelectedItemChangedEventArgs : ItemEventArgs { }
 }
 
 namespace DevExpress.Xpf.Grid
@@ -105,8 +92,6 @@ namespace DevExpress.Xpf.Editors.ExpressionEditor
 
 namespace DevExpress.Xpf.Editors
 {
-    public enum MaskType { None, Numeric, DateTime, RegEx }
-
     public class EditValueChangedEventArgs : RoutedEventArgs
     {
         public object OldValue { get; set; }
@@ -115,18 +100,6 @@ namespace DevExpress.Xpf.Editors
     public delegate void EditValueChangedEventHandler(object sender, EditValueChangedEventArgs e);
     public class EditValueChangingEventArgs : EditValueChangedEventArgs { public bool IsCancel { get; set; } }
 
-    public class BaseEdit : Control
-    {
-        public static readonly DependencyProperty EditValueProperty = DependencyProperty.Register("EditValue", typeof(object), typeof(BaseEdit));
-        public object EditValue { get => GetValue(EditValueProperty); set => SetValue(EditValueProperty, value); }
-    }
-
-    public class DateEdit : BaseEdit
-    {
-        public bool AllowNullInput { get; set; }
-        public MaskType MaskType { get; set; }
-    }
-
     public class ButtonInfo : FrameworkContentElement
     {
         public static readonly DependencyProperty CommandProperty = DependencyProperty.Register("Command", typeof(ICommand), typeof(ButtonInfo));
@@ -134,7 +107,7 @@ namespace DevExpress.Xpf.Editors
         public object Content { get; set; }
     }
 
-    public class ButtonEdit : BaseEdit
+    public class ButtonEdit : TextEdit
     {
         public bool AllowDefaultButton { get; set; } = true;
         public Collection<ButtonInfo> Buttons { get; } = new Collection<ButtonInfo>();
@@ -156,17 +129,5 @@ namespace DevExpress.Xpf.Editors.Settings
     {
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(object), typeof(ComboBoxEditSettings));
         public object ItemsSource { get => GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
-    }
-}
-
-namespace DevExpress.Xpf.LayoutControl
-{
-    public class LayoutGroup : StackPanel { }
-    public class LayoutControl : LayoutGroup { }
-
-    public class LayoutItem : ContentControl
-    {
-        public object Label { get; set; }
-        public bool AddColonToLabel { get; set; }
     }
 }

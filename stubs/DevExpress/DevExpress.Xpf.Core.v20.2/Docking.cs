@@ -18,7 +18,7 @@ namespace DevExpress.Xpf.Docking
         public bool Closed { get; set; }
     }
 
-    public class LayoutPanel : BaseLayoutItem { }
+    public class LayoutPanel : BaseLayoutItem { public bool ShowCaption { get; set; } = true; }
 
     [ContentProperty("Items")]
     public class LayoutGroup : BaseLayoutItem
@@ -48,6 +48,7 @@ namespace DevExpress.Xpf.Docking
         public event EventHandler<DockItemClosedEventArgs> DockItemClosed;
         public event EventHandler<ItemEventArgs> DockItemRestored;
         public event EventHandler<DockItemActivatedEventArgs> DockItemActivated;
+        public void Activate(BaseLayoutItem item) { }
         public void BeginUpdate() { }
         public void EndUpdate() { }
         public void SaveLayoutToXml(string path) { }

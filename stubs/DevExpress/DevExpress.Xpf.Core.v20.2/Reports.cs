@@ -140,7 +140,7 @@ namespace DevExpress.Xpf.Docking
     {
         public BaseLayoutItem SelectedItem { get; set; }
         public int SelectedTabIndex { get; set; }
-        public event EventHandler<DevExpress.Xpf.Docking.Base.SelectedItemChangedEventArgs> SelectedItemChanged;
+        public event Base.SelectedItemChangedEventHandler SelectedItemChanged;
     }
 }
 
