@@ -10,7 +10,12 @@ using DevExpress.Xpf.Editors;
 
 namespace DevExpress.Xpf.Core
 {
-    public class Theme { }
+    public class Theme
+    {
+        public Theme(string name) { }
+        public string AssemblyName { get; set; }
+        public static void RegisterTheme(Theme theme) { }
+    }
     public static class ThemeManager { public static Theme GetTheme(DependencyObject d) => null; }
     public class LoadingDecorator : ContentControl { public bool IsSplashScreenShown { get; set; } }
     public interface IColumnChooser { }

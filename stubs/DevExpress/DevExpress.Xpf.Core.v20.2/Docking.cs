@@ -16,9 +16,10 @@ namespace DevExpress.Xpf.Docking
         public bool IsClosed => Closed;
         public bool AllowClose { get; set; } = true;
         public bool Closed { get; set; }
+        public object ControlBoxContent { get; set; }
     }
 
-    public class LayoutPanel : BaseLayoutItem { public bool ShowCaption { get; set; } = true; }
+    public class LayoutPanel : BaseLayoutItem { public bool ShowCaption { get; set; } = true; public bool ShowPinButton { get; set; } = true; }
 
     [ContentProperty("Items")]
     public class LayoutGroup : BaseLayoutItem
@@ -32,7 +33,7 @@ namespace DevExpress.Xpf.Docking
     public interface IDockController
     {
         bool Close(BaseLayoutItem item);
-        void Restore(BaseLayoutItem item);
+        bool Restore(BaseLayoutItem item);
         bool Activate(BaseLayoutItem item);
     }
 
@@ -59,7 +60,7 @@ namespace DevExpress.Xpf.Docking
         class Controller : IDockController
         {
             public bool Close(BaseLayoutItem item) => item.Closed = true;
-            public void Restore(BaseLayoutItem item) => item.Closed = false;
+            public bool Restore(BaseLayoutItem item) => !(item.Closed = false);
             public bool Activate(BaseLayoutItem item) => false;
         }
     }
@@ -72,6 +73,9 @@ namespace DevExpress.Xpf.Core
     public class WorkspaceManager : IWorkspaceManager
     {
         public static IWorkspaceManager GetWorkspaceManager(DependencyObject target) => new WorkspaceManager();
+        public static readonly DependencyProperty IsEnabledProperty = DependencyProperty.RegisterAttached("IsEnabled", typeof(bool), typeof(WorkspaceManager));
+        public static bool GetIsEnabled(DependencyObject d) => (bool)d.GetValue(IsEnabledProperty);
+        public static void SetIsEnabled(DependencyObject d, bool value) => d.SetValue(IsEnabledProperty, value);
         public void CaptureWorkspace(string name) { }
         public void ApplyWorkspace(string name) { }
         public void SaveWorkspace(string name, object target) { }

@@ -14,6 +14,7 @@ namespace DevExpress.Xpf.Editors
         public MaskType MaskType { get; set; }
         public string Mask { get; set; }
         public bool MaskIgnoreBlank { get; set; }
+        public string NullText { get; set; }
         public static readonly DependencyProperty EditValueProperty = DependencyProperty.Register("EditValue", typeof(object), typeof(TextEdit));
         public static readonly DependencyProperty IsPrintingModeProperty = DependencyProperty.Register("IsPrintingMode", typeof(bool), typeof(TextEdit));
     }
@@ -28,6 +29,8 @@ namespace DevExpress.Xpf.Editors
         public string DisplayMember { get => DisplayMemberPath; set => DisplayMemberPath = value; }
         public bool IsTextEditable { get => IsEditable; set => IsEditable = value; }
         public string ValueMember { get => SelectedValuePath; set => SelectedValuePath = value; }
+        public object EditValue { get => GetValue(EditValueProperty); set => SetValue(EditValueProperty, value); }
+        public static readonly DependencyProperty EditValueProperty = DependencyProperty.Register("EditValue", typeof(object), typeof(ComboBoxEdit));
         public event EditValueChangedEventHandler EditValueChanged;
     }
 

@@ -76,6 +76,7 @@ namespace DevExpress.Xpf.Grid
     {
         public DataViewBase View { get; set; }
         public AutoGenerateColumnsMode AutoGenerateColumns { get; set; }
+        public event EventHandler<CustomColumnDisplayTextEventArgs> CustomColumnDisplayText;
     }
 
     public class TreeListControl : DataControlBase

@@ -34,11 +34,11 @@ namespace Weldemex.BI.ViewModel
             Uri forgottenPasswordUri;
             if (string.IsNullOrEmpty(ServerApp))
                 ErrorInfoView.Show("Wprować adres serwera.");
-            else if (!Uri.TryCreate(ServerApp + "Identity/Account/ForgottenPassword", UriKind.Absolute, out forgottenPasswordUri)
+            else if (!Uri.TryCreate(ServerApp + "Identity/Account/ForgotPassword", UriKind.Absolute, out forgottenPasswordUri)
                 || (forgottenPasswordUri.Scheme != Uri.UriSchemeHttp && forgottenPasswordUri.Scheme != Uri.UriSchemeHttps))
                 ErrorInfoView.Show("Wprować adres serwera.");
             else
-                Process.Start(forgottenPasswordUri.AbsoluteUri);
+                Process.Start(new ProcessStartInfo(forgottenPasswordUri.AbsoluteUri) { UseShellExecute = true });
         }
 
         [Command]

@@ -62,6 +62,13 @@ namespace Weldemex.BI.Data.Helper
 
         public static string GetPassword() => password;
 
+        /// <summary> Użytkownik logowania (bez zapisu do pliku; SaveUser zapamiętuje go po zalogowaniu). </summary>
+        public static void SetUser(string user, string password)
+        {
+            LocalInfo.user = user;
+            LocalInfo.password = password;
+        }
+
         /// <summary>
         /// Zapamiętuje użytkownika w programie; do pliku tylko gdy remember, w przeciwnym razie usuwa go z pliku.
         /// </summary>
