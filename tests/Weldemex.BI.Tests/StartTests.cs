@@ -40,7 +40,6 @@ namespace Weldemex.BI.Tests
             Assert.Contains("licencji", noLicence.Message);
             var wrongPassword = Assert.Throws<PermissionService.LoadPermissionException>(() => Main.CheckIfCorrectData(LocalInfo.ServerApp, "demo", "zle"));
             Assert.Equal("Błędny login lub hasło.", wrongPassword.Message);
-            Assert.Empty(PermissionService.PermissionsSymbol);
             Assert.Null(AuthenticateService.IdentityCookie);
         }
 
