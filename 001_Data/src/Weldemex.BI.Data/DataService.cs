@@ -790,10 +790,12 @@ namespace Weldemex.BI.Data
             if (PermissionService.IsAdmin())
                 notifications = db.Notifications
                 .Include(n => n.Attachments)
+                .Include(n => n.Users)
                 .Include(n => n.DispatchHistory).ToList();
             else
                 notifications = db.Notifications
                     .Include(n => n.Attachments)
+                    .Include(n => n.Users)
                     .Include(n => n.DispatchHistory)
                     .Include(n => n.NotificationUsers)
                     .Include(n => n.NotificationTeams)

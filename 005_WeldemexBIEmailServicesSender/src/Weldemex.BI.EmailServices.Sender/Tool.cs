@@ -155,7 +155,7 @@ namespace Weldemex.BI.EmailServices
                 }
                 else throw new Exception($@"Brak szablonu wiadomości w określonej lokalizacji: {Path.GetFullPath("mail-template/emailTemplate.html")}");
 
-                var client = new SendGridClient(EmailServicesConfig.ApiKey);
+                var client = new SendGridClient(EmailServicesConfig.ApiKey, EmailServicesConfig.SendGridHost);
                 var message = mail.GetSendGridMessage(originalBody);
                 var imagesFolder = Path.Combine(EmailServicesConfig.AppPath, "mail-template");
 

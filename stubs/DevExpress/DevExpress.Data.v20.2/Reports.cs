@@ -1,4 +1,5 @@
-// Stand-in for DevExpress Reporting, Printing, XPO, Scheduler and Spreadsheet API v20.2 (not served here): types and members the project uses; they do nothing.
+// Stand-in for DevExpress Reporting, Printing, XPO, Scheduler and Spreadsheet API v20.2 (not served here): types and members the project uses; they do nothing,
+// except XtraReport's exports, which write the report's stored layout (no rendering).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,17 +23,19 @@ namespace DevExpress.XtraReports.UI
     {
         public object DataSource { get; set; }
         public string DataMember { get; set; }
+        // Nothing is rendered: a report keeps the layout it was loaded from, and every export writes that layout to the file.
+        private byte[] layout = new byte[0];
         public void SaveLayoutToXml(Stream stream) { }
-        public void LoadLayoutFromXml(Stream stream, bool loadState) { }
+        public void LoadLayoutFromXml(Stream stream, bool loadState) { var copy = new MemoryStream(); stream.CopyTo(copy); layout = copy.ToArray(); }
         public void CreateDocument(bool buildPagesInBackground) { }
-        public static XtraReport FromXmlStream(Stream stream, bool loadState) => new XtraReport();
+        public static XtraReport FromXmlStream(Stream stream, bool loadState) { var report = new XtraReport(); report.LoadLayoutFromXml(stream, loadState); return report; }
         public List<object> ComponentStorage { get; } = new List<object>();
-        public void ExportToXls(string path) { }
-        public void ExportToXlsx(string path) { }
-        public void ExportToPdf(string path) { }
-        public void ExportToCsv(string path) { }
-        public void ExportToHtml(string path) { }
-        public void ExportToImage(string path) { }
+        public void ExportToXls(string path) => File.WriteAllBytes(path, layout);
+        public void ExportToXlsx(string path) => File.WriteAllBytes(path, layout);
+        public void ExportToPdf(string path) => File.WriteAllBytes(path, layout);
+        public void ExportToCsv(string path) => File.WriteAllBytes(path, layout);
+        public void ExportToHtml(string path) => File.WriteAllBytes(path, layout);
+        public void ExportToImage(string path) => File.WriteAllBytes(path, layout);
         public void Dispose() { }
     }
 }

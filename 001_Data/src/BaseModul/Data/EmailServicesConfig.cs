@@ -50,5 +50,41 @@ namespace Weldemex.BI.Data
                 return File.ReadString(configSection,"SendGridApiKey","");
             }
         }
+
+        /// <summary> Adres serwera SendGrid; pusty = serwer SendGrid w internecie. </summary>
+        public static string SendGridHost
+        {
+            get
+            {
+                var host = File.ReadString(configSection, "SendGridHost", "");
+                return host == "" ? null : host;
+            }
+        }
+
+        /// <summary> Adres nadawcy powiadomień. </summary>
+        public static string SenderAddress
+        {
+            get
+            {
+                return File.ReadString(configSection, "SenderAddress", "");
+            }
+        }
+
+        /// <summary> Połączenie z bazą powiadomień (SQL Server, w wersji demo SQLite). </summary>
+        public static string ConnectionString
+        {
+            get
+            {
+                return File.ReadString(configSection, "ConnectionString", "");
+            }
+        }
+
+        public static bool Demo
+        {
+            get
+            {
+                return bool.TryParse(File.ReadString(configSection, "Demo", ""), out bool demo) && demo;
+            }
+        }
     }
 }

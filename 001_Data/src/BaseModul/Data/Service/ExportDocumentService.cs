@@ -18,7 +18,7 @@ namespace Weldemex.BI.Data
     {
         // Export printable control to file
 
-        public static bool ExportPrintableControl(IPrintableControl control, string documentName, string format)
+        public static bool ExportPrintableControl(IPrintableControl control, string documentName, string format, string path = null)
         {
             if (control == null)
                 return false;
@@ -37,10 +37,10 @@ namespace Weldemex.BI.Data
                     case "PNG": PrintHelper.ExportToImage(control, fileName); break;
                     default: PrintHelper.ExportToXlsx(control, fileName, new XlsxExportOptions(TextExportMode.Value, true, true, true)); break;
                 }
-            });
+            }, path);
         }
 
-        public static bool ExportAdhoc(PivotGridControl PTview, string name, string format)
+        public static bool ExportAdhoc(PivotGridControl PTview, string name, string format, string path = null)
         {
             return ShowSaveFileDialog(name, format, (fileName) =>
             {
@@ -60,10 +60,10 @@ namespace Weldemex.BI.Data
                     case "PNG": PTview.ExportToImage(fileName); break;
                     default: PTview.ExportToXlsx(fileName, new XlsxExportOptions(TextExportMode.Value, true, true, true)); break;
                 }
-            });
+            }, path);
         }
 
-        public static bool ExportSpreadsheet(SpreadsheetControl spreadsheetItem, string name, string format)
+        public static bool ExportSpreadsheet(SpreadsheetControl spreadsheetItem, string name, string format, string path = null)
         {
             return ShowSaveFileDialog(name, format, (fileName) => 
             {
@@ -94,10 +94,10 @@ namespace Weldemex.BI.Data
                         spreadsheetItem.SaveDocument(fileName, DevExpress.Spreadsheet.DocumentFormat.Xlsx);
                         break;
                 }
-            });
+            }, path);
         }
  
-        public static bool ExportReport(XtraReport report, string name, string format)
+        public static bool ExportReport(XtraReport report, string name, string format, string path = null)
         {
             return ShowSaveFileDialog(name, format, (fileName) =>
             {
@@ -113,13 +113,19 @@ namespace Weldemex.BI.Data
                     case "PNG": report.ExportToImage(fileName); break;
                     default: report.ExportToXlsx(fileName); break;
                 }
-            });
+            }, path);
         }
 
-        static bool ShowSaveFileDialog(string documentName, string format, Action<string> callback)
+        static bool ShowSaveFileDialog(string documentName, string format, Action<string> callback, string path)
         {
             if (string.IsNullOrEmpty(documentName))
                 return false;
+
+            if (path != null) // eksport do wskazanego pliku, bez okna (wysyłka powiadomień)
+            {
+                callback.Invoke(path);
+                return true;
+            }
 
             var dialog = new SaveFileDialog()
             {
@@ -153,7 +159,7 @@ namespace Weldemex.BI.Data
             return true;
         }
 
-        static AttachmentDetails AttachmentFileDetails(string format)
+        public static AttachmentDetails AttachmentFileDetails(string format)
         {
             AttachmentDetails details = new AttachmentDetails();
             details.AutoFitPages = 0;
@@ -173,7 +179,7 @@ namespace Weldemex.BI.Data
             return details;
         }
 
-        struct AttachmentDetails
+        public struct AttachmentDetails
         {
             public string MediaType;
             public string FileExtension;
