@@ -116,16 +116,20 @@ namespace Weldemex.BI.Data
             }, path);
         }
 
+        // eksport do wskazanego pliku, bez okna (wysyłka powiadomień); bez ścieżki - okno zapisu
         static bool ShowSaveFileDialog(string documentName, string format, Action<string> callback, string path)
+        {
+            if (path == null || string.IsNullOrEmpty(documentName))
+                return ShowSaveFileDialog(documentName, format, callback);
+
+            callback.Invoke(path);
+            return true;
+        }
+
+        static bool ShowSaveFileDialog(string documentName, string format, Action<string> callback)
         {
             if (string.IsNullOrEmpty(documentName))
                 return false;
-
-            if (path != null) // eksport do wskazanego pliku, bez okna (wysyłka powiadomień)
-            {
-                callback.Invoke(path);
-                return true;
-            }
 
             var dialog = new SaveFileDialog()
             {
