@@ -67,6 +67,7 @@ namespace DevExpress.Xpf.Editors
     public class ListBoxEdit : ListBox, ISelectorEdit
     {
         public object EditValue { get => SelectedItem; set => SelectedItem = value; }
+        public string DisplayMember { get => DisplayMemberPath; set => DisplayMemberPath = value; }
         public CriteriaOperator FilterCriteria { get; set; }
         IEnumerable ISelectorEdit.GetPopupContentItemsSource() => null;
     }

@@ -117,6 +117,10 @@ namespace DevExpress.Xpf.Grid
     {
         public string KeyFieldName { get; set; }
         public string ParentFieldName { get; set; }
+        public string ImageFieldName { get; set; }
+        public bool ShowNodeImages { get; set; }
+        public bool AutoExpandAllNodes { get; set; }
+        public bool AllowEditing { get; set; } = true;
         public bool ShowIndicator { get; set; }
         public bool AutoWidth { get; set; }
         public bool ShowColumnHeaders { get; set; } = true;

@@ -102,7 +102,7 @@ namespace Weldemex.BI.Notifications
             SelectedNotification= DataService.CompleteNotificationToEdit(selectedNotification.Id)??new Notification() { Date=DateTime.Now };            
             if(selectedNotification.Id!=0) WindowTitle= Application.Current.FindResource("notificationEdit");
             else WindowTitle = Application.Current.FindResource("notificationNew");
-            NotificationTypesCollection = new ObservableCollection<NotificationType>(Enum.GetValues(typeof(Data.Model.NotificationType)).Cast<NotificationType>());
+            NotificationTypesCollection = new ObservableCollection<NotificationType>(Enum.GetValues(typeof(Data.Model.NotificationType)).Cast<NotificationType>().Distinct());
             UsersEmailLoc = new ObservableCollection<TreeItem>();
 
             RefreshNotificationTargets();
@@ -147,13 +147,13 @@ namespace Weldemex.BI.Notifications
         private WeekDays Mask2WeekDays(bool[] pSrc)
         {
             WeekDays r = WeekDays.None;
-            r |= (pSrc[0]) ? WeekDays.Monday : WeekDays.None;
-            r |= (pSrc[1]) ? WeekDays.Tuesday : WeekDays.None;
-            r |= (pSrc[2]) ? WeekDays.Wednesday : WeekDays.None;
-            r |= (pSrc[3]) ? WeekDays.Thursday : WeekDays.None;
-            r |= (pSrc[4]) ? WeekDays.Friday : WeekDays.None;
-            r |= (pSrc[5]) ? WeekDays.Saturday : WeekDays.None;
-            r |= (pSrc[6]) ? WeekDays.Sunday : WeekDays.None;
+            r |= (pSrc[1]) ? WeekDays.Monday : WeekDays.None;
+            r |= (pSrc[2]) ? WeekDays.Tuesday : WeekDays.None;
+            r |= (pSrc[3]) ? WeekDays.Wednesday : WeekDays.None;
+            r |= (pSrc[4]) ? WeekDays.Thursday : WeekDays.None;
+            r |= (pSrc[5]) ? WeekDays.Friday : WeekDays.None;
+            r |= (pSrc[6]) ? WeekDays.Saturday : WeekDays.None;
+            r |= (pSrc[0]) ? WeekDays.Sunday : WeekDays.None;
             return r;
         }
 
@@ -344,6 +344,7 @@ namespace Weldemex.BI.Notifications
         {
             switch (type)
             {
+                case AttachmentType.Analysis: return DocumentType.Analysis;
                 case AttachmentType.Report: return DocumentType.Report;
                 case AttachmentType.Dashboard: return DocumentType.Dashboard;
                 case AttachmentType.Spreadsheet: return DocumentType.Spreadsheet;

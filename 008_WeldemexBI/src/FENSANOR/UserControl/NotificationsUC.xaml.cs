@@ -79,8 +79,8 @@ namespace Weldemex.BI.Notifications
                     if (e.Value == null)
                         e.DisplayText = "nie wysyłano";
                     break;
-                case "Author.DisplayName":
-                case "RecentEditor.DisplayName":
+                case "AuthorName":
+                case "ModificationAuthorName":
                     if (string.IsNullOrEmpty((string)e.Value))
                         e.DisplayText = "usunięty";
                     break;
