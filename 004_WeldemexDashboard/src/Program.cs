@@ -76,8 +76,6 @@ namespace Weldemex.Dashboard
             {
                 o.AddPolicy(nameof(Policy.RequireDashboardAdmin), Policy.RequireDashboardAdmin);
                 o.AddPolicy(nameof(Policy.RequireAplicationAdmin), Policy.RequireAplicationAdmin);
-                o.AddPolicy(nameof(Policy.RequirePreview), Policy.RequirePreview);
-                o.AddPolicy(nameof(Policy.DefaultPolicy), Policy.DefaultPolicy);
             });
             builder.Services.AddScoped<IAuthorizationHandler, PermissionHandler>();
 

@@ -13,7 +13,7 @@ namespace LicenseServer
             var builder = WebApplication.CreateBuilder(args);
             builder.WebHost.UseUrls(builder.Configuration["Urls"] ?? "http://127.0.0.1:5101");
             var app = builder.Build();
-            foreach (var path in new[] { "/api/Administrative/Login", "/api/Account/LoginWithSilentRegistration", "/api/Account/Register",
+            foreach (var path in new[] { "/api/Administrative/Login", "/api/Account/LoginWithSilentRegistration",
                 "/api/Account/Refresh", "/api/Account/Logout", "/api/License/Activate" })
             {
                 app.MapPost(path, () => Results.Json(new { success = false, message = Refusal }, statusCode: StatusCodes.Status403Forbidden));

@@ -86,13 +86,9 @@ namespace Stimulsoft.Report
 
         public static class Services
         {
-            public static List<StiDataAdapterService> DataAdapters { get; } = typeof(StiDataAdapterService).Assembly.GetTypes()
-                .Where(t => !t.IsAbstract && t.IsSubclassOf(typeof(StiDataAdapterService)))
-                .Select(t => (StiDataAdapterService)Activator.CreateInstance(t)).ToList();
+            public static List<StiDataAdapterService> DataAdapters { get; } = new List<StiDataAdapterService>();
 
-            public static List<StiDatabase> Databases { get; } = typeof(StiDatabase).Assembly.GetTypes()
-                .Where(t => !t.IsAbstract && t.IsSubclassOf(typeof(StiDatabase)))
-                .Select(t => (StiDatabase)Activator.CreateInstance(t)).ToList();
+            public static List<StiDatabase> Databases { get; } = new List<StiDatabase>();
         }
     }
 }
@@ -132,11 +128,8 @@ namespace Stimulsoft.Report.Dictionary
 
     public static class StiFunctions
     {
-        public static List<string> Functions { get; } = new List<string>();
-
         public static void AddFunction(string category, string groupFunctionName, string functionName, string description, Type typeOfFunction,
-            Type returnType, string returnDescription, Type[] argumentTypes, string[] argumentNames, string[] argumentDescriptions)
-            => Functions.Add(category + "." + functionName);
+            Type returnType, string returnDescription, Type[] argumentTypes, string[] argumentNames, string[] argumentDescriptions) { }
     }
 
     public static class StiFunctionsDate

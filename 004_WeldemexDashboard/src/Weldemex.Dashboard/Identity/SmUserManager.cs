@@ -41,10 +41,6 @@ namespace Weldemex.Dashboard.Identity
             {
                 return IdentityResult.Failed(ErrorDescriber.DefaultError());
             }
-            if (hardDelete)
-            {
-                return await DeleteAsync(user);
-            }
             user.IsDeleted = true;
             await SetLockoutEnabledAsync(user, true);
             return await SetLockoutEndDateAsync(user, lockoutEnd);
