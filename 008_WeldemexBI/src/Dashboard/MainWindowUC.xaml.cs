@@ -23,7 +23,7 @@ namespace Weldemex.BI.Dashboard
             Uri uri = GetUri(relativeUrl);
             var cookie = AuthenticateService.IdentityCookie;
             if (cookie != null)
-                Application.SetCookie(uri, cookie.Name + "=" + cookie.Value);
+                Application.SetCookie(uri, cookie.Name + "=" + cookie.Value + "; path=/");
             Log.Trace("Przeglądarka: " + uri);
             browser.Navigate(uri);
         }

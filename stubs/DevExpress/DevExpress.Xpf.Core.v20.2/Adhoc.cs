@@ -129,10 +129,4 @@ namespace DevExpress.Xpf.Editors.Settings
         public MaskType MaskType { get; set; }
         public bool MaskUseAsDisplayFormat { get; set; }
     }
-
-    public class ComboBoxEditSettings : BaseEditSettings
-    {
-        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(object), typeof(ComboBoxEditSettings));
-        public object ItemsSource { get => GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
-    }
 }

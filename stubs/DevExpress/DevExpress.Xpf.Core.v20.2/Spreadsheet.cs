@@ -21,13 +21,7 @@ namespace DevExpress.Xpf.Bars
     public class BarSubItemLink : BarItemLink { }
 
     public class BarItemSeparator : BarItem { }
-    public class BarEditItem : BarItem
-    {
-        public static readonly DependencyProperty EditValueProperty = DependencyProperty.Register("EditValue", typeof(object), typeof(BarEditItem));
-        public object EditValue { get => GetValue(EditValueProperty); set => SetValue(EditValueProperty, value); }
-        public DevExpress.Xpf.Editors.Settings.BaseEditSettings EditSettings { get; set; }
-        public event DevExpress.Xpf.Editors.EditValueChangedEventHandler EditValueChanged;
-    }
+    public class BarEditItem : BarItem { }
     public class BarSplitButtonEditItem : BarEditItem { }
     public class BarListItem : BarItem { }
 

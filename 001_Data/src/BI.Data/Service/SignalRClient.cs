@@ -63,7 +63,7 @@ namespace Weldemex.BI.Data.Service
 
                 this.connection.On<string, string>("DashboardListChanged", (user, message) =>
                 {
-                    this.DashboardListChanged?.Invoke();
+                    Application.Current.Dispatcher.Invoke(() => this.DashboardListChanged?.Invoke());
                 });
 
                 this.connection.On<string>("SessionKill", (message) =>

@@ -530,7 +530,7 @@ namespace Weldemex.BI.Adhoc.ViewModel
                 if (string.IsNullOrWhiteSpace(nameFile))
                     nameFile = pivot.analysis.DataSource.Name;
 
-                var activePrintable = Pivot.GetActivePrintableControl();
+                var activePrintable = pivot.GetActivePrintableControl();
                 if (activePrintable is PivotGridControl activePrintablePivot && activePrintablePivot == pivot.PivotGrid)
                     ExportDocumentService.ExportAdhoc(pivot.PivotGrid ,nameFile, format);
                 else

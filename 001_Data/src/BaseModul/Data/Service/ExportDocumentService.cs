@@ -158,7 +158,7 @@ namespace Weldemex.BI.Data
             callback.Invoke(dialog.FileName);
 
             if (isOpenExportedFile == true)
-                Process.Start(dialog.FileName);
+                Process.Start(new ProcessStartInfo(dialog.FileName) { UseShellExecute = true });
 
             return true;
         }
