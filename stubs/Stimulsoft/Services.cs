@@ -26,7 +26,6 @@ namespace Stimulsoft.Report.Dictionary.Adapters.Google { public class StiFirebas
 namespace Stimulsoft.Report.Dictionary.Adapters.Google { public class StiGoogleAnalyticsAdapterService : Stimulsoft.Report.Dictionary.StiDataAdapterService { } }
 namespace Stimulsoft.Report.Dictionary.Adapters.Google { public class StiGoogleSheetsAdapterService : Stimulsoft.Report.Dictionary.StiDataAdapterService { } }
 namespace Stimulsoft.Report.Dictionary.Adapters.OnlineService { public class StiDataWorldAdapterService : Stimulsoft.Report.Dictionary.StiDataAdapterService { } }
-namespace Stimulsoft.Report.Dictionary { public class TStiDataAdapterService : Stimulsoft.Report.Dictionary.StiDataAdapterService { } }
 namespace Stimulsoft.Report.Dictionary { public class StiAzureBlobStorageDatabase : Stimulsoft.Report.Dictionary.StiDatabase { } }
 namespace Stimulsoft.Report.Dictionary { public class StiAzureTableStorageDatabase : Stimulsoft.Report.Dictionary.StiDatabase { } }
 namespace Stimulsoft.Report.Dictionary { public class StiDBaseDatabase : Stimulsoft.Report.Dictionary.StiDatabase { } }
@@ -51,6 +50,5 @@ namespace Stimulsoft.Report.Dictionary.Databases.Google { public class StiBigQue
 namespace Stimulsoft.Report.Dictionary.Databases.Google { public class StiFirebaseDatabase : Stimulsoft.Report.Dictionary.StiDatabase { } }
 namespace Stimulsoft.Report.Dictionary.Databases.Google { public class StiGoogleAnalyticsDatabase : Stimulsoft.Report.Dictionary.StiDatabase { } }
 namespace Stimulsoft.Report.Dictionary.Databases.Google { public class StiGoogleSheetsDatabase : Stimulsoft.Report.Dictionary.StiDatabase { } }
-namespace Stimulsoft.Report.Dictionary { public class TStiDatabase : Stimulsoft.Report.Dictionary.StiDatabase { } }
 namespace Stimulsoft.Report.Dictionary { public class StiDB2AdapterService : Stimulsoft.Report.Dictionary.StiDataAdapterService { } }
 namespace Stimulsoft.Report.Dictionary { public class StiDB2Database : Stimulsoft.Report.Dictionary.StiDatabase { } }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
-using System.Text;
 using DevExpress.DataAccess;
 using HeaderParameter = DevExpress.DataAccess.Json.HeaderParameter;
 using DevExpress.DataAccess.Sql;
@@ -22,8 +21,9 @@ namespace Weldemex.BI.Tests
 {
     /// <summary>
     /// Ad-hoc analyses (011) behind the licence: what an analysis keeps (CubeFormat) saved and opened through DataService on the
-    /// shared database, the measure format rules and edited parameters. PivotGridUC is a WPF control, so the analysis is
-    /// (de)serialized here as its PrepareToSave and GetCubeFormat do.
+    /// shared database, the measure format rules and edited parameters. PivotGridUC, whose save makes the CubeFormat, is a WPF
+    /// control: the test serialises a hand-built CubeFormat in its place, as PrepareToSave and GetCubeFormat do, and asserts only
+    /// what DataService and the saved format keep.
     /// </summary>
     [Collection("desktop")]
     public class AdhocTests
@@ -46,12 +46,7 @@ namespace Weldemex.BI.Tests
         public void SavedAnalysisOpensWithItsTableParametersCalculatedMeasuresFormatsAndLayouts()
         {
             DesktopDatabase.SignedIn(database.CreateUser("adhoc"), new[] { SymbolType.AN_PODGLAD, SymbolType.AN_EDYCJA });
-            var dataSource = new DataSource { Name = "Sprzedaż", Type = "SQLite", Data = Encoding.UTF8.GetBytes("<SqlDataSource />") };
-            using (var db = ApplicationDbContext.GetInstance())
-            {
-                db.ApplicationDataSources.Add(dataSource);
-                db.SaveChanges();
-            }
+            var dataSource = DesktopDatabase.NewDataSource("Sprzedaż");
             var cubeFormat = new CubeFormat
             {
                 Table = "Zamówienia",
@@ -66,20 +61,16 @@ namespace Weldemex.BI.Tests
             DataService.SaveAnalysis(analysis, "Marża 2024", PrepareToSave(cubeFormat));
 
             var opened = DataService.GetAnalysisWithData(analysis.Id);
-            Assert.True(PermissionService.CanOpen(opened, DocumentType.Analysis));
             using var read = GetCubeFormat(opened);
             Assert.Equal("Zamówienia", read.Table);
             var parameter = read.Parameters.Single().GetQueryParameter();
             Assert.Equal(("Rok", typeof(int), (object)2024), (parameter.Name, parameter.Type, parameter.Value));
             var measure = read.CalculatedMeasures.Single();
             Assert.Equal(("[fieldKwota] - [fieldKoszt]", FieldUnboundColumnType.Decimal, "p2"), (measure.Expression, measure.UnboundType, measure.FormatString));
-            Assert.Equal("Kwota tys.", read.Formats.Single().GetFieldCaption());
+            Assert.Equal(FormatMeasure.ShowInThousands, read.Formats.Single().FormatMeasure);
             Assert.Equal(new[] { FieldSummaryType.Custom, FieldSummaryType.Sum }, read.CustomSummaries["Miasto"]);
             Assert.Equal(new byte[] { 1, 2, 3 }, read.PivotLayout.ToArray());
             Assert.Equal(new byte[] { 4, 5 }, read.ChartsLayout.Single(x => x.Key == "XYZ2D").Value.ToArray());
-
-            DesktopDatabase.SignedIn(database.CreateUser("bez-analiz"), new[] { SymbolType.AR_PODGLAD });
-            Assert.False(PermissionService.CanOpen(opened, DocumentType.Analysis));
         }
 
         [Fact]

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DevExpress.Data;
 using DevExpress.DataAccess.Sql;
-using System.Text;
 using Weldemex.BI.Data;
 using Weldemex.BI.Data.Helper;
 using Weldemex.BI.Data.Model;
@@ -26,12 +25,7 @@ namespace Weldemex.BI.Tests
             var author = database.CreateUser("zrodla");
             var other = database.CreateUser("zrodla2");
             DesktopDatabase.SignedIn(author, Editor);
-            var dataSource = new DataSource { Name = "Magazyn", Type = "SQLite", Data = Encoding.UTF8.GetBytes("<SqlDataSource />") };
-            using (var db = ApplicationDbContext.GetInstance())
-            {
-                db.ApplicationDataSources.Add(dataSource);
-                db.SaveChanges();
-            }
+            var dataSource = DesktopDatabase.NewDataSource("Magazyn");
             DataService.SaveAnalysis(new Analysis { DataSourceId = dataSource.Id }, "Stany", new byte[0]);
 
             Assert.Equal("Stany", DataService.GetAnalysisWithoutData(DataService.GetDataSources().Single(x => x.Id == dataSource.Id)).Single().Name);

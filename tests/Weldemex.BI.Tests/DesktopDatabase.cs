@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting.Server;
@@ -64,6 +65,16 @@ namespace Weldemex.BI.Tests
             var result = scope.ServiceProvider.GetRequiredService<UserManager<AppUser>>().CreateAsync(user, "Haslo123!").GetAwaiter().GetResult();
             Assert.True(result.Succeeded);
             return user.Id;
+        }
+
+        /// <summary> Adds a data source of the application, as the data-source window saves it. </summary>
+        public static Data.Model.DataSource NewDataSource(string name)
+        {
+            using var db = ApplicationDbContext.GetInstance();
+            var dataSource = new Data.Model.DataSource { Name = name, Type = "SQLite", Data = Encoding.UTF8.GetBytes("<SqlDataSource />") };
+            db.ApplicationDataSources.Add(dataSource);
+            db.SaveChanges();
+            return dataSource;
         }
 
         /// <summary> Creates a team of the web dashboard and returns its id. </summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Text;
 using Weldemex.BI.Data;
 using Weldemex.BI.Data.Helper;
 using Weldemex.BI.Data.Model;
@@ -21,18 +20,9 @@ namespace Weldemex.BI.Tests
 
         public DocumentTests(DesktopDatabase database) => this.database = database;
 
-        private static DataSource NewDataSource(string name)
-        {
-            using var db = ApplicationDbContext.GetInstance();
-            var dataSource = new DataSource { Name = name, Type = "SQLite", Data = Encoding.UTF8.GetBytes("<SqlDataSource />") };
-            db.ApplicationDataSources.Add(dataSource);
-            db.SaveChanges();
-            return dataSource;
-        }
-
         private static Analysis NewAnalysis(string name)
         {
-            var analysis = new Analysis { DataSourceId = NewDataSource("Źródło " + name).Id };
+            var analysis = new Analysis { DataSourceId = DesktopDatabase.NewDataSource("Źródło " + name).Id };
             DataService.SaveAnalysis(analysis, name, new byte[] { 1, 2, 3 });
             return analysis;
         }
@@ -92,11 +82,13 @@ namespace Weldemex.BI.Tests
             DesktopDatabase.SignedIn(other, AnalysisEditor, team);
             Assert.Contains(DataService.GetAnalysisWithoutData(), x => x.Id == analysis.Id);
             Assert.True(DataPermissionService.CanSave(DataService.GetAnalysisWithData(analysis.Id)));
+            Assert.True(PermissionService.CanOpen(analysis, DocumentType.Analysis));
 
             // without the analyses' permissions nothing is listed or saved; an administrator sees every analysis
             DesktopDatabase.SignedIn(other, new[] { SymbolType.AR_PODGLAD }, team);
             Assert.Empty(DataService.GetAnalysisWithoutData());
             Assert.False(DataPermissionService.CanSave(new Analysis()));
+            Assert.False(PermissionService.CanOpen(analysis, DocumentType.Analysis));
             DesktopDatabase.SignedIn(other, new[] { SymbolType.AD_ADMIN });
             Assert.Contains(DataService.GetAnalysisWithoutData(), x => x.Id == analysis.Id);
         }

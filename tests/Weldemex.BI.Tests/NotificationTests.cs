@@ -66,9 +66,7 @@ namespace Weldemex.BI.Tests
             int analysisId;
             using (var db = ApplicationDbContext.GetInstance())
             {
-                var dataSource = new DataSource { Name = "Źródło powiadomienia", Type = "SQLite" };
-                db.ApplicationDataSources.Add(dataSource);
-                db.SaveChanges();
+                var dataSource = DesktopDatabase.NewDataSource("Źródło powiadomienia");
                 var analysis = new Analysis { Name = "Raport dzienny", DataSourceId = dataSource.Id, AnalysisData = new AnalysisData() };
                 db.Analysis.Add(analysis);
                 var notification = new Notification { Name = "Codzienne", Type = NotificationType.DailyRepeat, Hour = new TimeSpan(6, 30, 0), DaysOfWeekAsString = "1111111", IsActive = true };

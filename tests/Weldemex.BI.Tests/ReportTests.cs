@@ -36,12 +36,7 @@ namespace Weldemex.BI.Tests
         public void SavedReportOpensAgainInTheDesigner()
         {
             DesktopDatabase.SignedIn(database.CreateUser("projektant"), ReportEditor);
-            var dataSource = new DataSource { Name = "Faktury", Type = "SQLite", Data = Encoding.UTF8.GetBytes("<SqlDataSource />") };
-            using (var db = ApplicationDbContext.GetInstance())
-            {
-                db.ApplicationDataSources.Add(dataSource);
-                db.SaveChanges();
-            }
+            var dataSource = DesktopDatabase.NewDataSource("Faktury");
             var id = Save("Sprzedaż", dataSource);
             var report = DataService.GetReportWithData(int.Parse(id));
             var storage = new EditReportStorage(new ReportDesignerViewModel { SelectedReport = report });

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Xml.Linq;
 using DevExpress.Data;
 using DevExpress.DataAccess.Sql;
@@ -54,12 +53,7 @@ namespace Weldemex.BI.Tests
         public void SpreadsheetIsSavedWithItsDataSourcesAndOpenedAgain()
         {
             DesktopDatabase.SignedIn(database.CreateUser("arkusze"), new[] { SymbolType.AR_PODGLAD, SymbolType.AR_EDYCJA });
-            var source = new DataSource { Name = "Sprzedaż", Type = "SQLite", Data = Encoding.UTF8.GetBytes("<SqlDataSource />") };
-            using (var db = ApplicationDbContext.GetInstance())
-            {
-                db.ApplicationDataSources.Add(source);
-                db.SaveChanges();
-            }
+            var source = DesktopDatabase.NewDataSource("Sprzedaż");
 
             // as MainViewModel.Save stores a sheet "as": its file and a copy of each data source with its parameters
             var bound = new SpreadheetDataSource { DataSourceId = source.Id, Name = source.Name, ObjectName = "PivotTable1", XLObjectType = XLObjectType.PivotTable,

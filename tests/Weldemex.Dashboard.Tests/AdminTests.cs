@@ -37,7 +37,7 @@ namespace Weldemex.Dashboard.Tests
         {
             var user = await web.CreateUserAsync("marek@firma.example", "Haslo#123");
             using var scope = web.Scope();
-            var admin = await Admin.ControllerAsync(web, scope);
+            var admin = web.ControllerFor<AdminController>(scope, await Admin.UserAsync(web));
             await admin.TeamsCreate(new Team { Name = "Sprzedaż" });
             var team = await web.Service<ApplicationDbContext>(scope).Teams.SingleAsync(t => t.Name == "Sprzedaż");
 
@@ -63,7 +63,7 @@ namespace Weldemex.Dashboard.Tests
         {
             var user = await web.CreateUserAsync("ola@firma.example", "Haslo#123");
             using var scope = web.Scope();
-            var admin = await Admin.ControllerAsync(web, scope);
+            var admin = web.ControllerFor<AdminController>(scope, await Admin.UserAsync(web));
             var page = await Admin.RenderAsync(admin, await admin.PermissionUser(user.Id), "PermissionUser");
             await admin.PermissionUser(await Admin.BindAsync<UserDetailsViewModel>(admin, page, "/Admin/PermissionUser", ("User.Block", "true")));
             var manager = web.Service<UserManager<AppUser>>(web.Scope());
@@ -78,7 +78,7 @@ namespace Weldemex.Dashboard.Tests
         public async Task TheLastAdminCannotGiveUpTheAdminPermission()
         {
             using var scope = web.Scope();
-            var admin = await Admin.ControllerAsync(web, scope);
+            var admin = web.ControllerFor<AdminController>(scope, await Admin.UserAsync(web));
             var id = (await Admin.UserAsync(web)).Id;
             var page = await Admin.RenderAsync(admin, await admin.PermissionUser(id), "PermissionUser");
             var result = await admin.PermissionUser(await Admin.BindAsync<UserDetailsViewModel>(admin, page, "/Admin/PermissionUser", ("PermissionsChecked[AD_ADMIN]", null)));
@@ -99,12 +99,12 @@ namespace Weldemex.Dashboard.Tests
                 await context.SaveChangesAsync();
             }
             using var scope = web.Scope();
-            var admin = await Admin.ControllerAsync(web, scope);
+            var admin = web.ControllerFor<AdminController>(scope, await Admin.UserAsync(web));
             var sessions = await Admin.RenderAsync(admin, await admin.Sessions(user.Id));
             Assert.Contains("Windows 10", sessions);
 
             var killed = await Admin.BindAsync<UserSession>(admin, sessions, "/Admin/KillSession");
-            admin = await Admin.ControllerAsync(web, web.Scope());
+            admin = web.ControllerFor<AdminController>(web.Scope(), await Admin.UserAsync(web));
             Assert.IsType<RedirectToActionResult>(await admin.KillSession(killed));
             var left = await web.Service<ApplicationDbContext>(web.Scope()).UserSessions.Where(s => s.UserId == user.Id).ToListAsync();
             Assert.NotEqual(killed.Id, Assert.Single(left).Id);
@@ -118,7 +118,7 @@ namespace Weldemex.Dashboard.Tests
         {
             var (ala, iza) = (await web.CreateUserAsync("ala@firma.example", "Haslo#123"), await web.CreateUserAsync("iza@firma.example", "Haslo#123"));
             using var scope = web.Scope();
-            var admin = await Admin.ControllerAsync(web, scope);
+            var admin = web.ControllerFor<AdminController>(scope, await Admin.UserAsync(web));
             Assert.Equal("Pomyślnie dodano zespół.", Admin.Message(await admin.TeamsCreate(new Team { Id = 7, Name = "Zakupy" })));
             var teams = web.Service<ApplicationDbContext>(web.Scope()).Teams;
             var id = (await teams.SingleAsync(t => t.Name == "Zakupy")).Id;
@@ -140,7 +140,7 @@ namespace Weldemex.Dashboard.Tests
         public async Task InvitationAndInstallerAreMailed()
         {
             using var scope = web.Scope();
-            var admin = await Admin.ControllerAsync(web, scope);
+            var admin = web.ControllerFor<AdminController>(scope, await Admin.UserAsync(web));
             Assert.Equal("Wysłano zaproszenie.", Admin.Message(await admin.SendInviteAsync(new UsersRequestViewModel { Email = "nowy@firma.example" })));
             Assert.Contains(web.Mails(), m => m.Contains("nowy@firma.example") && m.Contains("/Identity/Account/Register?email="));
             var invited = await web.Service<ApplicationDbContext>(web.Scope()).Users.Include(u => u.AdmitedPermissions).ThenInclude(p => p.Permission).SingleAsync(u => u.UserName == "nowy@firma.example");
@@ -155,7 +155,7 @@ namespace Weldemex.Dashboard.Tests
         public async Task LicenceReactivationShowsTheLicenceServersRefusal()
         {
             using var scope = web.Scope();
-            var admin = await Admin.ControllerAsync(web, scope);
+            var admin = web.ControllerFor<AdminController>(scope, await Admin.UserAsync(web));
             Assert.Equal("/Identity/Account/License?returnUrl=/Admin/License", Assert.IsType<LocalRedirectResult>(await admin.LicenseAsync()).Url);
 
             await admin.LicenseAsync(new ActivateLicenseViewModel { Pin = new[] { "1", "2", "3", "4" } });
@@ -186,7 +186,7 @@ namespace Weldemex.Dashboard.Tests
         public async Task DemoRefusesInvitationsInstallerAndDeletion()
         {
             using var scope = web.Scope();
-            var admin = await Admin.ControllerAsync(web, scope);
+            var admin = web.ControllerFor<AdminController>(scope, await Admin.UserAsync(web));
             var demo = await web.Service<UserManager<AppUser>>(scope).FindByNameAsync("demo");
             Assert.Equal("Dodawanie użytkowników w wersji demo jest niedostępne.", Admin.Message(await admin.SendInviteAsync(new UsersRequestViewModel { Email = "gosc@firma.example" })));
             Assert.Equal("Opcja jest niedostępna w wersji demo.", Admin.Message(await admin.SendInstallationAsync(new UsersRequestViewModel { UserId = demo.Id })));
@@ -212,20 +212,6 @@ namespace Weldemex.Dashboard.Tests
                 await web.Service<IPermissionRepository>(scope).AddAdminPermissionAsync(admin);
             }
             return admin;
-        }
-
-        public static async Task<AdminController> ControllerAsync(WebDashboard web, IServiceScope scope)
-        {
-            var http = new DefaultHttpContext { RequestServices = scope.ServiceProvider, User = WebDashboard.Principal(await UserAsync(web)) };
-            http.Request.Scheme = "http";
-            http.Request.Host = new HostString("127.0.0.1", 5000);
-            http.SetEndpoint(new Endpoint(null, null, "admin"));
-            scope.ServiceProvider.GetRequiredService<IHttpContextAccessor>().HttpContext = http;
-            var route = new RouteData(new RouteValueDictionary { ["controller"] = "Admin" });
-            var controller = ActivatorUtilities.CreateInstance<AdminController>(scope.ServiceProvider);
-            controller.ControllerContext = new ControllerContext(new ActionContext(http, route, new ControllerActionDescriptor { ControllerName = "Admin", RouteValues = { ["controller"] = "Admin" } }));
-            controller.TempData = new TempDataDictionary(http, scope.ServiceProvider.GetRequiredService<ITempDataProvider>());
-            return controller;
         }
 
         public static async Task<string> RenderAsync(Controller controller, IActionResult result, string action = null)

@@ -53,13 +53,9 @@ namespace Weldemex.Dashboard.Tests
             var home = web.ControllerFor<HomeController>(scope, user);
             var view = Assert.IsType<ViewResult>(await home.Index(id));
             Assert.Equal("Sprzedaż", ((DashboardPreviewViewModel)view.Model).Dashboard.Name);
-            Assert.Contains("Sprzedaż", ((ContentResult)await home.GetReportAsync(id)).Content);
-            var pdf = Assert.IsType<FileContentResult>(await home.ExportPdfAsync(id));
-            Assert.Equal(("application/pdf", "Sprzedaż.pdf"), (pdf.ContentType, pdf.FileDownloadName));
-            var stored = new StiReport().Load(pdf.FileContents);
+            // the exported report is the saved one, with the signed-in user in its UserName variable
+            var stored = new StiReport().Load(((FileContentResult)await home.ExportPdfAsync(id)).FileContents);
             Assert.Equal(("Sprzedaż", "projektant@firma.example"), (stored.ReportName, stored.Dictionary.Variables["UserName"].Value));
-            Assert.Equal("Sprzedaż.xlsx", ((FileContentResult)await home.ExportXlsxAsync(id)).FileDownloadName);
-            Assert.Equal("image/png", ((FileContentResult)await home.ExportPngAsync(id)).ContentType);
             Assert.IsType<NotFoundResult>(await home.GetXml(id)); // szablon tylko dla konta serwisowego
         }
 

@@ -215,7 +215,8 @@ namespace Weldemex.Dashboard.Tests
         {
             using var desktop = Process.Start("true");
             await desktop.WaitForExitAsync();
-            var database = Path.Combine(Directory.CreateTempSubdirectory("weldemex").FullName, "bi.db");
+            var folder = Directory.CreateTempSubdirectory("weldemex").FullName;
+            var database = Path.Combine(folder, "bi.db");
             var app = Program.BuildApp(new[] { "--urls", "http://127.0.0.1:0", "--environment", "Demo", "--DatabaseProvider", "SQLite",
                 "--ConnectionStrings:DefaultConnection", $"Data Source={database}", "--ProcessId", desktop.Id.ToString() });
             var stopping = app.Lifetime.ApplicationStopping;
@@ -229,6 +230,7 @@ namespace Weldemex.Dashboard.Tests
             {
                 DemoAppStatus.ProcessId = 0;
                 await app.DisposeAsync();
+                Directory.Delete(folder, true);
             }
         }
     }

@@ -83,7 +83,10 @@ namespace Weldemex.Dashboard.Tests
         {
             var controller = ActivatorUtilities.CreateInstance<T>(scope.ServiceProvider);
             var http = SignedIn(scope, user);
-            controller.ControllerContext = new ControllerContext(new ActionContext(http, new Microsoft.AspNetCore.Routing.RouteData(), new Microsoft.AspNetCore.Mvc.Controllers.ControllerActionDescriptor()));
+            // the route of the controller, so that its views are found and rendered
+            var name = typeof(T).Name.Replace("Controller", "");
+            var route = new Microsoft.AspNetCore.Routing.RouteData(new Microsoft.AspNetCore.Routing.RouteValueDictionary { ["controller"] = name });
+            controller.ControllerContext = new ControllerContext(new ActionContext(http, route, new Microsoft.AspNetCore.Mvc.Controllers.ControllerActionDescriptor { ControllerName = name, RouteValues = { ["controller"] = name } }));
             if (controller is Controller mvc) mvc.TempData = new Microsoft.AspNetCore.Mvc.ViewFeatures.TempDataDictionary(http, new NullTempData());
             return controller;
         }
@@ -94,6 +97,9 @@ namespace Weldemex.Dashboard.Tests
         private static HttpContext SignedIn(IServiceScope scope, AppUser user)
         {
             var http = new DefaultHttpContext { RequestServices = scope.ServiceProvider, User = Principal(user) };
+            http.Request.Scheme = "http";
+            http.Request.Host = new HostString("127.0.0.1", 5000);
+            http.SetEndpoint(new Endpoint(null, null, "web"));
             scope.ServiceProvider.GetRequiredService<IHttpContextAccessor>().HttpContext = http;
             return http;
         }

@@ -9,7 +9,7 @@ namespace DevExpress.Data
 
 namespace DevExpress.Data.Filtering.Helpers
 {
-    public enum ClauseType { Equals, DoesNotEqual, Greater, Less, Like, Contains, BeginsWith, EndsWith }
+    public enum ClauseType { Equals, Like, Contains, EndsWith }
 }
 
 namespace DevExpress.Data.Extensions

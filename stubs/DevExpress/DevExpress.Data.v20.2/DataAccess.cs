@@ -178,8 +178,6 @@ namespace DevExpress.DataAccess.Sql
         public string CreateConnectionString(bool includeCredentials) => null;
         public void Open() { }
         public object GetDBSchema(string[] tables) => null;
-        void LoadFromXml(XElement element) { }
-        void SaveToXml(XElement element) { }
     }
 
     public class SqlDataSource : DataComponentBase, IListSource
@@ -371,7 +369,7 @@ namespace DevExpress.DataAccess.Wizard.Model
 {
     public enum DataSourceType { Xpo, Entity, Object, Excel, Json, XPObject, Federation }
     public enum SaveConnectionMethod { SaveToAppConfig, KeepConnection, Hide }
-    public enum DataConnectionLocation { None, SettingsFile, ConnectionStringsSection }
+    public enum DataConnectionLocation { None }
 
     public class CheckItem<T>
     {

@@ -26,7 +26,7 @@ namespace DevExpress.Data.Platform.Compatibility
 
 namespace DevExpress.Data.Filtering.Helpers
 {
-    public enum FunctionCategory { DateTime, Logical, Math, String }
+    public enum FunctionCategory { DateTime, Math, String }
 
     public static class FunctionOperatorHelper
     {

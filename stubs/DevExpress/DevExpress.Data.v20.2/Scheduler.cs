@@ -1,7 +1,7 @@
 // Stand-in for DevExpress XtraScheduler v20.2 (not served here): the recurrence a notification's monthly schedule is edited in.
 namespace DevExpress.XtraScheduler
 {
-    public enum RecurrenceType { Daily, Weekly, Monthly, Yearly, Minutely, Hourly }
+    public enum RecurrenceType { Daily, Weekly, Monthly }
     public enum WeekOfMonth { None, First, Second, Third, Fourth, Last }
 
     public class RecurrenceInfo

@@ -28,7 +28,7 @@ namespace DevExpress.Xpf.Core
         public Point Location { get; set; }
     }
 
-    public enum DialogButtons { Ok, OkCancel, YesNo, YesNoCancel }
+    public enum DialogButtons { Ok, OkCancel }
 
     public class DXDialog : DXWindow
     {
@@ -72,13 +72,13 @@ namespace DevExpress.Xpf.Docking
 
 namespace DevExpress.Xpf.Docking.Base
 {
-    public class ItemEventArgs : RoutedEventArgs { public BaseLayoutItem Item { get; set; } }
+    public class ItemEventArgs : RoutedEventArgs { }
     public class DockItemClosedEventArgs : ItemEventArgs { }
 }
 
 namespace DevExpress.Xpf.Grid
 {
-    public enum GridMenuType { Column, RowCell, GroupPanel, TotalSummary, GroupSummary }
+    public enum GridMenuType { Column, RowCell, TotalSummary, GroupSummary }
     public enum GroupSummaryDisplayMode { Default, AlignByColumns }
     public class EditGridCellData { public object Value { get; set; } }
 
@@ -99,11 +99,10 @@ namespace DevExpress.Xpf.Editors
 {
     public class EditValueChangedEventArgs : RoutedEventArgs
     {
-        public object OldValue { get; set; }
         public object NewValue { get; set; }
     }
     public delegate void EditValueChangedEventHandler(object sender, EditValueChangedEventArgs e);
-    public class EditValueChangingEventArgs : EditValueChangedEventArgs { public bool IsCancel { get; set; } }
+    public class EditValueChangingEventArgs : EditValueChangedEventArgs { }
 
     public class ButtonInfo : FrameworkContentElement
     {

@@ -57,7 +57,7 @@ namespace DevExpress.Xpf.Charts
 
 namespace DevExpress.Charts.Designer
 {
-    public enum DesignerWindowKind { Full, Simple }
+    public enum DesignerWindowKind { Full }
 
     public class ChartDesigner
     {

@@ -11,17 +11,17 @@ using DevExpress.Xpf.Core;
 namespace DevExpress.Xpf.PivotGrid
 {
     public enum FieldSummaryType { Sum, Count, Average, Max, Min, StdDev, StdDevp, Var, Varp, Custom }
-    public enum AllowHideFieldsType { Never, Always, WhenCustomizationFormVisible }
-    public enum FieldValueType { Value, Total, GrandTotal, CustomTotal }
-    public enum PivotGridMenuType { Header, HeaderArea, FieldValue, Cell }
+    public enum AllowHideFieldsType { Never, Always }
+    public enum FieldValueType { Value, GrandTotal }
+    public enum PivotGridMenuType { Header, FieldValue, Cell }
     public enum FieldRowTotalsLocation { Near, Far, Tree }
     public enum FieldColumnTotalsLocation { Near, Far }
     public enum DataFieldArea { None, ColumnArea, RowArea }
     public enum FieldSortOrder { Ascending, Descending }
-    public enum FieldGroupInterval { Default, Date, DateYear, DateMonth, DateDay }
+    public enum FieldGroupInterval { Default, Date }
     public enum FieldTotalsVisibility { AutomaticTotals, CustomTotals, None }
     public enum FieldFilterType { Excluded, Included }
-    public enum FieldListLayout { StackedDefault, StackedSideBySide, TopPanelOnly, BottomPanelOnly2by2, BottomPanelOnly1by4 }
+    public enum FieldListLayout { StackedDefault, StackedSideBySide }
 
     public class PivotGridFieldCollection : ObservableCollection<PivotGridField>
     {

@@ -61,4 +61,4 @@ namespace DevExpress.Xpf.Printing
 namespace DevExpress.Xpf.Grid.Printing { internal static class NamespaceAnchor { } }
 namespace DevExpress.Xpf.PivotGrid.Internal { internal static class NamespaceAnchor { } }
 namespace DevExpress.Xpf.PivotGrid.OLAP.Native { internal static class NamespaceAnchor { } }
-namespace DevExpress.Xpf.PivotGrid.Printing { public enum PrintLayoutMode { Auto, SinglePageLayout, MultiplePagesLayout } }
+namespace DevExpress.Xpf.PivotGrid.Printing { public enum PrintLayoutMode { Auto, MultiplePagesLayout } }

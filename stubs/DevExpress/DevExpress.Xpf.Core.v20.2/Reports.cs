@@ -16,7 +16,7 @@ using DevExpress.XtraReports.UI;
 namespace DevExpress.Xpf.Reports.UserDesigner
 {
     public enum ReportDesignerDocumentViewKind { Designer, Preview }
-    public enum DockPanelVisibility { Visible, AutoHide, Hidden, Closed }
+    public enum DockPanelVisibility { Visible, Hidden, Closed }
 
     public interface IReportDesignerUI { }
     public interface IReportProvider { XtraReport GetReport(); }
@@ -121,7 +121,7 @@ namespace DevExpress.Xpf.Bars
 namespace DevExpress.Xpf.Ribbon
 {
     public enum RibbonHeaderVisibility { Visible, Collapsed }
-    public enum RibbonQuickAccessToolbarShowMode { Default, ShowAbove, ShowBelow, Hide }
+    public enum RibbonQuickAccessToolbarShowMode { Default, Hide }
     public enum RibbonTitleBarVisibility { Auto, Visible, Collapsed }
     public class RibbonPageHeaderLinksControl : Control { }
 }
@@ -152,5 +152,5 @@ namespace DevExpress.Xpf.Docking.Base
         public BaseLayoutItem Item { get; set; }
     }
     public class DockItemDockingEventArgs : ItemCancelEventArgs { }
-    public class DockItemActivatedEventArgs : RoutedEventArgs { public BaseLayoutItem Item { get; set; } }
+    public class DockItemActivatedEventArgs : RoutedEventArgs { }
 }

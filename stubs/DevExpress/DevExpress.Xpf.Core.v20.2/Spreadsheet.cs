@@ -34,11 +34,7 @@ namespace DevExpress.Xpf.Bars
 
     // Items holds items and links, as DevExpress' own.
     [ContentProperty("Items")]
-    public class BarSubItem : BarItem
-    {
-        public Collection<BarItemLink> ItemLinks { get; } = new Collection<BarItemLink>();
-        public Collection<object> Items { get; } = new Collection<object>();
-    }
+    public class BarSubItem : BarItem { public Collection<object> Items { get; } = new Collection<object>(); }
 
     [ContentProperty("Items")]
     public class GalleryItemGroup : FrameworkContentElement { public Collection<GalleryItem> Items { get; } = new Collection<GalleryItem>(); }
