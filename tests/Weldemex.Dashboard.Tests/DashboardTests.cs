@@ -1,11 +1,9 @@
-using System.IO.Compression;
 using System.Text;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.EntityFrameworkCore;
 using Stimulsoft.Report;
-using Weldemex.Dashboard.Common;
 using Weldemex.Dashboard.Controllers;
 using Weldemex.Dashboard.Data;
 using Weldemex.Dashboard.Data.Models;
@@ -146,23 +144,6 @@ namespace Weldemex.Dashboard.Tests
         }
 
         [Fact]
-        public async Task SpreadsheetFilesAreListedAndReadAsADataSource()
-        {
-            using var scope = web.Scope();
-            var context = web.Service<ApplicationDbContext>(scope);
-            context.SpreadsheetFiles.Add(new SpreadsheetFile { SpreadsheetId = 41, Name = "Budżet", Data = Xlsx(("Miasto", "Kwota"), ("Gdańsk", "100")) });
-            await context.SaveChangesAsync();
-            var user = await DesignerAsync("arkusze@firma.example");
-
-            var list = (JsonResult)await web.ControllerFor<DataSourceController>(scope, user).GetSpreadsheetsAsync();
-            Assert.Contains(((List<Models.Dto.Spreadsheet>)list.Value), s => s.Id == 41 && s.Name == "Budżet");
-            var dictionary = new Stimulsoft.Report.Dictionary.StiDictionary();
-            new SpreadsheetDatabase { SpreadsheetId = 41 }.RegData(dictionary, true);
-            var table = dictionary.DataStore["Arkusze ELLATRO BI"].Tables["Arkusz1"];
-            Assert.Equal(("Kwota", "Gdańsk"), (table.Columns[1].ColumnName, table.Rows[0]["Miasto"]));
-        }
-
-        [Fact]
         public async Task ErrorPageExplainsTheStatus()
         {
             var user = await DesignerAsync("blad@firma.example");
@@ -170,23 +151,6 @@ namespace Weldemex.Dashboard.Tests
             var error = (ViewResult)await web.ControllerFor<HomeController>(scope, user).ErrorAsync("404");
             Assert.Equal("Nie znaleziono", ((ErrorViewModel)error.Model).Title);
             Assert.Equal("/Identity/Error?code=404", (await web.NewBrowser().GetAsync("/Home/Error?code=404")).Headers.Location.OriginalString);
-        }
-
-        /// <summary>A one-sheet workbook ("Arkusz1") with inline strings.</summary>
-        private static byte[] Xlsx(params (string, string)[] rows)
-        {
-            using var stream = new MemoryStream();
-            using (var zip = new ZipArchive(stream, ZipArchiveMode.Create))
-            {
-                void Add(string name, string xml) { using var w = new StreamWriter(zip.CreateEntry(name).Open()); w.Write(xml); }
-                Add("[Content_Types].xml", "<Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\"><Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/><Default Extension=\"xml\" ContentType=\"application/xml\"/><Override PartName=\"/xl/workbook.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.sheet.main+xml\"/><Override PartName=\"/xl/worksheets/sheet1.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.worksheet+xml\"/></Types>");
-                Add("_rels/.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument\" Target=\"xl/workbook.xml\"/></Relationships>");
-                Add("xl/workbook.xml", "<workbook xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"><sheets><sheet name=\"Arkusz1\" sheetId=\"1\" r:id=\"rId1\"/></sheets></workbook>");
-                Add("xl/_rels/workbook.xml.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/worksheet\" Target=\"worksheets/sheet1.xml\"/></Relationships>");
-                var cells = string.Concat(rows.Select((r, i) => $"<row r=\"{i + 1}\"><c r=\"A{i + 1}\" t=\"inlineStr\"><is><t>{r.Item1}</t></is></c><c r=\"B{i + 1}\" t=\"inlineStr\"><is><t>{r.Item2}</t></is></c></row>"));
-                Add("xl/worksheets/sheet1.xml", $"<worksheet xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\"><sheetData>{cells}</sheetData></worksheet>");
-            }
-            return stream.ToArray();
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Weldemex.Dashboard.Common
         }
 
         /// <summary>
-        /// Id arkusza w tabeli SpreadsheetFiles.
+        /// Id arkusza w widoku SpreadsheetFiles.
         /// </summary>
         public int SpreadsheetId { get; set; }
 

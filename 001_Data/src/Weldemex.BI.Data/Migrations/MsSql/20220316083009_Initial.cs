@@ -774,6 +774,9 @@ namespace Weldemex.BI.Data.Migrations.MsSql
             migrationBuilder.Sql("CREATE VIEW ApplicationConfigurationView AS SELECT [Key], Value, Data FROM ApplicationConfiguration");
 
             migrationBuilder.Sql("CREATE VIEW AvatarsView AS SELECT AppUserId, [File] FROM Avatars");
+
+            // widok arkuszy dla serwera aplikacji (DataSource/GetSpreadsheets, SpreadsheetDatabase)
+            migrationBuilder.Sql("CREATE VIEW SpreadsheetFiles AS SELECT f.SpreadsheetId, f.Data, s.ModificationDate, s.Name FROM SpreadsheetFile f JOIN Spreadsheet s ON s.Id = f.SpreadsheetId");
         }
     }
 }

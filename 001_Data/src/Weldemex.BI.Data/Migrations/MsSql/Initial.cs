@@ -100,6 +100,7 @@ namespace Weldemex.BI.Data.Migrations.MsSql
             migrationBuilder.Sql($"DROP VIEW TeamsView");
             migrationBuilder.Sql($"DROP VIEW AspNetUsersView");
             migrationBuilder.Sql($"DROP VIEW AvatarsView");
+            migrationBuilder.Sql($"DROP VIEW SpreadsheetFiles");
         }
     }
 }

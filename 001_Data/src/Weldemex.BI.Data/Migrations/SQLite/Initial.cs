@@ -105,6 +105,8 @@ namespace Weldemex.BI.Data.Migrations.SQLite
             migrationBuilder.Sql("DROP VIEW AspNetUsersView");
 
             migrationBuilder.Sql("DROP VIEW AvatarsView");
+
+            migrationBuilder.Sql("DROP VIEW SpreadsheetFiles");
         }
     }
 }

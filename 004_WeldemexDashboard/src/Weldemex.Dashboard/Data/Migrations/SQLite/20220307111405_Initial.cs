@@ -109,21 +109,6 @@ namespace Weldemex.Dashboard.Data.Migrations.SQLite
                 });
 
             migrationBuilder.CreateTable(
-                name: "SpreadsheetFiles",
-                columns: table => new
-                {
-                    SpreadsheetId = table.Column<int>(type: "INTEGER", nullable: false)
-                        .Annotation("Sqlite:Autoincrement", true),
-                    Data = table.Column<byte[]>(type: "BLOB", nullable: true),
-                    ModificationDate = table.Column<DateTime>(type: "TEXT", nullable: false),
-                    Name = table.Column<string>(type: "TEXT", nullable: true)
-                },
-                constraints: table =>
-                {
-                    table.PrimaryKey("PK_SpreadsheetFiles", x => x.SpreadsheetId);
-                });
-
-            migrationBuilder.CreateTable(
                 name: "Teams",
                 columns: table => new
                 {
@@ -568,9 +553,6 @@ namespace Weldemex.Dashboard.Data.Migrations.SQLite
 
             migrationBuilder.DropTable(
                 name: "Licenses");
-
-            migrationBuilder.DropTable(
-                name: "SpreadsheetFiles");
 
             migrationBuilder.DropTable(
                 name: "Substitutes");

@@ -41,7 +41,8 @@ namespace Weldemex.Dashboard.Data
 
             builder.Entity<DashboardUser>().HasKey(x => new { x.UserId, x.DashboardId });
             builder.Entity<DashboardTeam>().HasKey(x => new { x.TeamId, x.DashboardId });
-            builder.Entity<SpreadsheetFile>().HasKey(x => x.SpreadsheetId);
+            // widok migracji Initial pulpitu nad jego tabelami Spreadsheet i SpreadsheetFile
+            builder.Entity<SpreadsheetFile>().ToView("SpreadsheetFiles").HasKey(x => x.SpreadsheetId);
 
             builder.Entity<Avatar>()
                 .HasOne(x => x.AppUser)

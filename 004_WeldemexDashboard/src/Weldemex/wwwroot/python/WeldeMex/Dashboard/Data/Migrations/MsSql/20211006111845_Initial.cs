@@ -112,21 +112,6 @@ namespace Weldemex.Dashboard.Data.Migrations.MsSql
                 });
 
             migrationBuilder.CreateTable(
-                name: "SpreadsheetFiles",
-                columns: table => new
-                {
-                    SpreadsheetId = table.Column<int>(type: "int", nullable: false)
-                        .Annotation("SqlServer:Identity", "1, 1"),
-                    Data = table.Column<byte[]>(type: "varbinary(max)", nullable: true),
-                    ModificationDate = table.Column<DateTime>(type: "datetime2", nullable: false),
-                    Name = table.Column<string>(type: "nvarchar(max)", nullable: true)
-                },
-                constraints: table =>
-                {
-                    table.PrimaryKey("PK_SpreadsheetFiles", x => x.SpreadsheetId);
-                });
-
-            migrationBuilder.CreateTable(
                 name: "Teams",
                 columns: table => new
                 {
@@ -574,9 +559,6 @@ namespace Weldemex.Dashboard.Data.Migrations.MsSql
 
             migrationBuilder.DropTable(
                 name: "Licenses");
-
-            migrationBuilder.DropTable(
-                name: "SpreadsheetFiles");
 
             migrationBuilder.DropTable(
                 name: "Substitutes");
