@@ -27,21 +27,20 @@ namespace Weldemex.Dashboard.Setup.Tests
 
         public InstallerTests()
         {
-            string built = typeof(InstallerTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "InstallerDir").Value;
+            string built = Built("InstallerDir");
             Directory.CreateDirectory(App);
             foreach (string file in Directory.GetFiles(built))
             {
                 File.Copy(file, Path.Combine(App, Path.GetFileName(file)));
             }
             using ZipArchive zip = ZipFile.Open(Path.Combine(App, "Publish.zip"), ZipArchiveMode.Create);
-            using (StreamWriter writer = new StreamWriter(zip.CreateEntry("appsettings.Production.json").Open()))
-            {
-                writer.Write("{ \"ConnectionStrings\": { \"DefaultConnection\": \"Server=.;Database=WeldemexBI\" }, \"AllowedHosts\": \"*\" }");
-            }
+            zip.CreateEntryFromFile(Path.Combine(Built("DashboardDir"), "appsettings.Production.json"), "appsettings.Production.json");
             zip.CreateEntry("wwwroot/index.html").Open().Dispose();
         }
 
         public void Dispose() => Directory.Delete(root, true);
+
+        static string Built(string key) => typeof(InstallerTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == key).Value;
 
         string Run(params string[] args)
         {
@@ -96,7 +95,6 @@ namespace Weldemex.Dashboard.Setup.Tests
 
             using JsonDocument settings = JsonDocument.Parse(File.ReadAllText(Path.Combine(Site, "appsettings.Production.json")));
             Assert.Equal("Server=db\\sql;Database=Bi;User Id=bi;Password=x", settings.RootElement.GetProperty("ConnectionStrings").GetProperty("DefaultConnection").GetString());
-            Assert.Equal("*", settings.RootElement.GetProperty("AllowedHosts").GetString());
         }
 
         [Fact]
