@@ -92,11 +92,12 @@ namespace Microsoft.Web.Administration
             element.Element.Remove();
         }
 
-        internal T Add(XElement element, string key, string value)
+        // An entry is a duplicate when all its key attributes equal another's (a binding's are protocol and bindingInformation).
+        internal T Add(XElement element, params string[] keys)
         {
-            if (parent.Elements(tag).Any(e => (string)e.Attribute(key) == value))
+            if (parent.Elements(tag).Any(e => keys.All(k => (string)e.Attribute(k) == (string)element.Attribute(k))))
             {
-                throw new COMException($"Cannot add duplicate collection entry of type '{tag}' with unique key attribute '{key}' set to '{value}'");
+                throw new COMException($"Cannot add duplicate collection entry of type '{tag}' with key attributes '{string.Join(", ", keys)}' set to '{string.Join(", ", keys.Select(k => (string)element.Attribute(k)))}'");
             }
             parent.Add(element);
             return wrap(element);
@@ -118,7 +119,7 @@ namespace Microsoft.Web.Administration
         {
         }
 
-        public ApplicationPool Add(string name) => Add(new XElement("add", new XAttribute("name", name)), "name", name);
+        public ApplicationPool Add(string name) => Add(new XElement("add", new XAttribute("name", name)), "name");
     }
 
     public sealed class ApplicationPool : ConfigurationElement

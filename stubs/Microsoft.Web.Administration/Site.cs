@@ -26,7 +26,7 @@ namespace Microsoft.Web.Administration
             int id = this.Select(s => (int)s.Element.Attribute("id")).DefaultIfEmpty(0).Max() + 1;
             Site site = Add(new XElement("site", new XAttribute("name", name), new XAttribute("id", id), new XAttribute("state", ObjectState.Started),
                 new XElement("application", new XAttribute("path", "/"),
-                    new XElement("virtualDirectory", new XAttribute("path", "/"), new XAttribute("physicalPath", physicalPath)))), "name", name);
+                    new XElement("virtualDirectory", new XAttribute("path", "/"), new XAttribute("physicalPath", physicalPath)))), "name");
             site.Bindings.Add(bindingInformation, bindingProtocol);
             return site;
         }
@@ -80,7 +80,7 @@ namespace Microsoft.Web.Administration
 
         public Binding Add(string bindingInformation, string bindingProtocol) =>
             Add(new XElement("binding", new XAttribute("protocol", bindingProtocol), new XAttribute("bindingInformation", bindingInformation)),
-                "bindingInformation", bindingInformation);
+                "protocol", "bindingInformation");
     }
 
     public sealed class Binding : ConfigurationElement
