@@ -107,9 +107,6 @@ namespace Microsoft.Web.Administration
     public enum ProcessModelIdentityType
     {
         LocalSystem,
-        LocalService,
-        NetworkService,
-        SpecificUser,
         ApplicationPoolIdentity
     }
 

@@ -8,9 +8,7 @@ namespace Microsoft.Web.Administration
 {
     public enum ObjectState
     {
-        Starting,
         Started,
-        Stopping,
         Stopped,
         Unknown
     }

@@ -61,12 +61,12 @@ namespace System.Management.Automation
             {
                 throw new ArgumentException("Cannot bind argument to parameter 'FeatureName' because it is an empty string.");
             }
-            streams.Progress.Add(new ProgressRecord(0, "Enable-WindowsOptionalFeature", featureName) { PercentComplete = 0 });
+            streams.Progress.Add(new ProgressRecord { PercentComplete = 0 });
             Dictionary<string, string> features = ReadFeatures();
             features[featureName] = "Enabled";
             Directory.CreateDirectory(Path.GetDirectoryName(FeaturesPath));
             File.WriteAllLines(FeaturesPath, features.Select(f => f.Key + "=" + f.Value));
-            streams.Progress.Add(new ProgressRecord(0, "Enable-WindowsOptionalFeature", featureName) { PercentComplete = 100 });
+            streams.Progress.Add(new ProgressRecord { PercentComplete = 100 });
             return new object[0];
         }
 
@@ -87,7 +87,7 @@ namespace System.Management.Automation
                         }
                         entry.ExtractToFile(target, true);
                     }
-                    streams.Progress.Add(new ProgressRecord(0, "Expand-Archive", entry.FullName) { PercentComplete = (i + 1) * 100 / zip.Entries.Count });
+                    streams.Progress.Add(new ProgressRecord { PercentComplete = (i + 1) * 100 / zip.Entries.Count });
                 }
             }
             return new object[0];
@@ -129,11 +129,6 @@ namespace Microsoft.PowerShell
 {
     public enum ExecutionPolicy
     {
-        Unrestricted,
-        RemoteSigned,
-        AllSigned,
-        Restricted,
-        Default,
         Bypass,
         Undefined
     }

@@ -59,16 +59,6 @@ namespace System.Management.Automation
 
     public class ProgressRecord
     {
-        public ProgressRecord(int activityId, string activity, string statusDescription)
-        {
-            Activity = activity;
-            StatusDescription = statusDescription;
-        }
-
-        public string Activity { get; }
-
-        public string StatusDescription { get; }
-
         public int PercentComplete { get; set; } = -1;
     }
 
