@@ -76,10 +76,24 @@ namespace Weldemex.BI.Data.Service
                     });
                 });
 
+                var hub = this.connection;
                 this.connection.Closed += async (error) =>
                 {
-                    await Task.Delay(5000);
-                    await connection.StartAsync();
+                    while (true)
+                    {
+                        await Task.Delay(5000);
+                        if (hub != this.connection)
+                            return;
+                        try
+                        {
+                            await hub.StartAsync();
+                            return;
+                        }
+                        catch (Exception ex)
+                        {
+                            Log.Error(ex);
+                        }
+                    }
                 };
 
                 await this.connection.StartAsync();
