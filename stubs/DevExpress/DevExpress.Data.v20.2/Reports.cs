@@ -35,7 +35,7 @@ namespace DevExpress.XtraReports.UI
         public void ExportToPdf(string path) => File.WriteAllBytes(path, layout);
         public void ExportToCsv(string path) => File.WriteAllBytes(path, layout);
         public void ExportToHtml(string path) => File.WriteAllBytes(path, layout);
-        public void ExportToImage(string path) => File.WriteAllBytes(path, layout);
+        public void ExportToImage(string path, DevExpress.XtraPrinting.ImageExportOptions options = null) => File.WriteAllBytes(path, layout);
         public void Dispose() { }
     }
 }

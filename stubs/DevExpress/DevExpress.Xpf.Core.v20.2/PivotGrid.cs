@@ -74,7 +74,7 @@ namespace DevExpress.Xpf.PivotGrid
         public void ExportToPdf(string path) { }
         public void ExportToCsv(string path) { }
         public void ExportToHtml(string path) { }
-        public void ExportToImage(string path) { }
+        public void ExportToImage(string path, DevExpress.XtraPrinting.ImageExportOptions options = null) { }
     }
 
     public class PivotGridField : DependencyObject

@@ -27,7 +27,7 @@ namespace DevExpress.Xpf.Printing
         public static void ExportToPdf(IPrintableControl control, string path) { }
         public static void ExportToCsv(IPrintableControl control, string path) { }
         public static void ExportToHtml(IPrintableControl control, string path) { }
-        public static void ExportToImage(IPrintableControl control, string path) { }
+        public static void ExportToImage(IPrintableControl control, string path, ImageExportOptions options = null) { }
     }
 
     public class PrintableLink : LinkBase
@@ -36,7 +36,7 @@ namespace DevExpress.Xpf.Printing
         public Window ShowCustomPrintPreview(Window owner, string title) => new Window();
         public void Print() { }
         public void ExportToPdf(string path) { }
-        public void ExportToImage(string path) { }
+        public void ExportToImage(string path, ImageExportOptions options = null) { }
     }
 
     public class LegacyPrintableComponentLink : PrintableLink

@@ -32,8 +32,8 @@ namespace Weldemex.BI.Data
                     case "PDF": PrintHelper.ExportToPdf(control, fileName); break;
                     case "CSV": PrintHelper.ExportToCsv(control, fileName); break;
                     case "HTML": PrintHelper.ExportToHtml(control, fileName); break;
-                    case "TIFF": PrintHelper.ExportToImage(control, fileName); break;
-                    case "JPG": PrintHelper.ExportToImage(control, fileName); break;
+                    case "TIFF": PrintHelper.ExportToImage(control, fileName, AttachmentFileDetails(format).Options); break;
+                    case "JPG": PrintHelper.ExportToImage(control, fileName, AttachmentFileDetails(format).Options); break;
                     case "PNG": PrintHelper.ExportToImage(control, fileName); break;
                     default: PrintHelper.ExportToXlsx(control, fileName, new XlsxExportOptions(TextExportMode.Value, true, true, true)); break;
                 }
@@ -55,8 +55,8 @@ namespace Weldemex.BI.Data
                         break;
                     case "CSV": PTview.ExportToCsv(fileName); break;
                     case "HTML": PTview.ExportToHtml(fileName); break;
-                    case "TIFF": PTview.ExportToImage(fileName); break;
-                    case "JPG": PTview.ExportToImage(fileName); break;
+                    case "TIFF": PTview.ExportToImage(fileName, AttachmentFileDetails(format).Options); break;
+                    case "JPG": PTview.ExportToImage(fileName, AttachmentFileDetails(format).Options); break;
                     case "PNG": PTview.ExportToImage(fileName); break;
                     default: PTview.ExportToXlsx(fileName, new XlsxExportOptions(TextExportMode.Value, true, true, true)); break;
                 }
@@ -87,9 +87,9 @@ namespace Weldemex.BI.Data
                         spreadsheetItem.SaveDocument(fileName, DevExpress.Spreadsheet.DocumentFormat.Csv);
                         break;
                     case "HTML": spreadsheetItem.ExportToHtml(fileName, new HtmlDocumentExporterOptions()); break;
-                    case "TIFF":link.ExportToImage(fileName); break;
-                    case "JPG": link.ExportToImage(fileName); break;
-                    case "PNG": link.ExportToImage(fileName); break;
+                    case "TIFF":link.ExportToImage(fileName, details.Options); break;
+                    case "JPG": link.ExportToImage(fileName, details.Options); break;
+                    case "PNG": link.ExportToImage(fileName, details.Options); break;
                     default:
                         spreadsheetItem.SaveDocument(fileName, DevExpress.Spreadsheet.DocumentFormat.Xlsx);
                         break;
@@ -108,8 +108,8 @@ namespace Weldemex.BI.Data
                     case "PDF": report.ExportToPdf(fileName); break;
                     case "CSV": report.ExportToCsv(fileName); break;
                     case "HTML": report.ExportToHtml(fileName); break;
-                    case "TIFF": report.ExportToImage(fileName); break;
-                    case "JPG": report.ExportToImage(fileName); break;
+                    case "TIFF": report.ExportToImage(fileName, AttachmentFileDetails(format).Options); break;
+                    case "JPG": report.ExportToImage(fileName, AttachmentFileDetails(format).Options); break;
                     case "PNG": report.ExportToImage(fileName); break;
                     default: report.ExportToXlsx(fileName); break;
                 }
