@@ -20,6 +20,7 @@ namespace Weldemex.BI.Data.View
         private CatalogElementViewModel model;
         private DocumentType moduleType;
         private int elementId;
+        private bool saved;
 
         public CatalogElementView(DocumentType moduleType, int elementId, string elementName)
         {
@@ -43,6 +44,8 @@ namespace Weldemex.BI.Data.View
             else
             {
                 Edit(catalogs);
+                if (!saved)
+                    return;
 
                 DialogResult = true;
                 Close();
@@ -53,11 +56,14 @@ namespace Weldemex.BI.Data.View
         {
             try
             {
+                saved = false;
                 CatalogService.SetElementCatalogs(elementId, catalogs, moduleType);
+                saved = true;
             }
             catch (Exception ex)
             {
                 Log.Error(ex);
+                InfoView.Show("Nie udało się zapisać katalogów.");
             }
         }
 
