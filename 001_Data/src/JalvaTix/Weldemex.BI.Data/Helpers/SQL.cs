@@ -72,6 +72,10 @@ namespace Weldemex.BI.Data.Helper
                         return cmd.ExecuteNonQuery();
                     }
                 }
+                else
+                {
+                    throw;
+                }
             }
             finally
             {
@@ -112,6 +116,8 @@ namespace Weldemex.BI.Data.Helper
         // Zwraca typ używany przez SQL w zapytaniach
         private static SqlDbType ParameterType(object parameters)
         {
+            if (parameters is System.IO.Stream)
+                return SqlDbType.VarBinary;
             switch (parameters.GetType().ToString())
             {
                 case "System.String":
