@@ -325,7 +325,7 @@ namespace Weldemex.BI.Data {
             get { return this.jsonDataSourceModel.JsonSchema; }
             set {
                 JsonSchemaNode jsonSchema = value; 
-                this.jsonDataSourceModel.JsonSchema = this.jsonDataSourceModel.JsonSchema ?? jsonSchema;
+                this.jsonDataSourceModel.JsonSchema = jsonSchema;
             }
         }
 
