@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using DevExpress.Data;
 using DevExpress.DataAccess.Sql;
@@ -56,6 +58,21 @@ namespace Weldemex.BI.Tests
 
             var parameter = stored.Parameters.Single();
             Assert.Equal(("Rok", typeof(int), (object)2024), (parameter.Name, parameter.Type, parameter.Value));
+        }
+
+        [Fact]
+        public void JsonItemsWithANullableValueBecomeRowsWithTheValueOrAnEmptyCell()
+        {
+            var json = new DevExpress.DataAccess.Json.JsonDataSource { new JsonItem { Kwota = 5 }, new JsonItem() };
+
+            var table = json.GetDataTable(null, null);
+
+            Assert.Equal(new object[] { 5, DBNull.Value }, table.Rows.Cast<DataRow>().Select(x => x["Kwota"]));
+        }
+
+        private class JsonItem
+        {
+            public int? Kwota { get; set; }
         }
     }
 }

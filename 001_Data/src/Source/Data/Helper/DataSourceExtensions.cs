@@ -557,8 +557,7 @@ namespace Weldemex.BI.Data.Helper
                     foreach (var property in properties)
                     {
                         var val = property.GetValue(item);
-                        if (Nullable.GetUnderlyingType(property.PropertyType) != null &&
-                            (bool)property.PropertyType.GetProperty("HasValue").GetValue(val) == false)
+                        if (val == null)
                             val = DBNull.Value;
 
                         row[property.Name] = val;
