@@ -73,7 +73,7 @@ namespace Weldemex.BI.Data.Service
                         System.Threading.Thread.Sleep(10000);
                     }
                 }
-
+                e.Cancel = true;
             }
             catch (CancelException)
             {
