@@ -13,12 +13,11 @@ namespace Weldemex.BI.Data.Migrations.SQLite
                 columns: table => new
                 {
                     TeamId = table.Column<int>(type: "INTEGER", nullable: false),
-                    ReporId = table.Column<int>(type: "INTEGER", nullable: false),
                     ReportId = table.Column<int>(type: "INTEGER", nullable: false)
                 },
                 constraints: table =>
                 {
-                    table.PrimaryKey("PK_ReportTeam", x => new { x.TeamId, x.ReporId });
+                    table.PrimaryKey("PK_ReportTeam", x => new { x.TeamId, x.ReportId });
                     table.ForeignKey(
                         name: "FK_ReportTeam_Report_ReportId",
                         column: x => x.ReportId,
