@@ -173,8 +173,8 @@ namespace Weldemex.BI.Spreadsheet.View
                 }
                 else if (objectType == XLObjectType.CellsOnly)
                 {   //POLA
-                    WorksheetDataBinding dataBinding = sheet.DataBindings.BindToDataSource(dt, displayRange, options);
-                    sheet.DataBindings.Remove(dataBinding);
+                    WorksheetDataBinding dataBinding = displaySheet.DataBindings.BindToDataSource(dt, displayRange, options);
+                    displaySheet.DataBindings.Remove(dataBinding);
                 }
                 
                 if (!string.IsNullOrWhiteSpace(dataSource.ObjectName))
