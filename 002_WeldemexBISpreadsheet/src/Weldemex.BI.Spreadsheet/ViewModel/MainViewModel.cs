@@ -456,25 +456,25 @@ namespace Weldemex.BI.Spreadsheet.ViewModel
             options.SkipHiddenRows = true;
             CellRange range = table.Range;
             Worksheet source = table.Range.Worksheet;
-            table.Delete();
-
-            var data = source.DataBindings.BindToDataSource(xlsSource, range, options);
-            var newTable = source.Tables.Add(data.Range, true);
-            source.DataBindings.Remove(data);
-            newTable.Name = table.Name;
-            newTable.ShowHeaders = table.ShowHeaders;
-            newTable.ShowTableStyleColumnStripes = table.ShowTableStyleColumnStripes;
-            newTable.ShowTableStyleFirstColumn = table.ShowTableStyleFirstColumn;
-            newTable.ShowTableStyleLastColumn = table.ShowTableStyleLastColumn;
-            newTable.ShowTableStyleRowStripes = table.ShowTableStyleRowStripes;
-            newTable.ShowTotals = table.ShowTotals;
-            newTable.Style = table.Style;
+            string name = table.Name;
+            bool showHeaders = table.ShowHeaders;
+            bool columnStripes = table.ShowTableStyleColumnStripes;
+            bool firstColumn = table.ShowTableStyleFirstColumn;
+            bool lastColumn = table.ShowTableStyleLastColumn;
+            bool rowStripes = table.ShowTableStyleRowStripes;
+            bool showTotals = table.ShowTotals;
+            var style = table.Style;
+            var restore = new List<Action<Table>>();
             foreach (var sortCondition in table.AutoFilter.SortState.Conditions)
             {
-                var column = newTable.Columns.FirstOrDefault(x => x.Name == table.Columns[sortCondition.ColumnIndex].Name);
-                if (column == null)
-                    continue;
-                newTable.AutoFilter.SortState.Sort(column.Index, sortCondition.Descending);
+                string columnName = table.Columns[sortCondition.ColumnIndex].Name;
+                bool descending = sortCondition.Descending;
+                restore.Add(t =>
+                {
+                    var column = t.Columns.FirstOrDefault(x => x.Name == columnName);
+                    if (column != null)
+                        t.AutoFilter.SortState.Sort(column.Index, descending);
+                });
             }
             for (int i = 0; i < table.AutoFilter.Columns.Count; i++)
             {
@@ -484,7 +484,6 @@ namespace Weldemex.BI.Spreadsheet.ViewModel
                     continue;
                 index = xlsSource.Columns.IndexOf(column);
                 var sourceColumn = table.AutoFilter.Columns[i];
-                var targetColumn = newTable.AutoFilter.Columns[index];
                 switch (sourceColumn.FilterType)
                 {
                     case FilterType.None:
@@ -492,24 +491,52 @@ namespace Weldemex.BI.Spreadsheet.ViewModel
                     case FilterType.Values:
                         continue;
                     case FilterType.Top10:
-                        targetColumn.ApplyTop10Filter(sourceColumn.Top10Type, sourceColumn.Top10Value);
+                        var top10Type = sourceColumn.Top10Type;
+                        var top10Value = sourceColumn.Top10Value;
+                        restore.Add(t => t.AutoFilter.Columns[index].ApplyTop10Filter(top10Type, top10Value));
                         break;
                     case FilterType.CustomFilter:
-                        if (sourceColumn.CustomFilter.SecondCriteria != null)
-                            targetColumn.ApplyCustomFilter(sourceColumn.CustomFilter.FirstCriteria, sourceColumn.CustomFilter.FirstCriteriaOperator, sourceColumn.CustomFilter.SecondCriteria, sourceColumn.CustomFilter.SecondCriteriaOperator, sourceColumn.CustomFilter.CriterionAnd);
-                        else
-                            targetColumn.ApplyCustomFilter(sourceColumn.CustomFilter.FirstCriteria, sourceColumn.CustomFilter.FirstCriteriaOperator);
+                        var first = sourceColumn.CustomFilter.FirstCriteria;
+                        var firstOperator = sourceColumn.CustomFilter.FirstCriteriaOperator;
+                        var second = sourceColumn.CustomFilter.SecondCriteria;
+                        var secondOperator = sourceColumn.CustomFilter.SecondCriteriaOperator;
+                        var criterionAnd = sourceColumn.CustomFilter.CriterionAnd;
+                        restore.Add(t =>
+                        {
+                            if (second != null)
+                                t.AutoFilter.Columns[index].ApplyCustomFilter(first, firstOperator, second, secondOperator, criterionAnd);
+                            else
+                                t.AutoFilter.Columns[index].ApplyCustomFilter(first, firstOperator);
+                        });
                         break;
                     case FilterType.FilterCriteria:
-                        targetColumn.ApplyFilterCriteria(sourceColumn.FilterCriteria.Filters, sourceColumn.FilterCriteria.DateGroupings);
+                        var filters = sourceColumn.FilterCriteria.Filters?.ToArray();
+                        var dateGroupings = sourceColumn.FilterCriteria.DateGroupings?.ToArray();
+                        restore.Add(t => t.AutoFilter.Columns[index].ApplyFilterCriteria(filters, dateGroupings));
                         break;
                     case FilterType.DynamicFilter:
-                        targetColumn.ApplyDynamicFilter(sourceColumn.DynamicFilterType);
+                        var dynamicFilterType = sourceColumn.DynamicFilterType;
+                        restore.Add(t => t.AutoFilter.Columns[index].ApplyDynamicFilter(dynamicFilterType));
                         break;
                     default:
                         continue;
                 }
             }
+            table.Delete();
+
+            var data = source.DataBindings.BindToDataSource(xlsSource, range, options);
+            var newTable = source.Tables.Add(data.Range, true);
+            source.DataBindings.Remove(data);
+            newTable.Name = name;
+            newTable.ShowHeaders = showHeaders;
+            newTable.ShowTableStyleColumnStripes = columnStripes;
+            newTable.ShowTableStyleFirstColumn = firstColumn;
+            newTable.ShowTableStyleLastColumn = lastColumn;
+            newTable.ShowTableStyleRowStripes = rowStripes;
+            newTable.ShowTotals = showTotals;
+            newTable.Style = style;
+            foreach (var action in restore)
+                action(newTable);
 
         }
 
