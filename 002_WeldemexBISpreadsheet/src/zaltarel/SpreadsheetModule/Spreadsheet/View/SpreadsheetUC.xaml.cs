@@ -298,6 +298,7 @@ namespace Weldemex.BI.Spreadsheet.View
                         catch (Exception ex)
                         {
                             ErrorInfoView.Show(ex, "Nie udało się zapisać arkusza.");
+                            e.Cancel = true;
                         }
                     }
                 }
@@ -341,7 +342,7 @@ namespace Weldemex.BI.Spreadsheet.View
 
         private void biFileQuickPrint_ItemClick(object sender, ItemClickEventArgs e)
         {
-            SpreadsheetItem.CreateCommand(SpreadsheetCommandId.FileQuickPrint).Execute();
+            SpreadsheetItem?.CreateCommand(SpreadsheetCommandId.FileQuickPrint).Execute();
         }
 
         private void bSheet_ItemClick(object sender, ItemClickEventArgs e)
