@@ -103,6 +103,8 @@ namespace Weldemex.Dashboard.Tests
             var response = await browser.PostFormAsync(path, ("Input.Email", user.Email), ("Input.Token", token2), ("Input.Password", "Haslo#123"), ("Input.ConfirmPassword", "Haslo#123"));
 
             Assert.Equal("/Identity/Account/RegisterSuccess", response.Headers.Location.OriginalString);
+            // once registered, a wrong token sets no new password
+            await browser.PostFormAsync(path, ("Input.Email", user.Email), ("Input.Token", "zly"), ("Input.Password", "Obcy#1234"), ("Input.ConfirmPassword", "Obcy#1234"));
             using var check = web.Scope();
             var manager = web.Service<UserManager<AppUser>>(check);
             var registered = await manager.FindByNameAsync(user.UserName);

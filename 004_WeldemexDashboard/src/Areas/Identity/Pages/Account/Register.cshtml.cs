@@ -125,7 +125,7 @@ namespace Weldemex.Dashboard.Areas.Identity.Pages.Account
                         return LocalRedirect(returnUrl);
                     }
 
-                    if (!user.EmailConfirmed && !await userManager.VerifyUserTokenAsync(user, userManager.Options.Tokens.EmailConfirmationTokenProvider, UserManager<AppUser>.ConfirmEmailTokenPurpose, Input.Token))
+                    if (!await userManager.VerifyUserTokenAsync(user, userManager.Options.Tokens.EmailConfirmationTokenProvider, UserManager<AppUser>.ConfirmEmailTokenPurpose, Input.Token))
                     {
                         IdentityResult result = await userManager.ConfirmEmailAsync(user, Input.Token);
                         ModelState.AddModelError("", "Nie można zarejestrować konta.");
