@@ -121,6 +121,7 @@ namespace Weldemex.Dashboard.Controllers
             }
         }
 
+        [HttpPost]
         public async Task<IActionResult> TeamsAddUser(UsersRequestViewModel viewModel)
         {
             try
@@ -191,6 +192,7 @@ namespace Weldemex.Dashboard.Controllers
             return RedirectToAction("Users");
         }
 
+        [HttpPost]
         public async Task<IActionResult> SendInviteAsync(UsersRequestViewModel viewModel)
         {
             try
@@ -209,6 +211,7 @@ namespace Weldemex.Dashboard.Controllers
             }
         }
 
+        [HttpPost]
         public async Task<IActionResult> SendInstallationAsync(UsersRequestViewModel viewModel)
         {
             try
