@@ -149,6 +149,9 @@ namespace Weldemex.Dashboard.Tests
 
             Assert.Equal("Pomyślnie wysłano instalator.", Admin.Message(await admin.SendInstallationAsync(new UsersRequestViewModel { UserId = invited.Id, Message = "Pobierz aplikacje" })));
             Assert.Contains(web.Mails(), m => m.Contains("nowy@firma.example") && m.Contains("Pobierz aplikacje"));
+
+            Assert.Equal("Wysłano zaproszenie.", Admin.Message(await admin.SendInviteAsync(new UsersRequestViewModel { Email = "jan+bi@firma.example" })));
+            Assert.Contains(web.Mails(), m => m.Contains("/Identity/Account/Register?email=jan%2Bbi%40firma.example"));
         }
 
         [Fact]

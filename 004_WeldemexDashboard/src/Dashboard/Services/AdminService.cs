@@ -257,7 +257,7 @@ namespace Weldemex.Dashboard.Services
                 Scheme = request.Scheme,
                 Host = request.Host.Host,
                 Path = "/Identity/Account/Register",
-                Query = $"email={invitedUser.Email}&code={codeB64}"
+                Query = $"email={Uri.EscapeDataString(invitedUser.Email)}&code={codeB64}"
             };
 
             if (request.Host.Port.HasValue)

@@ -112,7 +112,7 @@ namespace Weldemex.Dashboard.Areas.Identity.Pages.Account
                         Scheme = Request.Scheme,
                         Host = Request.Host.Host,
                         Path = "/Identity/Account/Register",
-                        Query = "email=" + invitedUser.Email + "&code=" + code
+                        Query = "email=" + Uri.EscapeDataString(invitedUser.Email) + "&code=" + code
                     };
 
                     if (Request.Host.Port != null)
