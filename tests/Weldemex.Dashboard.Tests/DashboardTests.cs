@@ -27,9 +27,9 @@ namespace Weldemex.Dashboard.Tests
         }
 
         /// <summary>Saves a dashboard as the designer page does: the report document from GetReport, posted back to SaveReport.</summary>
-        private async Task<string> SaveFromDesignerAsync(AppUser user, string name)
+        private async Task<string> SaveFromDesignerAsync(AppUser user, string name, string id = null)
         {
-            var id = Guid.NewGuid().ToString();
+            id ??= Guid.NewGuid().ToString();
             using var scope = web.Scope();
             var designer = web.ControllerFor<DesignerController>(scope, user);
             var document = (FileContentResult)await designer.GetReport(id);
@@ -55,6 +55,11 @@ namespace Weldemex.Dashboard.Tests
             var stored = new StiReport().Load(((FileContentResult)await home.ExportPdfAsync(id)).FileContents);
             Assert.Equal(("Sprzedaż", "projektant@firma.example"), (stored.ReportName, stored.Dictionary.Variables["UserName"].Value));
             Assert.IsType<NotFoundResult>(await home.GetXml(id)); // szablon tylko dla konta serwisowego
+
+            // saved again: the stored dashboard gets the new modification date
+            var saved = await web.Service<ApplicationDbContext>(scope).Dashboards.AsNoTracking().SingleAsync(d => d.DashboardId == id);
+            await SaveFromDesignerAsync(user, "Sprzedaż", id);
+            Assert.True(web.Service<ApplicationDbContext>(web.Scope()).Dashboards.AsNoTracking().Single(d => d.DashboardId == id).ModificationDate > saved.ModificationDate);
         }
 
         [Fact]

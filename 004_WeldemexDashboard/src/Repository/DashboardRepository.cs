@@ -50,8 +50,8 @@ namespace Weldemex.Dashboard.Repository
                 {
                     curent.Name = dashboard.Name;
                 }
-                dashboard.ModificationAuthor = appUser;
-                dashboard.ModificationDate = DateTime.Now;
+                curent.ModificationAuthor = appUser;
+                curent.ModificationDate = DateTime.Now;
             }
             else
             {
@@ -93,7 +93,7 @@ namespace Weldemex.Dashboard.Repository
 
             if (dashboard != null)
             {
-                foreach (var item in dashboard.Teams.Where(x => !teams.Any(t => int.Parse(t.Id) == x.TeamId)))
+                foreach (var item in dashboard.Teams.Where(x => !teams.Any(t => int.Parse(t.Id) == x.TeamId)).ToList())
                 {
                     dashboard.Teams.Remove(item);
                 }
@@ -116,7 +116,7 @@ namespace Weldemex.Dashboard.Repository
                     }
                 }
 
-                foreach (var item in dashboard.Users.Where(x => !users.Any(t => t.Id == x.UserId)))
+                foreach (var item in dashboard.Users.Where(x => !users.Any(t => t.Id == x.UserId)).ToList())
                 {
                     dashboard.Users.Remove(item);
                 }
