@@ -120,6 +120,8 @@ namespace Weldemex.Dashboard.Tests
             var browser = web.NewBrowser();
             var sent = await browser.PostFormAsync("/Identity/Account/ForgotPassword", ("Input.Email", user.Email));
             Assert.Equal("/Identity/Account/ForgotPasswordConfirmation", sent.Headers.Location.OriginalString);
+            var unknown = await browser.PostFormAsync("/Identity/Account/ForgotPassword", ("Input.Email", "nikt@firma.example"));
+            Assert.Equal("/Identity/Account/ForgotPasswordConfirmation", unknown.Headers.Location.OriginalString);
             var mail = Assert.Single(web.Mails(), m => m.Contains("piotr@firma.example") && m.Contains("Reset has"));
             var link = Regex.Match(mail, "(http://[^\"\\\\ ]*/Identity/Account/ResetPassword\\?code=[^\"\\\\ ]*?)\\\\u0026amp;email=").Groups[1].Value;
 

@@ -50,7 +50,7 @@ namespace Weldemex.Dashboard.Areas.Identity.Pages.Account
             var user = await _userManager.FindByEmailAsync(Input.Email);
             if (user == null)
             {
-                ModelState.AddModelError("", "Nieprawidłowy email"); // No user with this email
+                ModelState.AddModelError("", "Nieprawidłowy token."); // No user with this email
                 return Page();
             }
 

@@ -55,8 +55,7 @@ namespace Weldemex.Dashboard.Areas.Identity.Pages.Account
                 var user = await userManager.FindByEmailAsync(Input.Email);
                 if (user == null || !(await userManager.IsEmailConfirmedAsync(user)))
                 {
-                    ModelState.AddModelError("", "Nieprawidłowy email");
-                    return Page();
+                    return RedirectToPage("./ForgotPasswordConfirmation");
                 }
 
                 // Send an email with the link
