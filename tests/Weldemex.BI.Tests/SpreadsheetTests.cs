@@ -103,6 +103,17 @@ namespace Weldemex.BI.Tests
             new SpreadsheetDatabase { SpreadsheetId = spreadsheet.Id }.RegData(dictionary, true);
             var table = dictionary.DataStore["Arkusze ELLATRO BI"].Tables["Arkusz1"];
             Assert.Equal(("Kwota", "Gdańsk"), (table.Columns[1].ColumnName, table.Rows[0]["Miasto"]));
+
+            // a title repeated in the header row
+            spreadsheet.SpreadsheetFile.Data = Xlsx(("Kwota", "Kwota"), ("100", "200"));
+            using (var db = ApplicationDbContext.GetInstance())
+            {
+                db.Update(spreadsheet.SpreadsheetFile);
+                db.SaveChanges();
+            }
+            dictionary = new StiDictionary();
+            new SpreadsheetDatabase { SpreadsheetId = spreadsheet.Id }.RegData(dictionary, true);
+            Assert.Equal("Kwota_2", dictionary.DataStore["Arkusze ELLATRO BI"].Tables["Arkusz1"].Columns[1].ColumnName);
         }
 
         /// <summary>A one-sheet workbook ("Arkusz1") with inline strings.</summary>

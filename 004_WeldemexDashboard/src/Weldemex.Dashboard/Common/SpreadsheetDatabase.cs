@@ -46,7 +46,13 @@ namespace Weldemex.Dashboard.Common
                 }
                 for (var i = 0; i < reader.FieldCount; i++)
                 {
-                    table.Columns.Add(reader.GetValue(i)?.ToString() ?? $"Kolumna{i + 1}");
+                    var name = reader.GetValue(i)?.ToString() ?? $"Kolumna{i + 1}";
+                    var uniqueName = name;
+                    for (var n = 2; uniqueName.Length > 0 && table.Columns.Contains(uniqueName); n++)
+                    {
+                        uniqueName = $"{name}_{n}";
+                    }
+                    table.Columns.Add(uniqueName);
                 }
                 while (reader.Read())
                 {
