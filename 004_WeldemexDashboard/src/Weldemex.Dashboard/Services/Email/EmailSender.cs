@@ -137,6 +137,10 @@ namespace Weldemex.Dashboard.Services.Email
                 try
                 {
                     var imgtag = regex.Match(htmlMessage, offset).Groups["src"];
+                    if (!imgtag.Success)
+                    {
+                        break;
+                    }
 
                     var imgmatch = imageregex.Match(imgtag.Value);
                     var match = imgmatch.Groups["name"];
@@ -154,7 +158,7 @@ namespace Weldemex.Dashboard.Services.Email
 
                     imageTags.Add(imageTag);
 
-                    offset = imgtag.Index + imgtag.Length;
+                    offset = imgtag.Index + $"cid:{imageTag.Name}".Length;
                 }
                 catch(Exception ex)
                 {
