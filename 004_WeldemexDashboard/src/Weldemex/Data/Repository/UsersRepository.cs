@@ -157,7 +157,8 @@ namespace Weldemex.Dashboard.Repository
                 .FirstOrDefaultAsync();
 
 
-            return userAndSubstitutes.AdmitedPermissions.Any(p => p.Permission.Symbol == symbol);
+            return userAndSubstitutes.AdmitedPermissions.Any(p => p.Permission.Symbol == symbol
+                && p.DateFrom <= DateTime.Today && p.DateTo >= DateTime.Today);
         }
 
         public async Task<List<Dashboard.Data.Models.Permission.SymbolType>> GetDashboardPermissionAsync(

@@ -42,7 +42,8 @@ namespace Weldemex.Dashboard.Data.Models
 
         public bool HasPermission(Permission.SymbolType symbol)
         {
-            return AdmitedPermissions.Any(up => up.Permission.Symbol == symbol || up.Permission.Symbol == Permission.SymbolType.AD_ADMIN);
+            return AdmitedPermissions.Any(up => (up.Permission.Symbol == symbol || up.Permission.Symbol == Permission.SymbolType.AD_ADMIN)
+                && up.DateFrom <= DateTime.Today && up.DateTo >= DateTime.Today);
         }
 
         public List<UserPermission> AdmitedPermissions { get; set; } = new List<UserPermission>();
