@@ -116,7 +116,7 @@ namespace Weldemex.BI.EmailServices
 
                     result.Add(file);
 
-                    index = capture.Index + capture.Length;
+                    index = capture.Index + ("cid:" + file.Name).Length;
                 }
                 catch(Exception ex)
                 {
