@@ -229,9 +229,9 @@ namespace DevExpress.Xpf.ExpressionEditor {
         }
 
         void OnPreviewRichEditTextInput(TextCompositionEventArgs e) {
-            if(string.IsNullOrEmpty(e.Text))
+            if(string.IsNullOrEmpty(e.Text) || e.Text.Length != 1)
                 return;
-            var args = new PortableKeyPressEventArgs(e.Text.ToCharArray().Single());
+            var args = new PortableKeyPressEventArgs(e.Text[0]);
             if(controller != null) controller.OnKeyPress(args);
             e.Handled = args.Handled;
         }
