@@ -210,8 +210,8 @@ namespace DevExpress.Xpf.ExpressionEditor.Native
 		{
 			RealItemsSource = items;
 			ItemsSource =
-				RealItemsSource.Where(x => x.Value.IndexOf(searchString) >= 0)
-					.OrderBy(x => x, new AutoCompleteComparer(searchString));
+				RealItemsSource.Where(x => x.Value.IndexOf(searchString ?? string.Empty, StringComparison.CurrentCultureIgnoreCase) >= 0)
+					.OrderBy(x => x, new AutoCompleteComparer(searchString ?? string.Empty));
 			EditValue = ItemsSource.FirstOrDefault();
 		}
 		void IAutoCompleteWindow.ScrollItemsList(int delta)
