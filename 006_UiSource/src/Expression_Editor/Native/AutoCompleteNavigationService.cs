@@ -70,11 +70,11 @@ namespace DevExpress.Xpf.ExpressionEditor.Native
 		}
 		void IAutoCompleteNavigationService.PageDown()
 		{
-			((UIElement)ItemsHost).RaiseEvent(new KeyEventArgs(Keyboard.PrimaryDevice, PresentationSource.FromVisual(ItemsHost), 0, Key.PageDown));
+			((UIElement)ItemsHost).RaiseEvent(new KeyEventArgs(Keyboard.PrimaryDevice, PresentationSource.FromVisual(ItemsHost), 0, Key.PageDown) { RoutedEvent = Keyboard.KeyDownEvent });
 		}
 		void IAutoCompleteNavigationService.PageUp()
 		{
-			((UIElement)ItemsHost).RaiseEvent(new KeyEventArgs(Keyboard.PrimaryDevice, PresentationSource.FromVisual(ItemsHost), 0, Key.PageUp));
+			((UIElement)ItemsHost).RaiseEvent(new KeyEventArgs(Keyboard.PrimaryDevice, PresentationSource.FromVisual(ItemsHost), 0, Key.PageUp) { RoutedEvent = Keyboard.KeyDownEvent });
 		}
 	}
 }
