@@ -95,6 +95,8 @@ namespace Weldemex.Dashboard.Setup.Tests
 
             using JsonDocument settings = JsonDocument.Parse(File.ReadAllText(Path.Combine(Site, "appsettings.Production.json")));
             Assert.Equal("Server=db\\sql;Database=Bi;User Id=bi;Password=x", settings.RootElement.GetProperty("ConnectionStrings").GetProperty("DefaultConnection").GetString());
+
+            Assert.Contains("The arguments after -SetConStr must form a valid connection string.", Run("-Passive", "-TargetPath", Site, "-SetConStr", "Server=db;Bogus=1"));
         }
 
         [Fact]

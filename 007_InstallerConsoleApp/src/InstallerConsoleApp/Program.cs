@@ -174,7 +174,7 @@ namespace Weldemex.Dashboard.Setup
                             }
                             catch (Exception)
                             {
-                                return asyncTasks;
+                                throw new ArgumentException("The arguments after -SetConStr must form a valid connection string.");
                             }
                         case Argument.WizardUninstall:
                             pauseLevel = PauseLevel.OnCritical;
