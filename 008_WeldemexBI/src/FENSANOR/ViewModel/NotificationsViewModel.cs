@@ -241,7 +241,8 @@ namespace Weldemex.BI.Notifications
 
         private void EditNotification()
         {
-            var notificationEdit = new NotificationEditView(new NotificationEditViewModel(openAttachment, SelectedNotification));
+            var editedNotification = SelectedNotification;
+            var notificationEdit = new NotificationEditView(new NotificationEditViewModel(openAttachment, editedNotification));
             notificationEdit.Closed += (s, e) =>
             {
                 ActivateEditNotificationWindow = null;
@@ -249,7 +250,7 @@ namespace Weldemex.BI.Notifications
                 {
                     try
                     {
-                        int selectedIndex = NotificationsCollection.IndexOf(SelectedNotification);
+                        int selectedIndex = NotificationsCollection.IndexOf(editedNotification);
                         var newNotification = DataService.GetCompleteNotification((s as NotificationEditView).Id);
 
                         if (selectedIndex >= 0)
@@ -257,7 +258,7 @@ namespace Weldemex.BI.Notifications
                         else
                             NotificationsCollection.Add(newNotification);
 
-                        NotificationsCollection.Remove(SelectedNotification);
+                        NotificationsCollection.Remove(editedNotification);
                         SelectedNotification = newNotification;
                     }
                     catch (Exception ex)
