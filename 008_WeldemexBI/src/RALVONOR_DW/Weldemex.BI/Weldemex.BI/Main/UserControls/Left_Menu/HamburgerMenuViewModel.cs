@@ -28,6 +28,7 @@ namespace Weldemex.BI.View
         private HamburgerMenu hamburger;
         public List<EllatroMenuItem> Dashboards = new List<EllatroMenuItem>();
         private bool expandFlag = false;
+        private EllatroSubMenuItem dashboardsSubMenu = null;
 
         public event Func<string, string, bool> MenuItemClick;
         public event Func<string, string, bool> DashboardItemMenuClick;
@@ -72,6 +73,7 @@ namespace Weldemex.BI.View
                     {
                         selected.IsSelected = false;
                         sel.IsSelected = true;
+                        selected = sel;
                     }
                     else if (selected.ParentId != 0)
                     {
@@ -80,6 +82,7 @@ namespace Weldemex.BI.View
                         {
                             selected.IsSelected = false;
                             sel.IsSelected = true;
+                            selected = sel;
                         }
                     }
                 }
@@ -256,7 +259,9 @@ namespace Weldemex.BI.View
                     IsExpanded = true
                 };
                 subMenu.PropertyChanged += ChangeExpandState;
-                SignalRClient.Instance.DashboardListChanged += () => RefreshDastboards(subMenu);
+                dashboardsSubMenu = subMenu;
+                SignalRClient.Instance.DashboardListChanged -= OnDashboardListChanged;
+                SignalRClient.Instance.DashboardListChanged += OnDashboardListChanged;
                 menuItems.Add(subMenu);
             }
         }
@@ -447,6 +452,12 @@ namespace Weldemex.BI.View
             }
         }
 
+        private void OnDashboardListChanged()
+        {
+            if (dashboardsSubMenu != null)
+                RefreshDastboards(dashboardsSubMenu);
+        }
+
         private void RefreshDastboards(EllatroSubMenuItem ellatroSub)
         {
             var selected = ellatroSub.Children?.FirstOrDefault(x => x.IsSelected);
@@ -455,7 +466,11 @@ namespace Weldemex.BI.View
             if (selected != null)
             {
                 var selectedItem = ellatroSub.Children?.FirstOrDefault(x => x.PUBLIC_CALL == selected.PUBLIC_CALL);
-                if (selectedItem != null) selectedItem.IsSelected = true;
+                if (selectedItem != null)
+                {
+                    selectedItem.IsSelected = true;
+                    this.selected = selectedItem;
+                }
             }
         }
 
