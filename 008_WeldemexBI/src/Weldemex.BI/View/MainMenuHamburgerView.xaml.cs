@@ -509,7 +509,8 @@ namespace Weldemex.BI.View
             if (result != true)
                 e.Cancel = true;
 
-            AuthenticateService.Logout();
+            if (!e.Cancel)
+                AuthenticateService.Logout();
             base.OnClosing(e);
         }
     }
