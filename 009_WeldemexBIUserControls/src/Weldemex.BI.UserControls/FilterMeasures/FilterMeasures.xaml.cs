@@ -94,9 +94,10 @@ namespace Weldemex.BI.UserControls
                 if (string.IsNullOrWhiteSpace(Od.Text)) BeginIsSet = false;
                 if (string.IsNullOrWhiteSpace(Do.Text)) EndIsSet = false;
 
-                if (textbegin > textend && EndIsSet)
+                if (textbegin > textend && EndIsSet && BeginIsSet)
                 {
                     InfoView.Show("Wartość początkowa powinna być mniejsza od końcowej");
+                    return;
                 }
             foreach (PivotGridField field in cubePivotGrid.Fields)
             {
