@@ -83,6 +83,8 @@ namespace Weldemex.BI.Adhoc.ViewModel
                 SummaryDisplayType = x.SummaryDisplayType;
                 Decimals = x.Decimals;
                 Mask = x.Mask;
+                CanChangeSymbol = Format == FormatType.Currency;
+                IsNumberType = Format != FormatType.Default;
                 PropertyChanged += FieldFormat_PropertyChanged;
                 SetExampeValue();
             }
