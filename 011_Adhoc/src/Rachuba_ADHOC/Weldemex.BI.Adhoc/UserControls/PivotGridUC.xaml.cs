@@ -943,7 +943,12 @@ namespace Weldemex.BI.Adhoc.UserControls
                     this.formatFields.Add(new CustomFieldFormat(newField));
                 }
                 if (bar.IsChecked == false && existingFiled != null)
+                {
                     this.pivotGrid.Fields.Remove(existingFiled);
+                    var frm = this.formatFields.FirstOrDefault(x => x.FieldName == existingFiled.FieldName && x.SummaryDisplayType == summaryDisplayType.ToString());
+                    if (frm != null)
+                        this.formatFields.Remove(frm);
+                }
             };
             return bar;
         }
@@ -1130,14 +1135,17 @@ namespace Weldemex.BI.Adhoc.UserControls
         private void Bar_ItemClick(object sender, ItemClickEventArgs e)
         {
             var activeField = this.pivotGrid.Fields.FirstOrDefault(x => x.FieldName == (sender as BarButtonItem).Tag.ToString());
-            List<string> ul = new List<string>();
+            List<object> ul = new List<object>();
             foreach (var cell in this.pivotGrid.MultiSelection.SelectedCells)
             {
                 var cellInfo = this.pivotGrid.GetCellInfo(cell.X, cell.Y);
+                var fieldValue = cellInfo.GetFieldValue(activeField);
+                if (fieldValue == null)
+                    continue;
                 if (cellInfo.RowField != null)
-                    ul.Add(cellInfo.GetFieldValue(activeField).ToString());
+                    ul.Add(fieldValue);
                 if (cellInfo.ColumnField != null)
-                    ul.Add(cellInfo.GetFieldValue(activeField).ToString());
+                    ul.Add(fieldValue);
             }
             ul = ul.Distinct().ToList();
             activeField.FilterValues.FilterType = FieldFilterType.Included;
@@ -2371,9 +2379,15 @@ namespace Weldemex.BI.Adhoc.UserControls
                             if (cubeFormat.PivotLayout != null)
                             {
                                 this.PivotGrid.BeginUpdate();
-                                cubeFormat.PivotLayout.Seek(0, SeekOrigin.Begin);
-                                this.PivotGrid.RestoreLayoutFromStream(cubeFormat.PivotLayout);
-                                this.PivotGrid.EndUpdate();
+                                try
+                                {
+                                    cubeFormat.PivotLayout.Seek(0, SeekOrigin.Begin);
+                                    this.PivotGrid.RestoreLayoutFromStream(cubeFormat.PivotLayout);
+                                }
+                                finally
+                                {
+                                    this.PivotGrid.EndUpdate();
+                                }
                             }
                             if (cubeFormat.DetailsGridLayout != null)
                             {
@@ -2397,12 +2411,18 @@ namespace Weldemex.BI.Adhoc.UserControls
                         CurentPanel(cubeFormat.DockManagerLayout);
 
                         PivotGrid.BeginUpdate();
-                        if (cubeFormat.PivotExpandLayout != null)
+                        try
                         {
-                            cubeFormat.PivotExpandLayout.Seek(0, SeekOrigin.Begin);
-                            this.PivotGrid.RestoreCollapsedStateFromStream(cubeFormat.PivotExpandLayout);
+                            if (cubeFormat.PivotExpandLayout != null)
+                            {
+                                cubeFormat.PivotExpandLayout.Seek(0, SeekOrigin.Begin);
+                                this.PivotGrid.RestoreCollapsedStateFromStream(cubeFormat.PivotExpandLayout);
+                            }
                         }
-                        PivotGrid.EndUpdate();
+                        finally
+                        {
+                            PivotGrid.EndUpdate();
+                        }
 
                         SetFormatFields(cubeFormat.Formats);
 
