@@ -180,7 +180,7 @@ namespace Weldemex.BI.Adhoc.View
                         }
                     }
 
-                    if (values.Any(x => x.DisplayValue == "(Puste)"))
+                    if (dates.Any(x => x == null))
                         values.Add(new FilterValue() { DisplayValue = "(Puste)", IsChecked = false, Id = StartDayValue++, Parent = 0 });
 
                     values = values.OrderBy(x => x.DisplayValue).ToList();
@@ -198,7 +198,7 @@ namespace Weldemex.BI.Adhoc.View
                     else if (filteredField.FieldName.EndsWith(".KWARTAŁ"))
                         values = new List<FilterValue>() { new FilterValue() { DisplayValue = "(Puste)", IsChecked = false }, new FilterValue() { DisplayValue = "1 kwartał", IsChecked = false }, new FilterValue() { DisplayValue = "2 kwartał", IsChecked = false }, new FilterValue() { DisplayValue = "3 kwartał", IsChecked = false }, new FilterValue() { DisplayValue = "4 kwartał", IsChecked = false } };
                     else if (filteredField.FieldName.EndsWith(".MIESIĄC"))
-                        values = new List<FilterValue>() { new FilterValue() { DisplayValue = "(Puste)", IsChecked = false }, new FilterValue() { DisplayValue = "01 styczeń", IsChecked = false }, new FilterValue() { DisplayValue = "02 luty", IsChecked = false }, new FilterValue() { DisplayValue = "03 moarzec", IsChecked = false }, new FilterValue() { DisplayValue = "04 kwiecień", IsChecked = false }, new FilterValue() { DisplayValue = "05 maj", IsChecked = false }, new FilterValue() { DisplayValue = "06 czerwiec", IsChecked = false }, new FilterValue() { DisplayValue = "07 lipec", IsChecked = false }, new FilterValue() { DisplayValue = "08 sierpień", IsChecked = false }, new FilterValue() { DisplayValue = "09 wrzesień", IsChecked = false }, new FilterValue() { DisplayValue = "10 październik", IsChecked = false }, new FilterValue() { DisplayValue = "11 listopad", IsChecked = false }, new FilterValue() { DisplayValue = "12 styczeń", IsChecked = false } };
+                        values = new List<FilterValue>() { new FilterValue() { DisplayValue = "(Puste)", IsChecked = false }, new FilterValue() { DisplayValue = "01 styczeń", IsChecked = false }, new FilterValue() { DisplayValue = "02 luty", IsChecked = false }, new FilterValue() { DisplayValue = "03 marzec", IsChecked = false }, new FilterValue() { DisplayValue = "04 kwiecień", IsChecked = false }, new FilterValue() { DisplayValue = "05 maj", IsChecked = false }, new FilterValue() { DisplayValue = "06 czerwiec", IsChecked = false }, new FilterValue() { DisplayValue = "07 lipiec", IsChecked = false }, new FilterValue() { DisplayValue = "08 sierpień", IsChecked = false }, new FilterValue() { DisplayValue = "09 wrzesień", IsChecked = false }, new FilterValue() { DisplayValue = "10 październik", IsChecked = false }, new FilterValue() { DisplayValue = "11 listopad", IsChecked = false }, new FilterValue() { DisplayValue = "12 grudzień", IsChecked = false } };
                     else if (filteredField.FieldName.EndsWith(".DZIEŃ"))
                     {
                         var dates = table.Rows.Cast<DataRow>().Select(x => x[fieldName] as DateTime?).Distinct().OrderBy(x => x).ToList();
@@ -355,8 +355,8 @@ namespace Weldemex.BI.Adhoc.View
         private bool CheckIfAllChildrenUnchecked(long Id)
         {
             if (values.Where(x => x.Parent == Id && x.IsChecked == false).Count() == values.Where(x => x.Parent == Id).Count())
-                return false;
-            return true;
+                return true;
+            return false;
         }
 
         private bool CheckIfParentIsChecked(long parentId)
@@ -368,6 +368,8 @@ namespace Weldemex.BI.Adhoc.View
 
         private void SetAllSelected()
         {
+            if (!values.Exists(x => x.Id == -2))
+                return;
             if (values.Where(x => x.Id != -2).ToList().Exists(x => x.IsChecked == false))
                 GetSelectAllItem().IsChecked = false;
             else GetSelectAllItem().IsChecked = true;
@@ -456,8 +458,8 @@ namespace Weldemex.BI.Adhoc.View
             if (view.DialogResult == true)
             {
                 this.Changed = true;
-                this.SetAdvanced(view.sourceTable);
                 this.advancedFilterItem = new KeyValuePair<PivotGridField, CriteriaOperator>(this.filterItem.Key, view.GetFilterCriteria());
+                this.SetAdvanced(view.sourceTable);
             }
         }
 
@@ -517,7 +519,7 @@ namespace Weldemex.BI.Adhoc.View
 
             if (this.values.Where(x => x.IsChecked == true).Count() == this.values.Where(x => x.DisplayValue != "Wszystko").Count())
             {
-                this.values.FirstOrDefault(x => x.DisplayValue == "Wszystko").IsChecked = true;
+                foreach (var all in this.values.Where(x => x.DisplayValue == "Wszystko")) all.IsChecked = true;
             }
 
 
