@@ -1,7 +1,9 @@
 // 012 under an alias: its namespace Weldemex.BI.Report would hide the model's Report in the other tests.
 extern alias report;
+using System.IO;
 using System.Linq;
 using System.Text;
+using DevExpress.XtraReports.UI;
 using Weldemex.BI.Data;
 using Weldemex.BI.Data.Helper;
 using Weldemex.BI.Data.Model;
@@ -61,6 +63,26 @@ namespace Weldemex.BI.Tests
             Assert.False(DataPermissionService.CanSave(report));
             DesktopDatabase.SignedIn(author, new[] { SymbolType.RA_PODGLAD });
             Assert.False(DataPermissionService.CanSave(report));
+        }
+
+        [Fact]
+        public void DesignerStoresAReportAtItsUrlForAUserItIsSharedWithForEditing()
+        {
+            DesktopDatabase.SignedIn(database.CreateUser("raportwlasciciel"), ReportEditor);
+            var id = Save("Marże");
+            var editor = database.CreateUser("raportredaktor");
+            using (var db = ApplicationDbContext.GetInstance())
+            {
+                db.Report.Find(int.Parse(id)).Edit = true;
+                db.Set<ReportUser>().Add(new ReportUser { ReportId = int.Parse(id), UserId = editor, Edit = true });
+                db.SaveChanges();
+            }
+            DesktopDatabase.SignedIn(editor, ReportEditor);
+            var storage = new ReportStorage();
+
+            storage.SetData(XtraReport.FromXmlStream(new MemoryStream(Encoding.UTF8.GetBytes("<Podraport />")), true), id);
+
+            Assert.Equal("<Podraport />", Encoding.UTF8.GetString(storage.GetData(id)));
         }
     }
 }

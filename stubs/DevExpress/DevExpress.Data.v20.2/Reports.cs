@@ -25,7 +25,7 @@ namespace DevExpress.XtraReports.UI
         public string DataMember { get; set; }
         // Nothing is rendered: a report keeps the layout it was loaded from, and every export writes that layout to the file.
         private byte[] layout = new byte[0];
-        public void SaveLayoutToXml(Stream stream) { }
+        public void SaveLayoutToXml(Stream stream) => stream.Write(layout, 0, layout.Length);
         public void LoadLayoutFromXml(Stream stream, bool loadState) { var copy = new MemoryStream(); stream.CopyTo(copy); layout = copy.ToArray(); }
         public void CreateDocument(bool buildPagesInBackground) { }
         public static XtraReport FromXmlStream(Stream stream, bool loadState) { var report = new XtraReport(); report.LoadLayoutFromXml(stream, loadState); return report; }

@@ -192,7 +192,17 @@ namespace Weldemex.BI.Report.Model
 
 		public void SetData(XtraReport report, string url)
 		{
-			report = Load(url, null);
+			int id = 0;
+			Int32.TryParse(url, out id);
+			using (ApplicationDbContext dbContext = ApplicationDbContext.GetInstance())
+			{
+				var stored = dbContext.Report.Include(x => x.ReportData).Include(x => x.Teams).Include(x => x.Users).FirstOrDefault(x => x.Id == id);
+				if (stored != null && DataPermissionService.CanSave(stored))
+				{
+					stored.ReportData.Data = GetBuffer(report);
+					dbContext.SaveChanges();
+				}
+			}
 		}
 
 		public void SetData(XtraReport report, System.IO.Stream stream)
