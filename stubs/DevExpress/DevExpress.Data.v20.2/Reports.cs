@@ -1,5 +1,5 @@
 // Stand-in for DevExpress Reporting, Printing, XPO, Scheduler and Spreadsheet API v20.2 (not served here): types and members the project uses; they do nothing,
-// except XtraReport's exports, which write the report's stored layout (no rendering).
+// except XtraReport's exports and SaveLayoutToXml, which write the report's stored layout (no rendering).
 using System;
 using System.Collections.Generic;
 using System.IO;
