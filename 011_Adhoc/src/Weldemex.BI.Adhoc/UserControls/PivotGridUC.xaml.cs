@@ -1807,19 +1807,17 @@ namespace Weldemex.BI.Adhoc.UserControls
                     BarCheckItem gsRow = new BarCheckItem();
                     gsRow.Content = "Domyślny";
                     gsRow.IsChecked = table.GroupSummaryDisplayMode == GroupSummaryDisplayMode.Default;
-                    var repasckR = gsRow;
-                    repasckR.ItemClick += (s, agrs) => table.GroupSummaryDisplayMode = GroupSummaryDisplayMode.Default;
+                    gsRow.ItemClick += (s, args) => table.GroupSummaryDisplayMode = GroupSummaryDisplayMode.Default;
 
                     BarCheckItem gsColumn = new BarCheckItem();
                     gsColumn.Content = "Wyrównaj według kolumn";
                     gsColumn.IsChecked = table.GroupSummaryDisplayMode == GroupSummaryDisplayMode.AlignByColumns;
-                    var repasckC = gsColumn;
-                    repasckC.ItemClick += (s, agrs) => table.GroupSummaryDisplayMode = GroupSummaryDisplayMode.AlignByColumns;
+                    gsColumn.ItemClick += (s, args) => table.GroupSummaryDisplayMode = GroupSummaryDisplayMode.AlignByColumns;
 
                     var bsi = new BarSubItem();
                     bsi.Content = "Tryb wyświetlania podsumowania";
-                    bsi.Items.Add(repasckR);
-                    bsi.Items.Add(repasckC);
+                    bsi.Items.Add(gsRow);
+                    bsi.Items.Add(gsColumn);
 
                     e.Customizations.Add(bsi);
                 }
@@ -2228,10 +2226,10 @@ namespace Weldemex.BI.Adhoc.UserControls
                 }
                 if (this.analysis.Id != 0)
                 {
-                    foreach (var fieldframat in this.FormatFields)
+                    foreach (var fieldFormat in this.FormatFields)
                     {
-                        SetMask(fieldframat, this.detailsGrid);
-                        SetMask(fieldframat, this.tableGrid);
+                        SetMask(fieldFormat, this.detailsGrid);
+                        SetMask(fieldFormat, this.tableGrid);
                     }
                 }
             }
