@@ -62,9 +62,9 @@ namespace Weldemex.Dashboard.Repository
             context.SaveChanges();
         }
 
-        public async Task<bool> Delete(string giud)
+        public async Task<bool> Delete(string guid)
         {
-            var dashboard = await context.Dashboards.FirstOrDefaultAsync(x => x.DashboardId == giud);
+            var dashboard = await context.Dashboards.FirstOrDefaultAsync(x => x.DashboardId == guid);
             if (dashboard == null)
             {
                 return false;

@@ -22,22 +22,22 @@ namespace Weldemex.Dashboard.Repository
         /// <summary>
         /// Gets dashboard without report data.
         /// </summary>
-        /// <param name="giud">G.uid of dashboard</param>
-        Task<Data.Models.Dashboard> GetWithoutDataAsync(string giud);
+        /// <param name="guid">G.uid of dashboard</param>
+        Task<Data.Models.Dashboard> GetWithoutDataAsync(string guid);
 
         /// <summary>
         /// Deletes dashboard with the specified G.UID.
         /// </summary>
-        /// <param name="giud">G.UID of dashboard</param>
+        /// <param name="guid">G.UID of dashboard</param>
         /// <returns></returns>
-        Task<bool> Delete(string giud);
+        Task<bool> Delete(string guid);
 
         /// <summary>
         /// Gets dashboard with the specified G.UId of the <see cref="Data.Models.Dashboard"/>.
         /// </summary>
-        /// <param name="giud">G.UID, id of the <see cref="Data.Models.Dashboard"/></param>
+        /// <param name="guid">G.UID, id of the <see cref="Data.Models.Dashboard"/></param>
         /// <returns>Dashboard with the specified id or null if not find <see cref="Data.Models.Dashboard"/>.</returns>
-        Task<Data.Models.Dashboard> GetAsync(string giud);
+        Task<Data.Models.Dashboard> GetAsync(string guid);
 
         /// <summary>
         /// Saves the dashboard and stimul report to database.

@@ -89,11 +89,11 @@ namespace Weldemex.BI.Data.Helper
             if (sql != null)
                 if (!sql.Connection.HasConnectionString)
                 {
-                    var cnnction = DataService.GetDataSourceConnection(sql.ConnectionName);
-                    if (cnnction != null)
+                    var connection = DataService.GetDataSourceConnection(sql.ConnectionName);
+                    if (connection != null)
                     {
-                        var sqlDataConnection = new SqlDataConnection { Name = cnnction.Name, StoreConnectionNameOnly = true };
-                        SmSqlDataConnectionHelper.LoadFromXml(sqlDataConnection, XElement.Parse(Encoding.UTF8.GetString(cnnction.ConnectionData)));
+                        var sqlDataConnection = new SqlDataConnection { Name = connection.Name, StoreConnectionNameOnly = true };
+                        SmSqlDataConnectionHelper.LoadFromXml(sqlDataConnection, XElement.Parse(Encoding.UTF8.GetString(connection.ConnectionData)));
                         sql.ConnectionParameters = sqlDataConnection.CreateDataConnectionParameters();
                     }
                 }
