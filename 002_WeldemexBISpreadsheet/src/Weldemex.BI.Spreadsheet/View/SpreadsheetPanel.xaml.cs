@@ -6,9 +6,9 @@ namespace Weldemex.BI.Spreadsheet.View
     {
         public SmSpreadsheetControl spreadsheetItem;
 
-        public void ChangeVisiblesp(bool visible)
+        public void SetPanelClosed(bool closed)
         {
-            sp.Closed = visible;
+            sp.Closed = closed;
         }
 
         public SpreadsheetPanel(SmSpreadsheetControl spreadsheetItem, string title)

@@ -353,7 +353,7 @@ namespace Weldemex.BI.Spreadsheet.View
                     return;
                 bool? isTopLevel = !bItem.IsChecked;
 
-                spreadsheetPanel.ChangeVisiblesp(isTopLevel.GetValueOrDefault());
+                spreadsheetPanel.SetPanelClosed(isTopLevel.GetValueOrDefault());
             }
         }
 
