@@ -52,7 +52,7 @@ namespace Weldemex.BI.Spreadsheet.View
             }
         }
 
-        private void MainWindow_Loaded1(object sender, RoutedEventArgs e)
+        private void MainWindowUC_Loaded(object sender, RoutedEventArgs e)
         {
             this.viewModel.Group = Spreadsheet.group;
             this.viewModel.DockManager = Spreadsheet.dockManager;
@@ -72,9 +72,9 @@ namespace Weldemex.BI.Spreadsheet.View
             viewModel = new MainViewModel(closeArkusze);
             this.DataContext = this.viewModel;
             viewModel.AddToCurrentSheetStartRangeAction += new Action<string, SpreadheetDataSource, bool, bool>(ViewModel_AddToCurrentSheetStartRangeAction);
-            this.Loaded += MainWindow_Loaded1;
+            this.Loaded += MainWindowUC_Loaded;
             // główne okno wywołuje Open przed pokazaniem zakładki
-            MainWindow_Loaded1(this, null);
+            MainWindowUC_Loaded(this, null);
             viewModel.OpenInView = Spreadsheet.Open;
         }
 

@@ -181,12 +181,12 @@ namespace Weldemex.BI.Adhoc
         {
             pivotGridControl.DocumentGroup_DockItemClosedHandler += EventHandler_ChangeDocumentView;
 
-            pivotGridControl.ShowDetailsClick += bDetails1_ItemClick;
+            pivotGridControl.ShowDetailsClick += PivotGridControl_ShowDetailsClick;
 
         }
 
 
-        private void bDetails1_ItemClick(object sender, ItemClickEventArgs e)
+        private void PivotGridControl_ShowDetailsClick(object sender, ItemClickEventArgs e)
         {
             if (viewModel.CanDetails())
                 viewModel.Details();
