@@ -127,7 +127,7 @@ namespace Weldemex.BI.Data.Model
 
 				using (var db = ApplicationDbContext.GetInstance())
 				{
-					var row = db.ApplicationConfiguration.Where(x => x.Key == "PRINTING_SETTINGS").FirstOrDefault();
+					var row = db.ApplicationConfiguration.Where(x => x.Key == ApplicationConfiguration.PrintingSettings).FirstOrDefault();
 					row.Data = stream.ToArray();
 					db.SaveChanges();
 				}

@@ -171,7 +171,7 @@ namespace Weldemex.BI.Data
         {
             using (var db = ApplicationDbContext.GetInstance())
             {
-                return db.ApplicationConfiguration.FirstOrDefault(x => x.Key == "PRINTING_SETTINGS");
+                return db.ApplicationConfiguration.FirstOrDefault(x => x.Key == ApplicationConfiguration.PrintingSettings);
             }
         }
 

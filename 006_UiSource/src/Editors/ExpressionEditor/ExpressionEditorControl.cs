@@ -29,7 +29,7 @@ using DevExpress.Xpf.Editors.ExpressionEditor;
 using Control = System.Windows.Controls.Control;
 
 namespace DevExpress.Xpf.ExpressionEditor {
-    [TemplatePart(Name = "PART_IntelliSenseRichEdit", Type = typeof(IntelliSenseRichEdit))]
+    [TemplatePart(Name = PART_IntelliSenseRichEdit, Type = typeof(IntelliSenseRichEdit))]
     public class ExpressionEditorControl : Control, IAutoCompleteExpressionEditor, Xpf.Editors.ExpressionEditor.Native.ISupportExpressionString {
         private const string PART_IntelliSenseRichEdit = "PART_IntelliSenseRichEdit";
         public static readonly DependencyProperty ErrorsProperty;

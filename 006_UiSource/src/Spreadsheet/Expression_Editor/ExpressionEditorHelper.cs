@@ -25,7 +25,7 @@ namespace DevExpress.Xpf.ExpressionEditor
 		{
 			public const string DefaultVariableCategoryName = "Variables";
 			public VariableInfo()
-				: base("Variables")
+				: base(DefaultVariableCategoryName)
 			{
 			}
 			public VariableInfo(string category) : base(category)

@@ -134,7 +134,7 @@ namespace Weldemex.Dashboard.Data
         {
             string dbVersion = "";
             if (!context.Database.GetAppliedMigrations().Any() || !context.ApplicationConfiguration.Any()) { return true; }
-            dbVersion = context.ApplicationConfiguration.FirstOrDefault(x => x.Key == "WEB_VERSION")?.Value;
+            dbVersion = context.ApplicationConfiguration.FirstOrDefault(x => x.Key == ApplicationConfiguration.WEB_VERSION)?.Value;
             Assembly asm = Assembly.GetExecutingAssembly();
             Version version = asm.GetName().Version;
             string webVersion = $"{version.Major}.{version.Minor}.{version.Build}";
