@@ -103,16 +103,16 @@ namespace Weldemex.BI.View
                 result.Add(new EllatroMenuItem()
                 {
                     Level = 2,
-                    NAZWA_WPF = "Profil",
-                    PUBLIC_CALL = "Profil",
+                    NAZWA_WPF = EllatroMenuKeys.Profile,
+                    PUBLIC_CALL = EllatroMenuKeys.Profile,
                     ICON = Resources["user"],
                     Command = new DelegateCommand<object>(RaiseMenuItemClick)
                 });
             result.Add(new EllatroMenuItem()
             {
                 Level = 2,
-                NAZWA_WPF = "Wyloguj",
-                PUBLIC_CALL = "Wyloguj",
+                NAZWA_WPF = EllatroMenuKeys.Logout,
+                PUBLIC_CALL = EllatroMenuKeys.Logout,
                 ICON = Resources["power"],
                 Command = new DelegateCommand<object>(RaiseMenuItemClick),
             });
@@ -120,7 +120,7 @@ namespace Weldemex.BI.View
             EllatroSubMenuItem subMenu = new EllatroSubMenuItem(result, null)
             {
                 NAZWA_WPF = PermissionService.CurentUserName,
-                PUBLIC_CALL = "Konto",
+                PUBLIC_CALL = EllatroMenuKeys.Account,
                 Placement = HamburgerMenuItemPlacement.Bottom,
             };
             ControlTemplate ct = new ControlTemplate();
@@ -176,9 +176,9 @@ namespace Weldemex.BI.View
             AddDashboardsToMenu(menuItems);
             if (menuItems.Count > 0 && PermissionService.PermissionsSymbol.Any(x => x != SymbolType.ADashboard && x != SymbolType.VDashboard))
                 AddSeparator(menuItems);
-            AddElementToMenu(menuItems, DocumentType.ADHOC, "AN", "Ad-hoc", "adhocMenuItem", -4);
-            AddElementToMenu(menuItems, DocumentType.SPREADSHEET, "AR", "Arkusze", "spreadsheetMenuIcon", -3);
-            AddElementToMenu(menuItems, DocumentType.REPORT, "RA", "Raporty", "reportMenuIcon", -2);
+            AddElementToMenu(menuItems, DocumentType.ADHOC, "AN", EllatroMenuKeys.Adhoc, "adhocMenuItem", -4);
+            AddElementToMenu(menuItems, DocumentType.SPREADSHEET, "AR", EllatroMenuKeys.Spreadsheet, "spreadsheetMenuIcon", -3);
+            AddElementToMenu(menuItems, DocumentType.REPORT, "RA", EllatroMenuKeys.Report, "reportMenuIcon", -2);
             AddDataSourceToMenu(menuItems);
             if (menuItems.Count > 0 && menuItems.Last().GetType() != typeof(EllatroMenuSeparator)) AddSeparator(menuItems);
             AddNotificationsToMenu(menuItems);
@@ -194,8 +194,8 @@ namespace Weldemex.BI.View
             menuItems.Add(new EllatroMenuItem()
             {
                 Id = -5,
-                NAZWA_WPF = "Źródła danych",
-                PUBLIC_CALL = "Źródła danych",
+                NAZWA_WPF = EllatroMenuKeys.DataSource,
+                PUBLIC_CALL = EllatroMenuKeys.DataSource,
                 ICON = Resources["dataSourceMenuIcon"],
                 Command = new DelegateCommand<object>(RaiseMenuItemClick)
             });
@@ -213,24 +213,24 @@ namespace Weldemex.BI.View
             List<EllatroMenuItem> adminMenu = new List<EllatroMenuItem>() {
                     new EllatroMenuItem()
                     {
-                        NAZWA_WPF = "Zespoły",
-                        PUBLIC_CALL = "Zespoły",
+                        NAZWA_WPF = EllatroMenuKeys.Teams,
+                        PUBLIC_CALL = EllatroMenuKeys.Teams,
                         ICON = Resources["teamsItem"],
                         Command = new DelegateCommand<object>(RaiseMenuItemClick),
                         Level = 2
                     },
                     new EllatroMenuItem()
                     {
-                        NAZWA_WPF = "Użytkownicy",
-                        PUBLIC_CALL = "Użytkownicy",
+                        NAZWA_WPF = EllatroMenuKeys.Users,
+                        PUBLIC_CALL = EllatroMenuKeys.Users,
                         ICON = Resources["usersItem"],
                         Command = new DelegateCommand<object>(RaiseMenuItemClick),
                         Level = 2
                     },
                         new EllatroMenuItem()
                     {
-                        NAZWA_WPF = "Konto",
-                        PUBLIC_CALL = "Konto",
+                        NAZWA_WPF = EllatroMenuKeys.Account,
+                        PUBLIC_CALL = EllatroMenuKeys.Account,
                         ICON = Resources["accoutItem"],
                         Command = new DelegateCommand<object>(RaiseMenuItemClick),
                         Level = 2
@@ -238,8 +238,8 @@ namespace Weldemex.BI.View
                 };
             EllatroSubMenuItem administration = new EllatroSubMenuItem(adminMenu, null)
             {
-                NAZWA_WPF = "Administracja",
-                PUBLIC_CALL = "Administracja",
+                NAZWA_WPF = EllatroMenuKeys.Administration,
+                PUBLIC_CALL = EllatroMenuKeys.Administration,
                 ICON = Resources["SettingsMenuItem"]
             };
             menuItems.Add(administration);
@@ -252,8 +252,8 @@ namespace Weldemex.BI.View
                 EllatroSubMenuItem subMenu = new EllatroSubMenuItem(GetDashboards(), null)
                 {
                     Id = -5,
-                    NAZWA_WPF = "Dashboardy",
-                    PUBLIC_CALL = "Dashboardy",
+                    NAZWA_WPF = EllatroMenuKeys.Dashboards,
+                    PUBLIC_CALL = EllatroMenuKeys.Dashboards,
                     Command = new DelegateCommand<object>(RaiseMenuItemClick),
                     ICON = Resources["dashboardMenuIcon"],
                     IsExpanded = true
@@ -271,8 +271,8 @@ namespace Weldemex.BI.View
             if (!PermissionService.HavePermissionStartsWith("PO")) return;
             menuItems.Add(new EllatroMenuItem()
             {
-                NAZWA_WPF = "Powiadomienia",
-                PUBLIC_CALL = "Powiadomienia",
+                NAZWA_WPF = EllatroMenuKeys.Notification,
+                PUBLIC_CALL = EllatroMenuKeys.Notification,
                 ICON = Resources["notificationMenuIcon"],
                 Command = new DelegateCommand<object>(RaiseMenuItemClick)
             });

@@ -3,6 +3,7 @@ using DevExpress.Xpf.Docking;
 using Weldemex.BI.Adhoc;
 using Weldemex.BI.Dashboard;
 using Weldemex.BI.Framework;
+using Weldemex.BI.Model;
 using Weldemex.BI.Data;
 using Weldemex.BI.Data.Helper;
 using Weldemex.BI.Data.Model;
@@ -256,15 +257,15 @@ namespace Weldemex.BI.View
         {
             Log.Trace("Wstępne ładowanie modułów.");
 
-            adhoc = NewPanel("Ad-hoc", new Weldemex.BI.Adhoc.MainWindowUC(CloseAdhoc));
-            raporty = NewPanel("Raporty", new Weldemex.BI.Report.View.MainWindowUC(CloseRaporty));
-            arkusze = NewPanel("Arkusze", new Weldemex.BI.Spreadsheet.View.MainWindowUC(CloseArkusze));
-            notifications = NewPanel("Powiadomienia", new Weldemex.BI.Notifications.NotificationsUC(CloseNotifications, OpenAttachedDocument));
-            dataSources = NewPanel("Źródła danych", new Weldemex.BI.Data.View.DataSourceMainViewUC(this, CloseDataSources, OpenDocument));
+            adhoc = NewPanel(EllatroMenuKeys.Adhoc, new Weldemex.BI.Adhoc.MainWindowUC(CloseAdhoc));
+            raporty = NewPanel(EllatroMenuKeys.Report, new Weldemex.BI.Report.View.MainWindowUC(CloseRaporty));
+            arkusze = NewPanel(EllatroMenuKeys.Spreadsheet, new Weldemex.BI.Spreadsheet.View.MainWindowUC(CloseArkusze));
+            notifications = NewPanel(EllatroMenuKeys.Notification, new Weldemex.BI.Notifications.NotificationsUC(CloseNotifications, OpenAttachedDocument));
+            dataSources = NewPanel(EllatroMenuKeys.DataSource, new Weldemex.BI.Data.View.DataSourceMainViewUC(this, CloseDataSources, OpenDocument));
 
             var dashboard = new Weldemex.BI.Dashboard.MainWindowLayoutPanel()
             {
-                Caption = "Dashboardy",
+                Caption = EllatroMenuKeys.Dashboards,
                 ShowPinButton = false,
                 HorizontalAlignment = HorizontalAlignment.Stretch,
                 VerticalAlignment = VerticalAlignment.Stretch,
@@ -319,17 +320,17 @@ namespace Weldemex.BI.View
         {
             switch (obj)
             {
-                case ("Ad-hoc"): return OpenAnalysis(int.Parse(id));
-                case ("Raporty"): return OpenReports(int.Parse(id));
-                case ("Arkusze"): return OpenSpreadsheet(int.Parse(id));
-                case ("Konto"): return OpenWebBrowser(obj, "Admin/License");
-                case ("Zespoły"): return OpenWebBrowser(obj, "Admin/Teams");
-                case ("Użytkownicy"): return OpenWebBrowser(obj, "Admin/Users");
-                case ("Dashboardy"): return OpenWebBrowser(obj, "Home/Index/" + id);
-                case ("Powiadomienia"): return OpenNotifications();
-                case ("Profil"): return OpenWebBrowser(obj, "Identity/Account/Settings");
-                case ("Wyloguj"): Logout(); break;
-                case ("Źródła danych"): return OpenDataSources();
+                case (EllatroMenuKeys.Adhoc): return OpenAnalysis(int.Parse(id));
+                case (EllatroMenuKeys.Report): return OpenReports(int.Parse(id));
+                case (EllatroMenuKeys.Spreadsheet): return OpenSpreadsheet(int.Parse(id));
+                case (EllatroMenuKeys.Account): return OpenWebBrowser(obj, "Admin/License");
+                case (EllatroMenuKeys.Teams): return OpenWebBrowser(obj, "Admin/Teams");
+                case (EllatroMenuKeys.Users): return OpenWebBrowser(obj, "Admin/Users");
+                case (EllatroMenuKeys.Dashboards): return OpenWebBrowser(obj, "Home/Index/" + id);
+                case (EllatroMenuKeys.Notification): return OpenNotifications();
+                case (EllatroMenuKeys.Profile): return OpenWebBrowser(obj, "Identity/Account/Settings");
+                case (EllatroMenuKeys.Logout): Logout(); break;
+                case (EllatroMenuKeys.DataSource): return OpenDataSources();
             }
             return false;
         }
