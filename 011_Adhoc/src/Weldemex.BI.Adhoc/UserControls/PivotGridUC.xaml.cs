@@ -932,17 +932,16 @@ namespace Weldemex.BI.Adhoc.UserControls
             {
                 Content = content
             };
-            var bar = item;
-            bar.IsChecked = this.pivotGrid.Fields.Any(x => x.FieldName == field.FieldName && x.SummaryDisplayType == summaryDisplayType);
-            bar.ItemClick += (s, e) =>
+            item.IsChecked = this.pivotGrid.Fields.Any(x => x.FieldName == field.FieldName && x.SummaryDisplayType == summaryDisplayType);
+            item.ItemClick += (s, e) =>
             {
                 var existingFiled = this.pivotGrid.Fields.FirstOrDefault(x => x.FieldName == field.FieldName && x.SummaryDisplayType == summaryDisplayType);
-                if (bar.IsChecked == true && existingFiled == null)
+                if (item.IsChecked == true && existingFiled == null)
                 {
                     var newField = CreateFieldWithSummaryDisplayType(field, content, summaryDisplayType);
                     this.formatFields.Add(new CustomFieldFormat(newField));
                 }
-                if (bar.IsChecked == false && existingFiled != null)
+                if (item.IsChecked == false && existingFiled != null)
                 {
                     this.pivotGrid.Fields.Remove(existingFiled);
                     var frm = this.formatFields.FirstOrDefault(x => x.FieldName == existingFiled.FieldName && x.SummaryDisplayType == summaryDisplayType.ToString());
@@ -950,7 +949,7 @@ namespace Weldemex.BI.Adhoc.UserControls
                         this.formatFields.Remove(frm);
                 }
             };
-            return bar;
+            return item;
         }
         void CreateFieldWithSummaryDisplayType(CustomFieldFormat format)
         {
@@ -1352,7 +1351,6 @@ namespace Weldemex.BI.Adhoc.UserControls
         {
             if (sender is BarCheckItem)
             {
-                BarCheckItem item = sender as BarCheckItem;
                 AdditionalRowSummary(FieldSummaryType.Average, (e.Item.Tag as PivotGridField));
                 IsChanged = true;
             }
@@ -1362,7 +1360,6 @@ namespace Weldemex.BI.Adhoc.UserControls
         {
             if (sender is BarCheckItem)
             {
-                BarCheckItem item = sender as BarCheckItem;
                 AdditionalRowSummary(FieldSummaryType.Varp, (e.Item.Tag as PivotGridField));
                 IsChanged = true;
             }
@@ -1372,7 +1369,6 @@ namespace Weldemex.BI.Adhoc.UserControls
         {
             if (sender is BarCheckItem)
             {
-                BarCheckItem item = sender as BarCheckItem;
                 AdditionalRowSummary(FieldSummaryType.Var, (e.Item.Tag as PivotGridField));
                 IsChanged = true;
             }
@@ -1382,7 +1378,6 @@ namespace Weldemex.BI.Adhoc.UserControls
         {
             if (sender is BarCheckItem)
             {
-                BarCheckItem item = sender as BarCheckItem;
                 AdditionalRowSummary(FieldSummaryType.StdDevp, (e.Item.Tag as PivotGridField));
                 IsChanged = true;
             }
@@ -1392,7 +1387,6 @@ namespace Weldemex.BI.Adhoc.UserControls
         {
             if (sender is BarCheckItem)
             {
-                BarCheckItem item = sender as BarCheckItem;
                 AdditionalRowSummary(FieldSummaryType.StdDev, (e.Item.Tag as PivotGridField));
                 IsChanged = true;
             }
@@ -1402,7 +1396,6 @@ namespace Weldemex.BI.Adhoc.UserControls
         {
             if (sender is BarCheckItem)
             {
-                BarCheckItem item = sender as BarCheckItem;
                 AdditionalRowSummary(FieldSummaryType.Count, (e.Item.Tag as PivotGridField));
                 IsChanged = true;
             }
@@ -1412,7 +1405,6 @@ namespace Weldemex.BI.Adhoc.UserControls
         {
             if (sender is BarCheckItem)
             {
-                BarCheckItem item = sender as BarCheckItem;
                 AdditionalRowSummary(FieldSummaryType.Min, (e.Item.Tag as PivotGridField));
                 IsChanged = true;
             }
@@ -1422,7 +1414,6 @@ namespace Weldemex.BI.Adhoc.UserControls
         {
             if (sender is BarCheckItem)
             {
-                BarCheckItem item = sender as BarCheckItem;
                 AdditionalRowSummary(FieldSummaryType.Max, (e.Item.Tag as PivotGridField));
                 IsChanged = true;
             }
@@ -1432,7 +1423,6 @@ namespace Weldemex.BI.Adhoc.UserControls
         {
             if (sender is BarCheckItem)
             {
-                BarCheckItem item = sender as BarCheckItem;
                 AdditionalRowSummary(FieldSummaryType.Sum, (e.Item.Tag as PivotGridField));
                 IsChanged = true;
             }
