@@ -55,35 +55,33 @@ namespace Weldemex.Dashboard.Repository {
             viewModel.SubstituteByFrom = new();
             viewModel.SubstituteByTo = new();
 
-            var model = viewModel;
-
-            foreach (var permission in model.Permissions) {
-                var userPerm = model.User.AdmitedPermissions!.FirstOrDefault(up => up.Permission!.Symbol == permission.Symbol);
+            foreach (var permission in viewModel.Permissions) {
+                var userPerm = viewModel.User.AdmitedPermissions!.FirstOrDefault(up => up.Permission!.Symbol == permission.Symbol);
                 if (userPerm != null) {
-                    model.PermissionsChecked[permission.Symbol] = true;
-                    model.PermissionsDateFrom[permission.Symbol] = userPerm.DateFrom.Date > DateTime.MinValue.Date ? userPerm.DateFrom : null;
-                    model.PermissionsDateTo[permission.Symbol] = userPerm.DateTo.Date < DateTime.MaxValue.Date ? userPerm.DateTo : null;
+                    viewModel.PermissionsChecked[permission.Symbol] = true;
+                    viewModel.PermissionsDateFrom[permission.Symbol] = userPerm.DateFrom.Date > DateTime.MinValue.Date ? userPerm.DateFrom : null;
+                    viewModel.PermissionsDateTo[permission.Symbol] = userPerm.DateTo.Date < DateTime.MaxValue.Date ? userPerm.DateTo : null;
                 } else {
-                    model.PermissionsChecked[permission.Symbol] = false;
-                    model.PermissionsDateFrom[permission.Symbol] = null;
-                    model.PermissionsDateTo[permission.Symbol] = null;
+                    viewModel.PermissionsChecked[permission.Symbol] = false;
+                    viewModel.PermissionsDateFrom[permission.Symbol] = null;
+                    viewModel.PermissionsDateTo[permission.Symbol] = null;
                 }
             }
 
             var subs = await this.context.Substitutes.Include(x => x.For).Include(x => x.By).Where(s => s.For.Id == userId || s.By.Id == userId).ToListAsync();
-            foreach (var user in model.AvailableUsers) {
+            foreach (var user in viewModel.AvailableUsers) {
                 var subFor = subs.FirstOrDefault(s => s.For?.Id == user.Id);
-                model.SubstituteFor[user.Id] = subFor != null;
-                model.SubstituteForFrom[user.Id] = subFor?.DateFrom;
-                model.SubstituteForTo[user.Id] = subFor?.DateTo;
+                viewModel.SubstituteFor[user.Id] = subFor != null;
+                viewModel.SubstituteForFrom[user.Id] = subFor?.DateFrom;
+                viewModel.SubstituteForTo[user.Id] = subFor?.DateTo;
 
                 var subBy = subs.FirstOrDefault(s => s.By?.Id == user.Id);
-                model.SubstituteBy[user.Id] = subBy != null;
-                model.SubstituteByFrom[user.Id] = subBy?.DateFrom;
-                model.SubstituteByTo[user.Id] = subBy?.DateTo;
+                viewModel.SubstituteBy[user.Id] = subBy != null;
+                viewModel.SubstituteByFrom[user.Id] = subBy?.DateFrom;
+                viewModel.SubstituteByTo[user.Id] = subBy?.DateTo;
             }
 
-            return model;
+            return viewModel;
         }
 
         /// <summary>

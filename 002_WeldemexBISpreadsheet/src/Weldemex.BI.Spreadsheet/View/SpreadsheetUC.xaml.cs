@@ -51,7 +51,7 @@ namespace Weldemex.BI.Spreadsheet.View
             }
             set
             {
-                SetValue(SpreadsheetItemProperty, (SmSpreadsheetControl)value);
+                SetValue(SpreadsheetItemProperty, value);
             }
         }
 
@@ -317,7 +317,7 @@ namespace Weldemex.BI.Spreadsheet.View
                 {
                     SmSpreadsheetControl spr = new SmSpreadsheetControl(new DataModel.Spreadsheet
                         ()) {  ShowFormulaBar = true };
-                    spr.DocumentSource = (string)open.FileName;
+                    spr.DocumentSource = open.FileName;
                     Open(spr, open.SafeFileName);
                 });
             }

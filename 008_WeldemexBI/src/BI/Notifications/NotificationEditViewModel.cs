@@ -357,7 +357,7 @@ namespace Weldemex.BI.Notifications
         {
             string nonEmailUsers = "";
             UserListViewModel fvm = new UserListViewModel();            
-            UserListView f = new UserListView((UserListViewModel)fvm);            
+            UserListView f = new UserListView(fvm);            
             f.ShowDialog();
             if (fvm.dialogResult)
             {
