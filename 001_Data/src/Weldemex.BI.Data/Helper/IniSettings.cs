@@ -22,7 +22,7 @@ namespace Weldemex.BI.Data.Helper
         {
             public const string ServerApp = "ServerApp";
             public const string User = "User";
-            public const string Passowrd = "Passowrd";
+            public const string Password = "Passowrd";
         }
 
         public string ConnStrDBMS

@@ -77,7 +77,7 @@ namespace Weldemex.BI.Data.Helper
             LocalInfo.user = user;
             LocalInfo.password = password;
             IniFile.WriteString(IniSettings.name, IniSettings.ConfigKeys.User, remember ? user : null);
-            IniFile.WriteString(IniSettings.name, IniSettings.ConfigKeys.Passowrd, remember ? password : null);
+            IniFile.WriteString(IniSettings.name, IniSettings.ConfigKeys.Password, remember ? password : null);
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace Weldemex.BI.Data.Helper
         public static bool ReadUser(out string user, out string password)
         {
             user = IniFile.ReadString(IniSettings.name, IniSettings.ConfigKeys.User, null);
-            password = IniFile.ReadString(IniSettings.name, IniSettings.ConfigKeys.Passowrd, null);
+            password = IniFile.ReadString(IniSettings.name, IniSettings.ConfigKeys.Password, null);
             if (user != null)
                 return true;
             user = LocalInfo.user;
