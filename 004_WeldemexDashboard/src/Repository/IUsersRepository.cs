@@ -34,7 +34,7 @@ namespace Weldemex.Dashboard.Repository
         /// Gets list of <see cref="AppUser"/>
         /// </summary>
         /// <param name="where">Linq where clause</param>
-        /// <param name="selectOnlyEsentials">Gets only essentials fields, faster</param>
+        /// <param name="selectOnlyEssentials">Gets only essentials fields, faster</param>
         /// <param name="includeGroups">Include the groups of users</param>
         /// <param name="includeTeams">Include the teams of users</param>
         /// <param name="includePermissions">Include the permissions of users</param>
@@ -42,7 +42,7 @@ namespace Weldemex.Dashboard.Repository
         /// <returns>List of <see cref="AppUser"/></returns>
         Task<List<AppUser>> GetUsersAsync(
             Expression<Func<AppUser, bool>> where = null,
-            bool selectOnlyEsentials = true,
+            bool selectOnlyEssentials = true,
             bool includeGroups = false,
             bool includeTeams = false,
             bool includePermissions = false,

@@ -32,7 +32,7 @@ namespace Weldemex.Dashboard.Repository
         public async Task<List<AppUser>> GetUsersAsync(
             Expression<Func<AppUser, bool>> where
             = null,
-            bool selectOnlyEsentials = true,
+            bool selectOnlyEssentials = true,
             bool includeGroups = false,
             bool includeTeams = false,
             bool includePermissions = false,
@@ -57,7 +57,7 @@ namespace Weldemex.Dashboard.Repository
                     .Include(u => u.AdmitedPermissions)
                     .ThenInclude(p => p.Permission);
 
-            if (selectOnlyEsentials)
+            if (selectOnlyEssentials)
                 users = users
                     .Select(x => new AppUser
                     {
@@ -219,13 +219,13 @@ namespace Weldemex.Dashboard.Repository
         public List<Dashboard.Data.Models.Permission.SymbolType> GetUserPermissions(List<AppUser> users)
         {
             // list of admited permissions of substitues
-            var querryAdministredPermission = users
+            var queryAdministeredPermission = users
                  .SelectMany(s => s.AdmitedPermissions
                                      .Where(x => x.DateFrom <= DateTime.Today && x.DateTo >= DateTime.Today)
                                      .Select(p => p.Permission.Symbol)
                  );
 
-            return querryAdministredPermission
+            return queryAdministeredPermission
                 .Distinct()
                 .ToList();
         }
