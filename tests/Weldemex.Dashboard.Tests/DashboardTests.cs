@@ -57,9 +57,10 @@ namespace Weldemex.Dashboard.Tests
             Assert.IsType<NotFoundResult>(await home.GetXml(id)); // szablon tylko dla konta serwisowego
 
             // saved again: the stored dashboard gets the new modification date
-            var saved = await web.Service<ApplicationDbContext>(scope).Dashboards.AsNoTracking().SingleAsync(d => d.DashboardId == id);
+            var dashboards = web.Service<ApplicationDbContext>(scope).Dashboards.AsNoTracking();
+            var saved = await dashboards.SingleAsync(d => d.DashboardId == id);
             await SaveFromDesignerAsync(user, "Sprzedaż", id);
-            Assert.True(web.Service<ApplicationDbContext>(web.Scope()).Dashboards.AsNoTracking().Single(d => d.DashboardId == id).ModificationDate > saved.ModificationDate);
+            Assert.True((await dashboards.SingleAsync(d => d.DashboardId == id)).ModificationDate > saved.ModificationDate);
         }
 
         [Fact]
