@@ -145,6 +145,8 @@ namespace Weldemex.Dashboard.Tests
             Assert.Contains(web.Mails(), m => m.Contains("nowy@firma.example") && m.Contains("/Identity/Account/Register?email="));
             var invited = await web.Service<ApplicationDbContext>(web.Scope()).Users.Include(u => u.AdmitedPermissions).ThenInclude(p => p.Permission).SingleAsync(u => u.UserName == "nowy@firma.example");
             Assert.Equal(new[] { SymbolType.AN_PODGLAD, SymbolType.AR_PODGLAD, SymbolType.DA_PODGLAD, SymbolType.RA_PODGLAD }, invited.AdmitedPermissions.Select(p => p.Permission.Symbol).Order());
+            // till the invited user registers, no password opens the account
+            Assert.False(await web.Service<UserManager<AppUser>>(scope).CheckPasswordAsync(invited, Supervisor.Password));
             Assert.Equal("Użytkownik z takim adresem email już istnieje.", Admin.Message(await admin.SendInviteAsync(new UsersRequestViewModel { Email = "nowy@firma.example" })));
 
             Assert.Equal("Pomyślnie wysłano instalator.", Admin.Message(await admin.SendInstallationAsync(new UsersRequestViewModel { UserId = invited.Id, Message = "Pobierz aplikacje" })));

@@ -86,7 +86,7 @@ namespace Weldemex.Dashboard.Tests
         [Fact]
         public async Task InvitedUserRegistersWithTheTokenAndGetsTheMails()
         {
-            var user = await web.CreateUserAsync("anna@firma.example", Supervisor.Password, confirmed: false);
+            var user = await web.CreateUserAsync("anna@firma.example", null, confirmed: false);
             string code;
             using (var scope = web.Scope())
             {

@@ -58,12 +58,12 @@ namespace Weldemex.Dashboard.Tests
 
         public string[] Mails() => Directory.GetFiles(Path.Combine(Folder, "mails")).Select(File.ReadAllText).ToArray();
 
-        /// <summary>Creates a user with the given password straight through the application's UserManager.</summary>
+        /// <summary>Creates a user with the given password (null: none, as an invitation creates it) straight through the application's UserManager.</summary>
         public async Task<AppUser> CreateUserAsync(string email, string password, bool confirmed = true)
         {
             using var scope = App.Services.CreateScope();
             var user = new AppUser { UserName = email, Email = email, DisplayName = email, EmailConfirmed = confirmed };
-            var result = await Service<UserManager<AppUser>>(scope).CreateAsync(user, password);
+            var result = password == null ? await Service<UserManager<AppUser>>(scope).CreateAsync(user) : await Service<UserManager<AppUser>>(scope).CreateAsync(user, password);
             Assert.True(result.Succeeded, string.Join(" ", result.Errors.Select(e => e.Description)));
             return user;
         }

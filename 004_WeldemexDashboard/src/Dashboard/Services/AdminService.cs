@@ -273,7 +273,7 @@ namespace Weldemex.Dashboard.Services
         {
             try
             {
-                var result = await userManager.CreateAsync(invitedUser, Supervisor.Password);
+                var result = await userManager.CreateAsync(invitedUser);
 
                 if (!result.Succeeded)
                 {

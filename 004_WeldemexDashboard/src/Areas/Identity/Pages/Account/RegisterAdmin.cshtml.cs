@@ -137,7 +137,7 @@ namespace Weldemex.Dashboard.Areas.Identity.Pages.Account
         {
             try
             {
-                var result = await userManager.CreateAsync(invitedUser, Supervisor.Password);
+                var result = await userManager.CreateAsync(invitedUser);
                 if (!result.Succeeded)
                 {
                     return false;
