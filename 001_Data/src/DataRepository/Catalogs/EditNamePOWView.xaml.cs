@@ -26,7 +26,7 @@ namespace Weldemex.BI.Data.View
             }
             else
             {
-                presenter.UpdateGroup(textBoxNazwa.Text, "");
+                presenter.UpdateGroup(textBoxNazwa.Text, presenter.opis);
                 DialogResult = true;
                 Close();
             }
