@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using DevExpress.DataAccess;
 using HeaderParameter = DevExpress.DataAccess.Json.HeaderParameter;
@@ -32,10 +33,10 @@ namespace Weldemex.BI.Tests
 
         public AdhocTests(DesktopDatabase database) => this.database = database;
 
-        private static byte[] PrepareToSave(CubeFormat cubeFormat)
+        private static byte[] PrepareToSave(CubeFormat cubeFormat, SerializationBinder binder = null)
         {
             using var stream = new MemoryStream();
-            new BinaryFormatter { SurrogateSelector = MemoryStreamSurrogate.Selector }.Serialize(stream, cubeFormat);
+            new BinaryFormatter { Binder = binder, SurrogateSelector = MemoryStreamSurrogate.Selector }.Serialize(stream, cubeFormat);
             return stream.ToArray();
         }
 
@@ -71,6 +72,24 @@ namespace Weldemex.BI.Tests
             Assert.Equal(new[] { FieldSummaryType.Custom, FieldSummaryType.Sum }, read.CustomSummaries["Miasto"]);
             Assert.Equal(new byte[] { 1, 2, 3 }, read.PivotLayout.ToArray());
             Assert.Equal(new byte[] { 4, 5 }, read.ChartsLayout.Single(x => x.Key == "XYZ2D").Value.ToArray());
+
+            // an analysis that holds the retired measure format opens, although that format's assembly is no longer deployed
+            cubeFormat.Parameters.Single().Value = new CustomMeasureFormat { FieldName = "Kwota", Mask = "#,##0" };
+            DataService.SaveAnalysis(analysis, "Marża 2024", PrepareToSave(cubeFormat, new RetiredMeasureFormatBinder()));
+            using var old = GetCubeFormat(DataService.GetAnalysisWithData(analysis.Id));
+            Assert.Equal("Zamówienia", old.Table);
+        }
+
+        /// <summary>Writes the measure format under an assembly that is no longer deployed, as old analyses hold it.</summary>
+        private sealed class RetiredMeasureFormatBinder : SerializationBinder
+        {
+            public override void BindToName(Type serializedType, out string assemblyName, out string typeName)
+            {
+                assemblyName = serializedType == typeof(CustomMeasureFormat) ? "Weldemex.BI.Adhoc.MeasureFormats" : null;
+                typeName = null;
+            }
+
+            public override Type BindToType(string assemblyName, string typeName) => null;
         }
 
         [Fact]

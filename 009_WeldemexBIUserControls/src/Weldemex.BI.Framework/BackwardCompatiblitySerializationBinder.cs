@@ -15,12 +15,12 @@ namespace Weldemex.BI.UserControls
             if (assemblyName.Contains("DevExpress") || typeName.Contains("DevExpress"))
             {
             }
+            if (typeName.Contains("Weldemex.BI.Adhoc.CustomMeasureFormat"))
+                return typeof(object);
             typeToDeserialize = Type.GetType(String.Format("{0}, {1}", typeName, assemblyName),
                AssemblyResolver,
                typeResolver);
 
-            if (typeName.Contains("Weldemex.BI.Adhoc.CustomMeasureFormat"))
-                return typeof(object);
             return typeToDeserialize;
         }
 
