@@ -108,6 +108,7 @@ namespace Weldemex.BI.Data.Model
 						if (stream.Length == 0)
 							return null;
 						BinaryFormatter bformatter = new BinaryFormatter();
+						bformatter.Binder = new ModelSerializationBinder();
 						return bformatter.Deserialize(stream) as PrintingSettings;
 					}
 			}
@@ -140,6 +141,7 @@ namespace Weldemex.BI.Data.Model
 			{
 				settings.HeaderAndFooter.Seek(0, SeekOrigin.Begin);
 				BinaryFormatter bformatter = new BinaryFormatter();
+				bformatter.Binder = new ModelSerializationBinder();
 
 				return (HeaderFooter)bformatter.Deserialize(settings.HeaderAndFooter);
 			}

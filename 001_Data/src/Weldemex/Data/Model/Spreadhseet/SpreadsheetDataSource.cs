@@ -50,7 +50,7 @@ namespace Weldemex.BI.Data.Model
                 {
                     SpreadsheetData spreadsheetData = new SpreadsheetData();
                     {
-                        var bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                        var bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new ModelSerializationBinder() };
                         using (MemoryStream ms = new MemoryStream(ParamData))
                         {
                             spreadsheetData = (SpreadsheetData)bf.Deserialize(ms);
